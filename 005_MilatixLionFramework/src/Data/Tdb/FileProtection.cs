@@ -1,0 +1,22 @@
+using System;
+
+namespace Milatix.LionFramework.Data.Tdb
+{
+    /// <summary>
+    /// "CS" record carrying the checksum as 4 bytes, 8 bytes in total.
+    /// </summary>
+    public class FileProtection : BaseTlvData
+    {
+        public FileProtection() : base("CS")
+        {
+            
+        }
+
+        public uint Sil0CheckSum { get; set; }
+
+        public override byte[] DoProvideContent()
+        {
+            return BitConverter.GetBytes(this.Sil0CheckSum);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Milatix.LionFramework.Infrastructure
+{
+    /// <summary>
+    /// The payload is this class itself, and it carries no data.
+    /// </summary>
+    public class CloseAllFilesEvent : Microsoft.Practices.Prism.Events.CompositePresentationEvent<CloseAllFilesEvent>
+    {
+      
+    }
+}

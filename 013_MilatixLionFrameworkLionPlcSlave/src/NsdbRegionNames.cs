@@ -1,0 +1,11 @@
+namespace Milatix.LionFramework.LionPlcSlaveConfigurator
+{
+  public static class NsdbRegionNames
+  {
+    public static string NsdbMainRegion = "NsdbMainRegion";
+    /// <summary>
+    /// Holds the same string as NsdbMainRegion, so both names refer to one region.
+    /// </summary>
+    public static string NsdbReport = "NsdbMainRegion";
+  }
+}
