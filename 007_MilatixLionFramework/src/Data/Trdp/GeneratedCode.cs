@@ -588,9 +588,7 @@ namespace Milatix.LionFramework.Data.Trdp {
         } = 60000000;
         
         /// <summary>
-        /// Two rules decide whether ttl is written: DefaultValue leaves out 64 and
-        /// TimeToLiveSpecified leaves out 0. A ttl of 64 or 0 is therefore omitted while 63 is
-        /// written. A file without ttl reads back as 64, so a stored 0 comes back as 64.
+        /// DefaultValue leaves out 64; a file without ttl reads back as 64.
         /// </summary>
         [System.Xml.Serialization.XmlAttributeAttribute("ttl")]
         [System.ComponentModel.DefaultValueAttribute(typeof(uint), "64")]
@@ -598,13 +596,6 @@ namespace Milatix.LionFramework.Data.Trdp {
             get;
             set;
         } = 64;
-        
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        public bool TimeToLiveSpecified {
-            get {
-                return (TimeToLive != 0);
-            }
-        }
         
         [System.Xml.Serialization.XmlAttributeAttribute("qos")]
         [System.ComponentModel.DefaultValueAttribute(typeof(uint), "3")]
@@ -809,7 +800,7 @@ namespace Milatix.LionFramework.Data.Trdp {
         public Switch Marshall {
             get;
             set;
-        } = Switch.On;
+        } = Switch.Off;
         
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool IsMarshall {
@@ -826,7 +817,7 @@ namespace Milatix.LionFramework.Data.Trdp {
         public Switch Callback {
             get;
             set;
-        } = Switch.On;
+        } = Switch.Off;
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool IsCallback {

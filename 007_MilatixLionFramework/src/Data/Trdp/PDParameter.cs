@@ -50,7 +50,7 @@ namespace Milatix.LionFramework.Data.Trdp
         public SwitchTriState Callback { get; set; }
 
         [System.Xml.Serialization.XmlAttributeAttribute("offset-address")]
-        [DefaultValue(0)]
+        [DefaultValue(typeof(ushort), "0")]
         public ushort OffsetAddress { get; set; }
 
         /// <summary>
@@ -61,8 +61,8 @@ namespace Milatix.LionFramework.Data.Trdp
         {
             ValidityBehavior = ValidityBehavior.Zero;
             Redundant = 0;
-            Marshall = Switch.On;
-            Callback = SwitchTriState.On;
+            Marshall = Switch.Off;
+            Callback = SwitchTriState.Off;
             OffsetAddress = 0;
         }
 

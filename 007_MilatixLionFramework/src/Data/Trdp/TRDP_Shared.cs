@@ -20,8 +20,19 @@ namespace Milatix.LionFramework.Data.Trdp
         /// Has no XmlEnum name; it serializes as "None", which is not one of the device names
         /// above.
         /// </summary>
-        None = -1
+        None = -1,
 
+        // Other names the modules and converters use for the same devices. [XmlIgnore] keeps them
+        // out of the XML: a value is always written under its first name above.
+        // SIL0 bus coupler: the basic TRDP slave (TDB type code 2 "Slave").
+        [XmlIgnore] SIL0 = LionSil0_BC, [XmlIgnore] Sil0 = LionSil0_BC, [XmlIgnore] Basic = LionSil0_BC,
+        [XmlIgnore] Slave = LionSil0_BC, [XmlIgnore] TCNTG = LionSil0_BC,
+        // SIL2 bus coupler: the slave with safe data transmission (TDB type code 1 "Master").
+        [XmlIgnore] SIL2 = LionSil2_BC, [XmlIgnore] SlaveA = LionSil2_BC, [XmlIgnore] Master = LionSil2_BC,
+        [XmlIgnore] T155 = LionSil2_BC,
+        // Second SIL0 bus coupler family (TDB type code 3 "Extended").
+        [XmlIgnore] Extended = LunaSil0_BC, [XmlIgnore] TCNLR = LunaSil0_BC,
+        [XmlIgnore] NotSet = None,
     }
 
     [System.SerializableAttribute()]
@@ -37,6 +48,9 @@ namespace Milatix.LionFramework.Data.Trdp
         Source,
         [XmlEnum("source-sink")]
         SourceSink,
+
+        /// <summary>Another name of Sink, not written to the XML.</summary>
+        [XmlIgnore] Destination = Sink,
     }
 
     [System.SerializableAttribute()]
@@ -50,6 +64,9 @@ namespace Milatix.LionFramework.Data.Trdp
 
         [System.Xml.Serialization.XmlEnumAttribute("always")]
         Always,
+
+        // Other names of the same values, not written to the XML.
+        [XmlIgnore] off = Off, [XmlIgnore] on = On, [XmlIgnore] Item1 = On,
     }
 
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true)]
@@ -61,6 +78,9 @@ namespace Milatix.LionFramework.Data.Trdp
 
         [System.Xml.Serialization.XmlEnumAttribute("no")]
         No,
+
+        // Other names of the same values, not written to the XML.
+        [XmlIgnore] Blocking = Yes, [XmlIgnore] NotBlocking = No, [XmlIgnore] Item1 = No,
     }
 
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true)]
@@ -72,6 +92,11 @@ namespace Milatix.LionFramework.Data.Trdp
 
         [System.Xml.Serialization.XmlEnumAttribute("keep")]
         Keep,
+
+        // Other names of the same values, not written to the XML.
+        [XmlIgnore] ZeroData = Zero, [XmlIgnore] ZeroOnTimeoutAndError = Zero,
+        [XmlIgnore] useZeroValueAndSetToInvalid = Zero,
+        [XmlIgnore] keepValueAndSetToInvalid = Keep, [XmlIgnore] Item1 = Keep,
     }
 
     [System.SerializableAttribute()]
@@ -82,6 +107,9 @@ namespace Milatix.LionFramework.Data.Trdp
 
         [System.Xml.Serialization.XmlEnumAttribute("on")]
         On,
+
+        // Other names of the same values, not written to the XML.
+        [XmlIgnore] off = Off, [XmlIgnore] on = On, [XmlIgnore] Item0 = Off, [XmlIgnore] Item1 = On,
     }
 
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true)]
@@ -91,7 +119,11 @@ namespace Milatix.LionFramework.Data.Trdp
         /// <summary>
         /// No XmlEnum names, so XML must hold exactly "TCP" or "UDP", case included.
         /// </summary>
-        TCP, UDP
+        TCP, UDP,
+
+        // Other names of the same values, not written to the XML.
+        [XmlIgnore] tcp = TCP, [XmlIgnore] Tcp = TCP, [XmlIgnore] Item0 = TCP,
+        [XmlIgnore] udp = UDP, [XmlIgnore] UdpOnly = UDP,
     }
 
     /// <summary>
@@ -142,6 +174,9 @@ namespace Milatix.LionFramework.Data.Trdp
 
         [System.Xml.Serialization.XmlEnumAttribute("131072")]
         Size131072 = 131072,
+
+        // Other names of the same values, not written to the XML.
+        [XmlIgnore] Item512 = Size512, [XmlIgnore] Item1024 = Size1024,
     }
 
     /// <summary>
@@ -168,12 +203,16 @@ namespace Milatix.LionFramework.Data.Trdp
     }
 
     /// <summary>
-    /// Unlike the other enums this has no XmlEnum names and no Serializable attribute.
+    /// Unlike the other enums this has no XmlEnum names and no Serializable attribute. Old is the
+    /// diagnostic port of a SIL0 target (also named Sil0, TCNornmalDesign), New that of every other
+    /// target (also named Sil2, TCEnsReady).
     /// </summary>
     public enum DiagnosticPortType : uint
     {
         None = 0,
         Old,
-        New
+        New,
+        Sil0 = Old, TCNornmalDesign = Old,
+        Sil2 = New, TCEnsReady = New,
     }
 }

@@ -3,12 +3,6 @@ namespace Milatix.LionFramework.Data.Trdp
     using System.ComponentModel;
     using System.Xml.Serialization;
 
-    /// <summary>
-    /// Declaration order gives Yes the value 0 and No the value 1. The XML stores the member names,
-    /// not these numbers.
-    /// </summary>
-    public enum TrdpProcessBlocking { Yes, No, }
-
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true)]
     [System.Xml.Serialization.XmlRootAttribute("trdp-process", Namespace = "", IsNullable = false)]
