@@ -1,8 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 
-using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Mvvm;
 
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.Data.Enum;

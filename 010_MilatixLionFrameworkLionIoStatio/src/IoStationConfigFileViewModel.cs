@@ -8,9 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Diagnostics;
 
-using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
 
 using Milatix.LionFramework.Infrastructure;

@@ -5,7 +5,6 @@ using Milatix.LionFramework.LionPlcSlaveConfigurator.Content;
 using Milatix.LionFramework.LionPlcSlaveConfigurator.Definitions;
 using Milatix.LionFramework.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using System.IO;
 using System.Diagnostics;

@@ -1,5 +1,3 @@
-using Microsoft.Practices.Prism.Mvvm;
-using Microsoft.Practices.Prism.ViewModel;
 
 using Milatix.LionFramework.Data.Tdb;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Container;

@@ -1,6 +1,3 @@
-using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Mvvm;
-using Microsoft.Practices.Prism.ViewModel;
 
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.Data.Tdb;

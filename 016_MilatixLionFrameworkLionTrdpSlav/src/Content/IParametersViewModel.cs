@@ -1,8 +1,5 @@
 using System;
 
-using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Mvvm;
-using Microsoft.Practices.Prism.ViewModel;
 
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.Data.Iodb;

@@ -10,8 +10,6 @@ using Milatix.LionFramework.LionTrdpSlaveConfigurator.Parser;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.UI.PageView;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.UI.Util;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Util;
-using Microsoft.Practices.Prism.Logging;
-using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.Regions;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
