@@ -4,7 +4,6 @@ using Milatix.LionFramework.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using System.Collections.ObjectModel;
 using Milatix.LionFramework.Data.Model;
-using Milatix.LionFramework.Data.Iodb;
 using Milatix.LionFramework.LionIoStationConfigurator;
 
 namespace Milatix.LionFramework.LionSafeCcuCalculator

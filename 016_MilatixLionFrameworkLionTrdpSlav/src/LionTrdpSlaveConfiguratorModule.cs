@@ -3,7 +3,6 @@ using Microsoft.Practices.Prism.Regions;
 using Milatix.LionFramework.Data.Trdp;
 using System.Diagnostics;
 using Milatix.LionFramework.Infrastructure;
-using Milatix.LionFramework.Data.Iodb;
 using Milatix.LionFramework.DataProviders.Trdp;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Definitions;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Container;

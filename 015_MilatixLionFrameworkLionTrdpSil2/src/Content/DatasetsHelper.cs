@@ -3,7 +3,6 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Milatix.LionFramework.Data.Iodb;
     using Milatix.LionFramework.Data.Trdp;
     using Milatix.LionFramework.Data.Tdb;
     using Milatix.LionFramework.Infrastructure;

@@ -1,4 +1,3 @@
-using Milatix.LionFramework.Data.Iodb;
 using Milatix.LionFramework.Data.Trdp;
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container;

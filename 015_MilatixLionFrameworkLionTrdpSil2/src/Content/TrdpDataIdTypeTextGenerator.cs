@@ -5,7 +5,6 @@ using System.Windows;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.Linq;
-using Milatix.LionFramework.Data.Iodb;
 using Milatix.LionFramework.Data.Enum;
 using Milatix.LionFramework.Data.Trdp;
 using Milatix.LionFramework.Infrastructure;

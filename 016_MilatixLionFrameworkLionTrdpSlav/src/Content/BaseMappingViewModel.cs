@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using Milatix.LionFramework.Data.Trdp;
-using Milatix.LionFramework.Data.Iodb;
 using Milatix.LionFramework.Data.Tdb;
 
 namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Milatix.LionFramework.Data.Iodb;
 using Milatix.LionFramework.Data.Trdp;
 using Milatix.LionFramework.Data.Tdb;
 using Milatix.LionFramework.Infrastructure;

@@ -1,6 +1,5 @@
 
 using Milatix.LionFramework.Infrastructure;
-using Milatix.LionFramework.Data.Iodb;
 using Milatix.LionFramework.Data.Tdb;
 
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Container;

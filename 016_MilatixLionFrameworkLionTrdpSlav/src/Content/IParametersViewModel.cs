@@ -2,7 +2,6 @@ using System;
 
 
 using Milatix.LionFramework.Infrastructure;
-using Milatix.LionFramework.Data.Iodb;
 using Milatix.LionFramework.Data.Tdb;
 
 

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
-using Milatix.LionFramework.Data.Iodb;
 using Milatix.LionFramework.Data.Tdb;
 using Milatix.LionFramework.Data.Trdp;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Container;
