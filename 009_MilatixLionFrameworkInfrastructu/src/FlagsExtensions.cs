@@ -27,14 +27,14 @@ namespace Milatix.LionFramework.Infrastructure
         }
 
 
-        public static void Set<T>(this T flags, T flag) where T : struct, IConvertible
+        public static void Set<T>(ref this T flags, T flag) where T : struct, IConvertible
         {
             int lValue = flags.ToInt32(null);
             int lFlag = flag.ToInt32(null);
             flags = (T)(object)(lValue | lFlag);
         }
 
-        public static void Set<T>(this T flags, params T[] args) where T : struct, IConvertible
+        public static void Set<T>(ref this T flags, params T[] args) where T : struct, IConvertible
         {
             foreach (T flag in args)
             {
@@ -42,14 +42,14 @@ namespace Milatix.LionFramework.Infrastructure
             }
         }
 
-        public static void Unset<T>(this T flags, T flag) where T : struct, IConvertible
+        public static void Unset<T>(ref this T flags, T flag) where T : struct, IConvertible
         {
             int lValue = flags.ToInt32(null);
             int lFlag = flag.ToInt32(null);
             flags = (T)(object)(lValue & ~lFlag); 
         }
 
-        public static void Unset<T>(this T flags, params T[] args) where T : struct, IConvertible
+        public static void Unset<T>(ref this T flags, params T[] args) where T : struct, IConvertible
         {
             foreach (T flag in args)
             {

@@ -8,7 +8,7 @@ namespace Milatix.LionFramework.Infrastructure
         T Resolve<T>();
 
 
-        System.Type Resolve(System.Type type);
+        object Resolve(System.Type type);
 
         T Resolve<T>(string key);
 

@@ -13,7 +13,16 @@ namespace Milatix.LionFramework.Infrastructure
         MD_Parameter, // Request and Response Parametrierung
 
         [Description("Process Data")]
-        PD_Parameter  // Request and Response Parametrierung
-            
+        PD_Parameter, // Request and Response Parametrierung
+
+        // Other names of the same values (EnumUtils gives MD_Parameter / PD_Parameter).
+        [Description("Message Data"), System.Xml.Serialization.XmlIgnore]
+        Message = MD_Parameter,
+
+        [Description("Message Data"), System.Xml.Serialization.XmlIgnore]
+        eMD = MD_Parameter,
+
+        [Description("Process Data"), System.Xml.Serialization.XmlIgnore]
+        Process = PD_Parameter,
     }
 }

@@ -21,6 +21,13 @@ namespace Milatix.LionFramework.Infrastructure
             TIMEDATE32 = 0x04,
             TIMEDATE48 = 0x05,
             TIMEDATE64 = 0x06,
+            // The MWT names of the TIMEDATE masks, aliases of the same values (EnumUtils gives the TIMEDATE names).
+            [System.Xml.Serialization.XmlIgnore]
+            DATETIME32 = TIMEDATE32,
+            [System.Xml.Serialization.XmlIgnore]
+            DATETIME48 = TIMEDATE48,
+            [System.Xml.Serialization.XmlIgnore]
+            DATETIME64 = TIMEDATE64,
         }
 
         public struct TypeNameTranslateType
