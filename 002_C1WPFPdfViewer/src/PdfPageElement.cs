@@ -82,11 +82,11 @@ namespace C1.WPF.PdfViewer
             {
                 case 0:
                 case 180:
-                    Clip = new RectangleGeometry() { Rect = new Rect(0, 0, Width, Height) };
+                    Clip = new RectangleGeometry() { Rect = new Rect(0, 0, _page.PageRectangle.Width, _page.PageRectangle.Height) };
                     break;
                 case 90:
                 case 270:
-                    Clip = new RectangleGeometry() { Rect = new Rect(0, 0, Height, Width) };
+                    Clip = new RectangleGeometry() { Rect = new Rect(0, 0, _page.PageRectangle.Width, _page.PageRectangle.Height) };
                     break;
             }
 
@@ -500,10 +500,6 @@ namespace C1.WPF.PdfViewer
                     break;
 
                 case "TL":
-                    if (prePreToken != null)
-                    {
-                        fontObject = _page.GetFont(prePreToken.ToString());
-                    }
                     SetTextLeading();
                     break;
 

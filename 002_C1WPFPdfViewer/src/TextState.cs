@@ -248,7 +248,7 @@ namespace C1.WPF.PdfViewer
 					foreach (object inner in innerWds)
 					{
 
-						var d = double.Parse(inner.ToString());
+						var d = double.Parse(inner.ToString(), System.Globalization.CultureInfo.InvariantCulture);
 						// Add throws if two runs cover the same character code.
 						dicCharIndexWidth.Add(currentCharIndex, d);
 
@@ -483,9 +483,9 @@ namespace C1.WPF.PdfViewer
 
 					fontName = AddFontSourceName(fontName, data);
 
-					var embeddedFont = Path.Combine(appData, fontName.Replace('?', '_') + uid + ".ttf");
+					var embeddedFont = Path.Combine(appData, uid, "font.ttf");
 
-					var embeddedFontFolder = "";
+					var embeddedFontFolder = Path.Combine(appData, uid);
 
 					if (!File.Exists(embeddedFont))
 					{
@@ -508,8 +508,6 @@ namespace C1.WPF.PdfViewer
 						}
 					}
 
-					// When the named file already exists, embeddedFontFolder is still empty here,
-					// so the URI is built without a folder.
 					var ff = string.Format("file:///{0}/#{1}", embeddedFontFolder, fontName);
 					_fontFamily = new FontFamily(ff);
 				}

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// the parser tests reach the internal parser classes
+[assembly: InternalsVisibleTo("PdfViewer.Tests")]

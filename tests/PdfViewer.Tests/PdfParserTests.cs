@@ -1,0 +1,224 @@
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.Rendering;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+
+namespace C1.WPF.PdfViewer.Tests
+{
+    [TestClass]
+    public class PdfParserTests
+    {
+        [TestMethod]
+        public void ParsesReportWrittenByMigraDoc()
+        {
+            var document = new Document();
+            var section = document.AddSection();
+            section.AddParagraph("Hello Prüfbericht");
+            section.AddPageBreak();
+            section.AddParagraph("Second page");
+            var renderer = new PdfDocumentRenderer(true) { Document = document };
+            renderer.RenderDocument();
+            renderer.PdfDocument.Options.CompressContentStreams = true;
+            var pdf = new MemoryStream();
+            renderer.PdfDocument.Save(pdf, false);
+
+            var parser = new PdfParser(new MemoryStream(pdf.ToArray()));
+
+            Assert.AreEqual(2, parser.Pages.Count);
+            var page = parser.Pages[0];
+            Assert.AreEqual("/FlateDecode", ((PdfObject)page.PdfObject.GetValue("/Contents")).GetString("/Filter"));
+            var tokens = ReadTokens(parser, page);
+            CollectionAssert.IsSubsetOf(new[] { "BT", "Tf", "ET" }, tokens.OfType<string>().ToList());
+            // MigraDoc shows each word on its own
+            Assert.AreEqual("HelloPrüfbericht", ShownText(parser, page, tokens));
+        }
+
+        [TestMethod]
+        public void ParsesXrefStreamWithObjectStreamAndInheritedAttributes()
+        {
+            var pdf = new PdfBuilder("%PDF-1.5\n");
+            var objects = new[]
+            {
+                "<</Type/Catalog/Pages 3 0 R>>",
+                "<</Type/Pages/Kids[4 0 R]/Count 1/MediaBox[0 0 200 100]/Rotate -270>>",
+                "<</Type/Page/Parent 3 0 R/Contents 5 0 R>>"
+            };
+            var header = new StringBuilder();
+            var body = new StringBuilder();
+            for (int i = 0; i < objects.Length; i++)
+            {
+                header.Append(i + 2).Append(' ').Append(body.Length).Append(' ');
+                body.Append(objects[i]).Append('\n');
+            }
+            int objStm = pdf.AddStream(1, "/Type/ObjStm/N 3/First " + header.Length, Zlib(Encoding.ASCII.GetBytes(header.ToString() + body)), true);
+            int content = pdf.AddStream(5, "", Zlib(Encoding.ASCII.GetBytes("BT 10 20 Td (Hi\\051) Tj ET")), true);
+            int xref = pdf.Position;
+            var rows = new List<byte[]>
+            {
+                new byte[] { 0, 0, 0, 0 },
+                Row(1, objStm, 0), Row(2, 1, 0), Row(2, 1, 1), Row(2, 1, 2), Row(1, content, 0), Row(1, xref, 0)
+            };
+            pdf.AddStream(6, "/Type/XRef/Size 7/W[1 2 1]/Root 2 0 R/DecodeParms<</Predictor 12/Columns 4>>", Zlib(PngUp(rows)), true);
+            pdf.Append("startxref\n" + xref + "\n%%EOF\n");
+
+            var parser = new PdfParser(pdf.ToArray());
+
+            Assert.AreEqual(1, parser.Pages.Count);
+            var page = parser.Pages[0];
+            Assert.AreEqual(90.0, page.Rotate);
+            Assert.AreEqual(200.0, page.PageRectangle.Width);
+            var tokens = ReadTokens(parser, page);
+            Assert.AreEqual("Hi)", parser.DecodeString(tokens.OfType<byte[]>().Single(), null));
+            CollectionAssert.AreEqual(new object[] { "BT", "10", "20", "Td", "Tj", "ET" }, tokens.Where(t => t is string).ToArray());
+        }
+
+        [TestMethod]
+        public void DamagedFileRaisesParserException()
+        {
+            Assert.ThrowsException<PdfParserException>(() => new PdfParser(Encoding.ASCII.GetBytes("PK\x03\x04 not a pdf")));
+            Assert.ThrowsException<PdfParserException>(() => new PdfParser(Encoding.ASCII.GetBytes("%PDF-1.4\n1 0 obj\n<</Type/Pages>>\nendobj\nstartxref\n999\n%%EOF")));
+        }
+
+        [TestMethod]
+        public void EncryptedFileRaisesPasswordException()
+        {
+            var pdf = new PdfBuilder("%PDF-1.4\n");
+            int catalog = pdf.AddObject(1, "<</Type/Catalog/Pages 2 0 R>>");
+            int pages = pdf.AddObject(2, "<</Type/Pages/Kids[]/Count 0>>");
+            int encrypt = pdf.AddObject(3, "<</Filter/Standard/V 1/R 2/O<00>/U<00>/P -4>>");
+            int xref = pdf.Position;
+            pdf.Append("xref\n0 4\n0000000000 65535 f \n" + string.Join("", new[] { catalog, pages, encrypt }.Select(o => o.ToString("D10") + " 00000 n \n"))
+                + "trailer\n<</Size 4/Root 1 0 R/Encrypt 3 0 R/ID[<01><01>]>>\nstartxref\n" + xref + "\n%%EOF\n");
+
+            Assert.ThrowsException<PdfPasswordException>(() => new PdfParser(pdf.ToArray()));
+        }
+
+        private static List<object> ReadTokens(PdfParser parser, PdfPage page)
+        {
+            var tokens = new List<object>();
+            using (var reader = page.GetContent())
+            {
+                object token;
+                while ((token = parser.GetObject(reader)) != null)
+                {
+                    tokens.Add(token);
+                }
+            }
+            return tokens;
+        }
+
+        // the text of Tj/TJ, decoded with the font set by the last Tf
+        private static string ShownText(PdfParser parser, PdfPage page, List<object> tokens)
+        {
+            var text = new StringBuilder();
+            PdfObject font = null;
+            for (int i = 0; i < tokens.Count; i++)
+            {
+                if ("Tf".Equals(tokens[i]))
+                {
+                    font = page.GetFont((string)tokens[i - 2]);
+                }
+                else if ("Tj".Equals(tokens[i]))
+                {
+                    text.Append(parser.DecodeString(tokens[i - 1] as byte[], font));
+                }
+                else if ("TJ".Equals(tokens[i]))
+                {
+                    foreach (var part in ((List<object>)tokens[i - 1]).OfType<byte[]>())
+                    {
+                        text.Append(parser.DecodeString(part, font));
+                    }
+                }
+            }
+            return text.ToString();
+        }
+
+        private static byte[] Row(int type, int field1, int field2)
+        {
+            return new[] { (byte)type, (byte)(field1 >> 8), (byte)field1, (byte)field2 };
+        }
+
+        // PNG predictor "Up" (filter byte 2 before each row)
+        private static byte[] PngUp(List<byte[]> rows)
+        {
+            var output = new MemoryStream();
+            var prior = new byte[rows[0].Length];
+            foreach (var row in rows)
+            {
+                output.WriteByte(2);
+                for (int i = 0; i < row.Length; i++)
+                {
+                    output.WriteByte((byte)(row[i] - prior[i]));
+                }
+                prior = row;
+            }
+            return output.ToArray();
+        }
+
+        private static byte[] Zlib(byte[] data)
+        {
+            var output = new MemoryStream();
+            output.WriteByte(0x78);
+            output.WriteByte(0x9C);
+            using (var deflate = new DeflateStream(output, CompressionMode.Compress, true))
+            {
+                deflate.Write(data, 0, data.Length);
+            }
+            uint a = 1, b = 0;
+            foreach (var d in data)
+            {
+                a = (a + d) % 65521;
+                b = (b + a) % 65521;
+            }
+            uint adler = (b << 16) | a;
+            output.Write(new[] { (byte)(adler >> 24), (byte)(adler >> 16), (byte)(adler >> 8), (byte)adler }, 0, 4);
+            return output.ToArray();
+        }
+
+        private class PdfBuilder
+        {
+            private readonly MemoryStream _data = new MemoryStream();
+
+            public PdfBuilder(string header)
+            {
+                Append(header);
+            }
+
+            public int Position
+            {
+                get { return (int)_data.Length; }
+            }
+
+            public void Append(string text)
+            {
+                var bytes = Encoding.ASCII.GetBytes(text);
+                _data.Write(bytes, 0, bytes.Length);
+            }
+
+            public int AddObject(int number, string value)
+            {
+                int offset = Position;
+                Append(number + " 0 obj\n" + value + "\nendobj\n");
+                return offset;
+            }
+
+            public int AddStream(int number, string entries, byte[] data, bool flate)
+            {
+                int offset = Position;
+                Append(number + " 0 obj\n<<" + entries + (flate ? "/Filter/FlateDecode" : "") + "/Length " + data.Length + ">>\nstream\n");
+                _data.Write(data, 0, data.Length);
+                Append("\nendstream\nendobj\n");
+                return offset;
+            }
+
+            public byte[] ToArray()
+            {
+                return _data.ToArray();
+            }
+        }
+    }
+}
