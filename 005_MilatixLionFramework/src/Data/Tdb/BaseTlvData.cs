@@ -78,9 +78,104 @@ namespace Milatix.LionFramework.Data.Tdb
             }
         }
 
+        /// <summary>
+        /// Fills this object from the bytes GetBytes wrote: the complete record with its header
+        /// (and CRC), or the raw block for headerless types.
+        /// </summary>
         public virtual void ReadBytes(byte[] data)
         {
 
+        }
+
+        /// <summary>
+        /// Content of a complete record: the bytes after the 4-byte header, as many as the length
+        /// field counts less the CRC bytes of safe records. Also sets Length.
+        /// </summary>
+        protected byte[] ContentOf(byte[] data)
+        {
+            this.Length = BitConverter.ToUInt16(data, 2);
+            return Slice(data, 4, this.Length - CrcSize);
+        }
+
+        /// <summary>
+        /// Bytes after the content in a record: 4 for safe records.
+        /// </summary>
+        protected virtual int CrcSize
+        {
+            get { return 0; }
+        }
+
+        public static byte[] Slice(byte[] data, int offset, int count)
+        {
+            byte[] result = new byte[count];
+            Array.Copy(data, offset, result, 0, count);
+            return result;
+        }
+
+        /// <summary>
+        /// Splits data from offset on into complete records. Each is its header plus the length
+        /// field's count of bytes, which for safe records includes the CRC.
+        /// </summary>
+        public static System.Collections.Generic.List<byte[]> SplitRecords(byte[] data, int offset)
+        {
+            var records = new System.Collections.Generic.List<byte[]>();
+            while (offset + 4 <= data.Length)
+            {
+                int size = 4 + BitConverter.ToUInt16(data, offset + 2);
+                records.Add(Slice(data, offset, size));
+                offset += size;
+            }
+            return records;
+        }
+
+        /// <summary>
+        /// Reads headerless blocks of the given size from offset to the end of content.
+        /// </summary>
+        protected static void ReadBlocks<T>(byte[] content, int offset, int size, System.Collections.Generic.List<T> items) where T : BaseTlvData, new()
+        {
+            for (int i = offset; i + size <= content.Length; i += size)
+            {
+                T item = new T();
+                item.ReadBytes(Slice(content, i, size));
+                items.Add(item);
+            }
+        }
+
+        /// <summary>
+        /// Reads the complete records in data, all of one type, into items.
+        /// </summary>
+        protected static void ReadRecords<T>(byte[] data, System.Collections.Generic.List<T> items) where T : BaseTlvData, new()
+        {
+            foreach (byte[] record in SplitRecords(data, 0))
+            {
+                T item = new T();
+                item.ReadBytes(record);
+                items.Add(item);
+            }
+        }
+
+        /// <summary>
+        /// The two tag characters of a complete record.
+        /// </summary>
+        public static string TagOf(byte[] record)
+        {
+            return new string(new[] { (char)record[0], (char)record[1] });
+        }
+
+        /// <summary>
+        /// Joins the parts in order; null parts are skipped.
+        /// </summary>
+        public static byte[] Concat(System.Collections.Generic.IEnumerable<byte[]> parts)
+        {
+            var result = new System.Collections.Generic.List<byte>();
+            foreach (byte[] part in parts)
+            {
+                if (part != null)
+                {
+                    result.AddRange(part);
+                }
+            }
+            return result.ToArray();
         }
 
         /// <summary>

@@ -28,6 +28,52 @@ namespace Milatix.LionFramework.Data.Tdb
         public MdComParameter MdComParameter { get; set; }
         public List<Telegram> Telegrams { get; private set; }
 
+        /// <summary>
+        /// Reads the child records; a part the record does not hold is set to null.
+        /// </summary>
+        public override void ReadBytes(byte[] data)
+        {
+            this.HostIp = null;
+            this.LeaderIp = null;
+            this.TrdpProcess = null;
+            this.PdComParameter = null;
+            this.MdComParameter = null;
+            foreach (byte[] record in SplitRecords(data, 4))
+            {
+                switch (TagOf(record))
+                {
+                    case "IN":
+                        this.Name.ReadBytes(record);
+                        break;
+                    case "IH":
+                        this.HostIp = new GenericTlvData<uint>("IH");
+                        this.HostIp.ReadBytes(record);
+                        break;
+                    case "IL":
+                        this.LeaderIp = new GenericTlvData<uint>("IL");
+                        this.LeaderIp.ReadBytes(record);
+                        break;
+                    case "PR":
+                        this.TrdpProcess = new TrdpProcess();
+                        this.TrdpProcess.ReadBytes(record);
+                        break;
+                    case "PP":
+                        this.PdComParameter = new PdComParameter();
+                        this.PdComParameter.ReadBytes(record);
+                        break;
+                    case "MP":
+                        this.MdComParameter = new MdComParameter();
+                        this.MdComParameter.ReadBytes(record);
+                        break;
+                    default:
+                        Telegram telegram = new Telegram();
+                        telegram.ReadBytes(record);
+                        this.Telegrams.Add(telegram);
+                        break;
+                }
+            }
+        }
+
         public override byte[] DoProvideContent()
         {
             byte[] hostContentBytes = null;

@@ -24,6 +24,14 @@ namespace Milatix.LionFramework.Data.Tdb
             return DoProvideContent();
         }
 
+        public override void ReadBytes(byte[] data)
+        {
+            this.Id = System.BitConverter.ToUInt32(data, 0);
+            this.QualityOfService = data[4];
+            this.TimeToLive = data[5];
+            this.Retries = data[6];
+        }
+
         public override byte[] DoProvideContent()
         {
             byte[] result = new byte[8];

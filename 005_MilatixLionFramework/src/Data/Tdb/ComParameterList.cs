@@ -16,6 +16,11 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public List<ComParameter> ComParameters { get; private set; }
 
+        public override void ReadBytes(byte[] data)
+        {
+            ReadBlocks(ContentOf(data), 0, 8, this.ComParameters);
+        }
+
         /// <summary>
         /// An empty list yields zero-length content, so the record is only its 4-byte header.
         /// </summary>

@@ -35,9 +35,45 @@ namespace Milatix.LionFramework.Data.Tdb
         public byte MinorVersion { get; set; }
         public int TargetDeviceKey { get; set; }
 
+        /// <summary>
+        /// Reads the prefix into MajorVersion, MinorVersion and Sil0CheckSum, then the child
+        /// records. TargetDeviceKey is set to what the record was written with: -1 without a
+        /// target device type, 1 for the correct CRC, else 0.
+        /// </summary>
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            byte[] content = ContentOf(data);
+            this.MajorVersion = content[0];
+            this.MinorVersion = content[1];
+            this.Sil0CheckSum = BitConverter.ToUInt32(content, 4);
+            this.TargetDeviceKey = -1;
+            foreach (byte[] record in SplitRecords(content, 8))
+            {
+                switch (TagOf(record))
+                {
+                    case "TT":
+                        this.TargetDeviceType.ReadBytes(record);
+                        this.TargetDeviceKey = HasCorrectCrc(data) ? 1 : 0;
+                        break;
+                    case "LD":
+                    case "LP":
+                        this.LBus2Devices.ReadBytes(record);
+                        break;
+                    case "SM":
+                        this.SafeIoMappings.ReadBytes(record);
+                        break;
+                    case "DS":
+                        SafeDataSet dataSet = new SafeDataSet();
+                        dataSet.ReadBytes(record);
+                        this.SafeDataSets.Add(dataSet);
+                        break;
+                    default:
+                        SafeTelegram telegram = new SafeTelegram();
+                        telegram.ReadBytes(record);
+                        this.SafeTelegrams.Add(telegram);
+                        break;
+                }
+            }
         }
 
         public override byte[] DoProvideContent()

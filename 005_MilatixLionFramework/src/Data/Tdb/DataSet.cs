@@ -20,7 +20,9 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            byte[] content = ContentOf(data);
+            this.Id = BitConverter.ToUInt32(content, 0);
+            ReadBlocks(content, 4, 8, this.Elements);
         }
 
         public override byte[] DoProvideContent()

@@ -18,7 +18,9 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            byte[] content = ContentOf(data);
+            this.Id = BitConverter.ToUInt32(content, 0);
+            this.Uri1.ReadBytes(Slice(content, 4, content.Length - 4));
         }
         public override byte[] DoProvideContent()
         {

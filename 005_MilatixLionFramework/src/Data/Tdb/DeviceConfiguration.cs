@@ -19,7 +19,8 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            
+            this.MemorySize = new GenericTlvData<uint>("DM");
+            this.MemorySize.ReadBytes(data);
         }
 
         public override byte[] DoProvideContent()

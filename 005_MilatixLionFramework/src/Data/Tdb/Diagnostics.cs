@@ -25,7 +25,7 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            ReadRecords(data, this.DiagnosticsColl);
         }
 
         public override byte[] DoProvideContent()
@@ -66,7 +66,7 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            this.DataSetId = BitConverter.ToUInt32(ContentOf(data), 0);
         }
 
         public override byte[] DoProvideContent()

@@ -24,7 +24,9 @@ namespace Milatix.LionFramework.Data.Tdb
         }
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            this.ElementType = BitConverter.ToUInt32(data, 0);
+            this.RelevantBitLength = data[4];
+            this.ArraySize = BitConverter.ToUInt16(data, 6);
         }
 
         public override byte[] DoProvideContent()

@@ -23,7 +23,10 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            this.DataSetElementIdx = BitConverter.ToUInt16(data, 0);
+            UInt16 slotOffset = BitConverter.ToUInt16(data, 2);
+            this.IoSlot = (byte)(slotOffset / 2048);
+            this.IoOffset = (UInt16)(slotOffset & 2047);
         }
 
         public override byte[] DoProvideContent()

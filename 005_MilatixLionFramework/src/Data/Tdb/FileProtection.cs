@@ -14,6 +14,11 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public uint Sil0CheckSum { get; set; }
 
+        public override void ReadBytes(byte[] data)
+        {
+            this.Sil0CheckSum = BitConverter.ToUInt32(ContentOf(data), 0);
+        }
+
         public override byte[] DoProvideContent()
         {
             return BitConverter.GetBytes(this.Sil0CheckSum);

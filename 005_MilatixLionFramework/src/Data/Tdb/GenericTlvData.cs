@@ -15,6 +15,30 @@ namespace Milatix.LionFramework.Data.Tdb
         }
         public T Value { get; set; }
 
+        /// <summary>
+        /// Reads a string up to its zero terminator (no content gives null), a uint from 4 bytes
+        /// and a bool from the first byte.
+        /// </summary>
+        public override void ReadBytes(byte[] data)
+        {
+            byte[] content = ContentOf(data);
+            object value = null;
+            if (typeof(T) == typeof(string) && content.Length > 0)
+            {
+                int end = Array.IndexOf(content, (byte)0);
+                value = Encoding.UTF8.GetString(content, 0, end < 0 ? content.Length : end);
+            }
+            else if (typeof(T) == typeof(uint))
+            {
+                value = BitConverter.ToUInt32(content, 0);
+            }
+            else if (typeof(T) == typeof(bool))
+            {
+                value = content[0] != 0;
+            }
+            Value = value == null ? default(T) : (T)value;
+        }
+
         public override byte[] DoProvideContent()
         {
             byte[] validBytes;

@@ -24,7 +24,7 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            ReadRecords(data, this.IoMappings);
         }
 
         public override byte[] DoProvideContent()
@@ -68,7 +68,9 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            byte[] content = ContentOf(data);
+            this.ComId = BitConverter.ToUInt32(content, 0);
+            ReadBlocks(content, 4, 4, this.ElementMappings);
         }
 
         public override byte[] DoProvideContent()

@@ -36,9 +36,37 @@ namespace Milatix.LionFramework.Data.Tdb
             TargetDeviceKey = targetDeviceKey;
             return DoProvideContent();
         }
+        /// <summary>
+        /// Reads the records of this sequence in data ("VE", "MI", "MA", "CS", and the "DI"
+        /// records TdbDevice writes for DiagnosticsList).
+        /// </summary>
         public override void ReadBytes(byte[] data)
         {
-
+            foreach (byte[] record in SplitRecords(data, 0))
+            {
+                switch (TagOf(record))
+                {
+                    case "VE":
+                        this.TdbVersion.ReadBytes(record);
+                        break;
+                    case "MI":
+                        this.ModuleInformationColl.ReadBytes(record);
+                        break;
+                    case "MA":
+                        this.IoMappings.ReadBytes(record);
+                        break;
+                    case "CS":
+                        this.FileProtection.ReadBytes(record);
+                        break;
+                    case "DI":
+                        if (this.DiagnosticsList == null)
+                        {
+                            this.DiagnosticsList = new DiagnosticsList();
+                        }
+                        this.DiagnosticsList.ReadBytes(record);
+                        break;
+                }
+            }
         }
 
         public override byte[] DoProvideContent()

@@ -26,9 +26,24 @@ namespace Milatix.LionFramework.Data.Tdb
             return DoProvideContent();
         }
 
+        /// <summary>
+        /// Reads the "LD" record and the "LP" records in data.
+        /// </summary>
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            foreach (byte[] record in SplitRecords(data, 0))
+            {
+                if (TagOf(record) == "LD")
+                {
+                    this.LBus2Devices.ReadBytes(record);
+                }
+                else
+                {
+                    LBus2DeviceParameter parameter = new LBus2DeviceParameter();
+                    parameter.ReadBytes(record);
+                    this.LBus2DeviceParameters.Add(parameter);
+                }
+            }
         }
 
         public override byte[] DoProvideContent()
@@ -42,8 +57,8 @@ namespace Milatix.LionFramework.Data.Tdb
 
             foreach (LBus2DeviceParameter item in this.LBus2DeviceParameters)
             {
-                // Parameter initialisiert alle Belegt
-                if (item.Parameter.Count(p => p != 0) > 0)
+                // Parameter initialisiert alle Belegt; an entry without parameters is left out
+                if (item.Parameter != null && item.Parameter.Count(p => p != 0) > 0)
                 {
                     byte[] itemBytes = item.GetBytes(TargetDeviceKey);
                     lbusParameterBytes.Add(itemBytes);

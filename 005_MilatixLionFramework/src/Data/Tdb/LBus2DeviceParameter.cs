@@ -17,7 +17,9 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            byte[] content = ContentOf(data);
+            this.Slot = content[0];
+            this.Parameter = Slice(content, 4, 16);
         }
 
         public override byte[] DoProvideContent()

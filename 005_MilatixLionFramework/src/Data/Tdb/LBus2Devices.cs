@@ -17,7 +17,11 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            byte[] content = ContentOf(data);
+            for (int i = 0; i < Devices.Length; i++)
+            {
+                Devices[i] = BitConverter.ToUInt16(content, i * 2);
+            }
         }
 
         public override byte[] DoProvideContent()

@@ -24,7 +24,7 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            ReadRecords(data, this.ModuleInformationColl);
         }
 
         public override byte[] DoProvideContent()
@@ -68,9 +68,30 @@ namespace Milatix.LionFramework.Data.Tdb
         public string Description { get; set; }
 
 
+        /// <summary>
+        /// A record of 20 bytes or more is taken to hold the article number; a shorter one has
+        /// none. The description follows the two words, if there are bytes left.
+        /// </summary>
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            byte[] content = ContentOf(data);
+            int index = 0;
+            this.ArticleNumber = null;
+            if (content.Length >= 20)
+            {
+                this.ArticleNumber = TextOf(content, 0, 16);
+                index = 16;
+            }
+            this.Reserved1 = BitConverter.ToUInt16(content, index);
+            this.ModuleId = BitConverter.ToUInt16(content, index + 2);
+            index += 4;
+            this.Description = index < content.Length ? TextOf(content, index, content.Length - index) : null;
+        }
+
+        private static string TextOf(byte[] content, int offset, int count)
+        {
+            int end = Array.IndexOf(content, (byte)0, offset, count);
+            return System.Text.Encoding.UTF8.GetString(content, offset, (end < 0 ? offset + count : end) - offset);
         }
 
         public override byte[] DoProvideContent()

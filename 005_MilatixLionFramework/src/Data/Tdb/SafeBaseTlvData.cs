@@ -14,6 +14,28 @@ namespace Milatix.LionFramework.Data.Tdb
         }
         public uint SafetyCrc32 { get; private set; }
 
+        /// <summary>
+        /// A record on its own gets the correct CRC, as with a positive typeKey.
+        /// </summary>
+        public override byte[] GetBytes()
+        {
+            return GetBytes(1);
+        }
+
+        protected override int CrcSize
+        {
+            get { return 4; }
+        }
+
+        /// <summary>
+        /// True when the last four bytes of the record are the correct CRC (positive typeKey) of
+        /// the bytes before them, false when they are the CRC written for a key of 0 or below.
+        /// </summary>
+        protected bool HasCorrectCrc(byte[] data)
+        {
+            return BitConverter.ToUInt32(data, data.Length - 4) == CalculateCrc32(data, 0, (uint)(data.Length - 4));
+        }
+
         public override byte[] GetBytes(int typeKey = -1)
         {
             byte[] content = DoProvideContent();

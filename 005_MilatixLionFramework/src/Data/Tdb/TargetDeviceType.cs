@@ -20,16 +20,22 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            byte[] content = ContentOf(data);
+            this.Type = BitConverter.ToUInt32(content, 0);
+            this.MajorVersion = content[4];
+            this.MinorVersion = content[5];
+            this.Reserved1 = BitConverter.ToUInt16(content, 6);
+            this.Reserved2 = BitConverter.ToUInt32(content, 8);
         }
         public override byte[] DoProvideContent()
         {
-            // Content is 12 bytes, which gives a 20-byte record with header and CRC.
+            // Content is 12 bytes, which gives a 20-byte record with header and CRC. Reserved1
+            // has the 16 bits at 6-7 only.
             byte[] result = new byte[12];
             BitConverter.GetBytes(this.Type).CopyTo(result, 0);
             result[4] = this.MajorVersion;
             result[5] = this.MinorVersion;
-            BitConverter.GetBytes(this.Reserved1).CopyTo(result, 6);
+            BitConverter.GetBytes((UInt16)this.Reserved1).CopyTo(result, 6);
             BitConverter.GetBytes(this.Reserved2).CopyTo(result, 8);
             return result;
         }
@@ -53,7 +59,12 @@ namespace Milatix.LionFramework.Data.Tdb
 
         public override void ReadBytes(byte[] data)
         {
-            base.ReadBytes(data);
+            byte[] content = ContentOf(data);
+            this.Type = BitConverter.ToUInt32(content, 0);
+            this.MajorVersion = content[4];
+            this.MinorVersion = content[5];
+            this.Reserved1 = BitConverter.ToUInt16(content, 6);
+            this.Reserved2 = BitConverter.ToUInt32(content, 8);
         }
         public override byte[] DoProvideContent()
         {
@@ -61,7 +72,7 @@ namespace Milatix.LionFramework.Data.Tdb
             BitConverter.GetBytes(this.Type).CopyTo(result, 0);
             result[4] = this.MajorVersion;
             result[5] = this.MinorVersion;
-            BitConverter.GetBytes(this.Reserved1).CopyTo(result, 6);
+            BitConverter.GetBytes((UInt16)this.Reserved1).CopyTo(result, 6);
             BitConverter.GetBytes(this.Reserved2).CopyTo(result, 8);
             return result;
         }

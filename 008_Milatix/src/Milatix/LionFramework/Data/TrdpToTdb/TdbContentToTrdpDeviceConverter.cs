@@ -23,6 +23,7 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                 HostName = tdbContent.Device.HostName.Value,
                 LeaderName = tdbContent.Device.LeaderName?.Value,
                 Type = tdbContent.Device.Type?.Value,
+                TargetDeviceType = ConvertTo(tdbContent.Device.TargetDeviceType),
                 BusInterfaces = ConvertTo(tdbContent.Device.BusInterfaceList, tdbContent.Cortex),
                 ComParameters = tdbContent.Device.ComParameterList != null ? ConvertTo(tdbContent.Device.ComParameterList) : null,
                 DataSets = ConvertTo(tdbContent.Device.DataSetList, tdbContent.Cortex),
@@ -30,6 +31,25 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                 LBus2Config = ConvertTo(tdbContent.Device.LBus2Config, tdbContent.Cortex)
             };
             return trdpDevice;
+        }
+
+        /// <summary>
+        /// Type codes 1, 2 and 3 give Master, Slave and Extended, any other None. A record left
+        /// all zero (no target device type in the XML) gives null.
+        /// </summary>
+        private TargetDeviceType ConvertTo(Milatix.LionFramework.Data.Tdb.TargetDeviceType tdbTargetDeviceType)
+        {
+            if (tdbTargetDeviceType == null || (tdbTargetDeviceType.Type == 0 && tdbTargetDeviceType.MajorVersion == 0 && tdbTargetDeviceType.MinorVersion == 0))
+            {
+                return null;
+            }
+            TargetDevice[] types = { TargetDevice.None, TargetDevice.Master, TargetDevice.Slave, TargetDevice.Extended };
+            return new TargetDeviceType()
+            {
+                Type = tdbTargetDeviceType.Type < types.Length ? types[tdbTargetDeviceType.Type] : TargetDevice.None,
+                MajorVersion = tdbTargetDeviceType.MajorVersion,
+                MinorVersion = tdbTargetDeviceType.MinorVersion
+            };
         }
 
         private DeviceConfiguration ConvertTo(Milatix.LionFramework.Data.Tdb.DeviceConfiguration tdbDeviceConfiguration)
@@ -52,7 +72,7 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
             {
                 BusInterface newIface = new()
                 {
-                    NetworkId = System.Convert.ToByte(iface.TlvType.Substring(1, 1)),
+                    NetworkId = (byte)(iface.TlvType[1] - '0'),
                     HostIP = iface.HostIp is not null ? ConvertUIntIpAddress(iface.HostIp.Value) : null,
                     LeaderIP = iface.LeaderIp is not null ? ConvertUIntIpAddress(iface.LeaderIp.Value) : null,
                     Name = iface.Name.Value,
@@ -138,23 +158,11 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                     ComId = tdbTelegram.ComId,
                     ComParameterId = tdbTelegram.ComParameterId,
                     DataSetId = tdbTelegram.DataSetId,
+                    Create = tdbTelegram.Create ? Switch.On : Switch.Off,
+                    DiagPortType = tdbTelegram.Diagnostic,
+                    // The port direction: both PortType enums have the same members and values.
+                    Type = (Trdp.PortType)tdbTelegram.Type,
                 };
-                // Port types other than these four leave Type at its default value.
-                switch (tdbTelegram.Type)
-                {
-                    case Tdb.Data.Tdb.PortType.MD_NOTIFY:
-                        newTl.Type = Trdp.PortType.notify;
-                        break;
-                    case Tdb.Data.Tdb.PortType.MD_REQUEST:
-                        newTl.Type = Trdp.PortType.MDRequest;
-                        break;
-                    case Tdb.Data.Tdb.PortType.MD_NOTIFY_REDUNDANT:
-                        newTl.Type = Trdp.PortType.notifyRedundant;
-                        break;
-                    case Tdb.Data.Tdb.PortType.PD_STANDARD:
-                        newTl.Type = Trdp.PortType.regular;
-                        break;
-                }
                 newTl.MDParameter = tdbTelegram.MdParameter != null ? ConvertTo(tdbTelegram.MdParameter) : null;
                 newTl.PDParameter = tdbTelegram.PdParameter != null ? ConvertTo(tdbTelegram.PdParameter) : null;
                 newTl.Sources = ConvertTo(tdbTelegram.Sources);
@@ -165,8 +173,8 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                 {
                     // The safe telegram is found by ComId. Its parameter lists are matched by
                     // position: source i takes SourceSdtParameters[i] and destination i takes
-                    // DestinationSdtParameters[i]. Both lists must therefore be at least as long
-                    // as the telegram's own source and destination lists.
+                    // DestinationSdtParameters[i], as the forward converter writes one entry per
+                    // source and destination. An all-zero entry stands for none.
                     Tdb.SafeTelegram st = tdbCortex.SafeTelegrams.FirstOrDefault(st => st.ComId == tdbTelegram.ComId);
                     for (int i = 0; i < tdbTelegram.Sources.Count; i++)
                     {
@@ -188,6 +196,11 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
         /// </summary>
         private SdtParameter ConvertToSdtParameter<T> (T tdbSdtParameter) where T : Tdb.SdtParameter
         {
+            if (tdbSdtParameter.Smi1 == 0 && tdbSdtParameter.Smi2 == 0 && tdbSdtParameter.Udv == 0 && tdbSdtParameter.RxPeriod == 0 &&
+                tdbSdtParameter.TxPeriod == 0 && tdbSdtParameter.NRxSafe == 0 && tdbSdtParameter.NGuard == 0 && tdbSdtParameter.CmThr == 0)
+            {
+                return null;
+            }
             SdtParameter trdpSdtParameter = new()
             {
                 CmThr = tdbSdtParameter.CmThr,
@@ -197,7 +210,8 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                 Smi1 = tdbSdtParameter.Smi1,
                 Smi2 = tdbSdtParameter.Smi2,
                 TxPeriod = tdbSdtParameter.TxPeriod,
-                Udv = tdbSdtParameter.Udv
+                Udv = tdbSdtParameter.Udv,
+                Lmi = tdbSdtParameter.Lmi
             };
             return trdpSdtParameter;
         }
@@ -333,7 +347,10 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                 TdbVersion = ConvertTo(tdbLBus2Config.TdbVersion),
                 IoMappings = ConvertTo(tdbLBus2Config.IoMappings),
                 SafeIoMappings = tdbCortex.SafeIoMappings?.SafeIoMappings != null ? ConvertTo(tdbCortex.SafeIoMappings) : null,
-                LBus2Devices = ConvertTo(tdbCortex.LBus2Devices)
+                LBus2Devices = ConvertTo(tdbCortex.LBus2Devices),
+                Diagnostics = tdbLBus2Config.DiagnosticsList?.DiagnosticsColl.Select(ConvertTo).ToArray(),
+                ModuleInformations = tdbLBus2Config.ModuleInformationColl.ModuleInformationColl.Count > 0 ?
+                    tdbLBus2Config.ModuleInformationColl.ModuleInformationColl.Select(ConvertTo).ToArray() : null
             };
             return trdpLBus2Config;
         }
@@ -345,6 +362,17 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                 DatasetId = tdbDiagnostics.DataSetId
             };
             return trdpDiagnostics;
+        }
+
+        private Trdp.ModuleInformation ConvertTo(Milatix.LionFramework.Data.Tdb.ModuleInformation tdbModuleInformation)
+        {
+            return new Trdp.ModuleInformation()
+            {
+                ArticleNumber = tdbModuleInformation.ArticleNumber,
+                Reserved1 = tdbModuleInformation.Reserved1,
+                ModuleId = tdbModuleInformation.ModuleId,
+                Description = tdbModuleInformation.Description
+            };
         }
 
         private Trdp.FileProtection ConvertTo(Milatix.LionFramework.Data.Tdb.FileProtection tdbFileProtection)
@@ -366,7 +394,8 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                 Hour = tdbTdbVersion.Hour,
                 Minute = tdbTdbVersion.Minute,
                 MajorVersion = tdbTdbVersion.MajorVersion,
-                MinorVersion = tdbTdbVersion.MinorVersion
+                MinorVersion = tdbTdbVersion.MinorVersion,
+                ConfigurationName = tdbTdbVersion.ConfigurationName
             };
             return trdpTdbVersion;
         }

@@ -17,7 +17,6 @@ using FileProtection = Milatix.LionFramework.Data.Tdb.FileProtection;
 using IoMapping = Milatix.LionFramework.Data.Tdb.IoMapping;
 using IoMappingList = Milatix.LionFramework.Data.Tdb.IoMappingList;
 using LBus2Config = Milatix.LionFramework.Data.Tdb.LBus2Config;
-using LBus2Device = Milatix.LionFramework.Data.Tdb.LBus2Device;
 using LBus2DeviceList = Milatix.LionFramework.Data.Tdb.LBus2DeviceList;
 using LBus2DeviceParameter = Milatix.LionFramework.Data.Tdb.LBus2DeviceParameter;
 using MdComParameter = Milatix.LionFramework.Data.Tdb.MdComParameter;
@@ -87,19 +86,9 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
 
             ConvertTo(tdbCortex, tdbDevice, trdpDevice.TargetDeviceType);
 
-            // Bus interfaces are converted only when diagnostics exist, and with them all
-            // telegrams and safe telegrams, because each telegram looks up its data set in that
-            // array. Without diagnostics the bus interface list stays as TdbDevice created it, and
-            // the LBus2Config diagnostics list is set to null.
-            if (trdpDevice.LBus2Config.Diagnostics != null)
-            {
-                ConvertTo(tdbCortex, tdbDevice.BusInterfaceList, trdpDevice.BusInterfaces,
-                          trdpDevice.LBus2Config.Diagnostics);
-            }
-            else
-            {
-                tdbDevice.LBus2Config.DiagnosticsList = null;
-            }
+            // Each telegram looks up its data set in the diagnostics array, which may be absent.
+            ConvertTo(tdbCortex, tdbDevice.BusInterfaceList, trdpDevice.BusInterfaces,
+                      trdpDevice.LBus2Config?.Diagnostics ?? new global::Milatix.LionFramework.Data.Trdp.Diagnostics[0]);
 
             if (trdpDevice.ComParameters != null)
             {
@@ -163,9 +152,9 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
 
             foreach (var trdpBusInterface in trdpBusInterfaces)
             {
-                // The bus interface is identified by "E" followed by the network id, so network id
-                // 1 gives "E1".
-                var tdbBusInterface = new BusInterface("E" + trdpBusInterface.NetworkId);
+                // The bus interface is identified by "E" followed by the character '0' + network
+                // id, so network id 1 gives "E1" and 10 gives "E:".
+                var tdbBusInterface = new BusInterface("E" + (char)('0' + trdpBusInterface.NetworkId));
 
                 if (trdpBusInterface.HostIP != null)
                 {
@@ -224,7 +213,7 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
         {
             if (trdpTrdpProcess == null) return;
 
-            tdbTrdpProcess.Blocking = trdpTrdpProcess.Blocking == global::Milatix.LionFramework.Data.Trdp.TrdpProcessBlocking.NonBlocking;
+            tdbTrdpProcess.Blocking = trdpTrdpProcess.Blocking == global::Milatix.LionFramework.Data.Trdp.TrdpProcessBlocking.Yes;
             tdbTrdpProcess.CycleTime = trdpTrdpProcess.CycleTime;
             tdbTrdpProcess.Priority = (byte)trdpTrdpProcess.Priority;
             tdbTrdpProcess.TrafficShaping = trdpTrdpProcess.TrafficShaping == global::Milatix.LionFramework.Data.Trdp.Switch.On;
@@ -233,7 +222,7 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
         private void ConvertTo(PdComParameter tdbPdComParameter, global::Milatix.LionFramework.Data.Trdp.PDComParameter trdpPdComParameter)
         {
             // Callback is true only for SwitchTriState.On, and any other state gives false.
-            // ValidityBehaviour is true only for Delete.
+            // ValidityBehaviour is true only for Keep.
             tdbPdComParameter.Callback = trdpPdComParameter.Callback == global::Milatix.LionFramework.Data.Trdp.SwitchTriState.On;
             tdbPdComParameter.Marshall = trdpPdComParameter.Marshall == global::Milatix.LionFramework.Data.Trdp.Switch.On;
             // The casts keep only the low bits, so out-of-range values wrap instead of failing. A
@@ -243,7 +232,7 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
             tdbPdComParameter.TimeoutValue = trdpPdComParameter.TimeoutValue;
             tdbPdComParameter.TimeToLive = (byte)trdpPdComParameter.TimeToLive;
             tdbPdComParameter.ValidityBehaviour = trdpPdComParameter.ValidityBehavior ==
-                                                  global::Milatix.LionFramework.Data.Trdp.ValidityBehavior.Delete;
+                                                  global::Milatix.LionFramework.Data.Trdp.ValidityBehavior.Keep;
         }
 
         private void ConvertTo(MdComParameter tdbMdComParameter, global::Milatix.LionFramework.Data.Trdp.MDComParameter trdpMdComParameter)
@@ -287,16 +276,8 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                     tdbTelegram.Diagnostic = trdpTelegram.DiagPortType;
                 }
 
-                // Port types other than Data and Message leave Type at its default.
-                if (trdpTelegram.Type == global::Milatix.LionFramework.Data.Trdp.PortType.Data)
-                {
-                    tdbTelegram.Type = PortType.DataPort;
-                }
-
-                if (trdpTelegram.Type == global::Milatix.LionFramework.Data.Trdp.PortType.Message)
-                {
-                    tdbTelegram.Type = PortType.MessagePort;
-                }
+                // The port direction: both PortType enums have the same members and values.
+                tdbTelegram.Type = (PortType)trdpTelegram.Type;
 
                 if (trdpTelegram.MDParameter != null)
                 {
@@ -323,8 +304,10 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                 // A telegram counts as safety-enabled when any of its sources or destinations
                 // carries SDT parameters. Each such telegram is also added to
                 // Cortex.SafeTelegrams, collected across all bus interfaces.
-                tdbTelegram.IsSafetyEnabled = trdpTelegram.Sources.Any(s => s.SdtParameter != null) ||
-                                              trdpTelegram.Destinations.Any(s => s.SdtParameter != null);
+                var trdpSources = trdpTelegram.Sources ?? new global::Milatix.LionFramework.Data.Trdp.Source[0];
+                var trdpDestinations = trdpTelegram.Destinations ?? new global::Milatix.LionFramework.Data.Trdp.Destination[0];
+                tdbTelegram.IsSafetyEnabled = trdpSources.Any(s => s.SdtParameter != null) ||
+                                              trdpDestinations.Any(s => s.SdtParameter != null);
 
                 if (tdbTelegram.IsSafetyEnabled)
                 {
@@ -339,29 +322,21 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                         tdbSafeTelegram.Diagnostic = trdpTelegram.DiagPortType;
                     }
 
-                    if (trdpTelegram.Type == global::Milatix.LionFramework.Data.Trdp.PortType.Data)
-                    {
-                        tdbSafeTelegram.Type = PortType.DataPort;
-                    }
-
-                    if (trdpTelegram.Type == global::Milatix.LionFramework.Data.Trdp.PortType.Message)
-                    {
-                        tdbSafeTelegram.Type = PortType.MessagePort;
-                    }
+                    tdbSafeTelegram.Type = (PortType)trdpTelegram.Type;
 
                     // This flag depends only on whether PD parameters are present, not on Type.
                     tdbSafeTelegram.isPDTelegramm = trdpTelegram.PDParameter != null;
 
-                    // Only sources and destinations that have SDT parameters contribute, so these
-                    // lists can be shorter than Sources and Destinations.
-                    foreach (var s in trdpTelegram.Sources.Where(s => s.SdtParameter != null))
+                    // One entry per source and destination, in their order; one without SDT
+                    // parameters gets an all-zero entry.
+                    foreach (var s in trdpSources)
                     {
-                        tdbSafeTelegram.SourceSdtParameters.Add(ConvertToSafeSdtParameter<SourceSdtParameter>(trdpTelegram.Type, s.SdtParameter));
+                        tdbSafeTelegram.SourceSdtParameters.Add(ConvertToSafeSdtParameter<SourceSdtParameter>(tdbSafeTelegram.isPDTelegramm, s.SdtParameter));
                     }
 
-                    foreach (var destination in trdpTelegram.Destinations.Where(s => s.SdtParameter != null))
+                    foreach (var destination in trdpDestinations)
                     {
-                        tdbSafeTelegram.DestinationSdtParameters.Add(ConvertToSafeSdtParameter<DestinationSdtParameter>(trdpTelegram.Type, destination.SdtParameter));
+                        tdbSafeTelegram.DestinationSdtParameters.Add(ConvertToSafeSdtParameter<DestinationSdtParameter>(tdbSafeTelegram.isPDTelegramm, destination.SdtParameter));
                     }
 
                     tdbCortex.SafeTelegrams.Add(tdbSafeTelegram);
@@ -372,12 +347,16 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
         }
 
         /// <summary>
-        /// Builds a source or destination SDT parameter record. The first five fields are copied
-        /// for every port type.
+        /// Builds a source or destination SDT parameter record; null gives an all-zero record. The
+        /// first five fields are copied for every telegram.
         /// </summary>
-        private TResult ConvertToSafeSdtParameter<TResult>(global::Milatix.LionFramework.Data.Trdp.PortType trdpTelegramType, global::Milatix.LionFramework.Data.Trdp.SdtParameter sdtParameter) where TResult : Milatix.LionFramework.Data.Tdb.SdtParameter, new()
+        private TResult ConvertToSafeSdtParameter<TResult>(bool isPdTelegram, global::Milatix.LionFramework.Data.Trdp.SdtParameter sdtParameter) where TResult : Milatix.LionFramework.Data.Tdb.SdtParameter, new()
         {
             var result = new TResult();
+            if (sdtParameter == null)
+            {
+                return result;
+            }
 
             result.Smi1 = sdtParameter.Smi1;
             result.Smi2 = sdtParameter.Smi2;
@@ -385,23 +364,14 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
             result.NGuard = sdtParameter.NGuard;
             result.Lmi = sdtParameter.Lmi;
 
-            // For message ports NRxSafe and CmThr are always written as 0, whatever the source
-            // holds. For any other port type those two fields and both periods keep the defaults
-            // of a new TResult.
-            switch (trdpTelegramType)
+            // For message telegrams (no PD parameters) NRxSafe and CmThr are always written as
+            // 0, whatever the source holds.
+            result.RxPeriod = sdtParameter.RxPeriod;
+            result.TxPeriod = sdtParameter.TxPeriod;
+            if (isPdTelegram)
             {
-                case global::Milatix.LionFramework.Data.Trdp.PortType.Data:
-                    result.CmThr = sdtParameter.CmThr;
-                    result.NRxSafe = sdtParameter.NRxsafe;
-                    result.RxPeriod = sdtParameter.RxPeriod;
-                    result.TxPeriod = sdtParameter.TxPeriod;
-                    break;
-                case global::Milatix.LionFramework.Data.Trdp.PortType.Message:
-                    result.NRxSafe = 0;
-                    result.CmThr = 0;
-                    result.RxPeriod = sdtParameter.RxPeriod;
-                    result.TxPeriod = sdtParameter.TxPeriod;
-                    break;
+                result.CmThr = sdtParameter.CmThr;
+                result.NRxSafe = sdtParameter.NRxsafe;
             }
 
             return result;
@@ -425,7 +395,7 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
             tdbPdParameter.Redundant = trdpPdParameter.Redundant;
             tdbPdParameter.Timeout = trdpPdParameter.Timeout;
             tdbPdParameter.ValidityBehaviour = trdpPdParameter.ValidityBehavior ==
-                                               global::Milatix.LionFramework.Data.Trdp.ValidityBehavior.Delete;
+                                               global::Milatix.LionFramework.Data.Trdp.ValidityBehavior.Keep;
         }
 
         private void ConvertTo(IList<Source> tdbSources, global::Milatix.LionFramework.Data.Trdp.Source[] trdpSources)
@@ -535,10 +505,10 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                 return;
             }
 
-            // An empty diagnostics array sets both diagnostics lists to null instead of leaving
-            // them empty. A non-empty array is copied into both the LBus2Config list and the
-            // Cortex list.
-            if (trdpLBus2Config.Diagnostics.Any())
+            // A missing or empty diagnostics array sets both diagnostics lists to null instead of
+            // leaving them empty. A non-empty array is copied into both the LBus2Config list and
+            // the Cortex list.
+            if (trdpLBus2Config.Diagnostics != null && trdpLBus2Config.Diagnostics.Any())
             {
                 ConvertTo(tdbLBus2Config.DiagnosticsList, trdpLBus2Config.Diagnostics);
                 ConvertTo(tdbCortex.DiagnosticsList, trdpLBus2Config.Diagnostics);

@@ -12,7 +12,7 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
     /// </summary>
     public static class TrdpTdbConverter
     {
-        public static TdbContent Convert( Device device )
+        public static TdbContent Convert( this Device device )
         {
             // A new converter per call keeps any per-conversion state isolated between concurrent
             // or repeated calls.
@@ -21,7 +21,7 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
             return converter.Convert( device );
         }
 
-        public static Device Convert( TdbContent tdbContent )
+        public static Device Convert( this TdbContent tdbContent )
         {
             TdbContentToTrdpDeviceConverter converter = new TdbContentToTrdpDeviceConverter();
 

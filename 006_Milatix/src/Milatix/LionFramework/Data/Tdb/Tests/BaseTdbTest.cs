@@ -29,6 +29,8 @@ namespace Milatix.LionFramework.Data.Tdb.Tests
             byte[] arr = new byte[len];
 
             IntPtr ptr = Marshal.AllocHGlobal(len);
+            // Zeroed first, so padding bytes the structure leaves out read as 0.
+            Marshal.Copy(new byte[len], 0, ptr, len);
 
             // False because the freshly allocated memory holds no earlier structure to release.
             Marshal.StructureToPtr(obj, ptr, false);
