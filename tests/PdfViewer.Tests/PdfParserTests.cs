@@ -86,15 +86,74 @@ namespace C1.WPF.PdfViewer.Tests
         [TestMethod]
         public void EncryptedFileRaisesPasswordException()
         {
-            var pdf = new PdfBuilder("%PDF-1.4\n");
-            int catalog = pdf.AddObject(1, "<</Type/Catalog/Pages 2 0 R>>");
-            int pages = pdf.AddObject(2, "<</Type/Pages/Kids[]/Count 0>>");
-            int encrypt = pdf.AddObject(3, "<</Filter/Standard/V 1/R 2/O<00>/U<00>/P -4>>");
-            int xref = pdf.Position;
-            pdf.Append("xref\n0 4\n0000000000 65535 f \n" + string.Join("", new[] { catalog, pages, encrypt }.Select(o => o.ToString("D10") + " 00000 n \n"))
-                + "trailer\n<</Size 4/Root 1 0 R/Encrypt 3 0 R/ID[<01><01>]>>\nstartxref\n" + xref + "\n%%EOF\n");
+            var pdf = ClassicPdf("/Encrypt 3 0 R", "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[]/Count 0>>", "<</Filter/Standard/V 1/R 2/O<00>/U<00>/P -4>>");
 
-            Assert.ThrowsException<PdfPasswordException>(() => new PdfParser(pdf.ToArray()));
+            Assert.ThrowsException<PdfPasswordException>(() => new PdfParser(pdf));
+        }
+
+        [TestMethod]
+        public void DecodesSimpleFontDifferencesFilterChainAndInlineImage()
+        {
+            var content = "BT /F1 12 Tf <80E42A> Tj ET BI /W 2 /H 1 /CS /RGB /BPC 8 ID \u0001EI\u00FF\u0000\u0010 EI Q";
+            var a85 = Ascii85(Zlib(Encoding.GetEncoding("iso-8859-1").GetBytes(content)));
+            var pdf = ClassicPdf("",
+                "<</Type/Catalog/Pages 2 0 R>>",
+                "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 100 100]/Resources<</Font<</F1 4 0 R>>>>/Contents 5 0 R>>",
+                "<</Type/Font/Subtype/Type1/BaseFont/Helvetica/Encoding<</Type/Encoding/BaseEncoding/WinAnsiEncoding/Differences[42/bullet/uni263A]>>>>",
+                "<</Length " + a85.Length + "/Filter[/ASCII85Decode/FlateDecode]>>\nstream\n" + a85 + "\nendstream");
+
+            var parser = new PdfParser(pdf);
+            var page = parser.Pages[0];
+            var tokens = ReadTokens(parser, page);
+
+            Assert.AreEqual("\u20AC\u00E4\u2022", parser.DecodeString((byte[])tokens[4], page.GetFont("/F1")));
+            var reader = ReaderAfter(page, "BI");
+            var image = page.ReadInlineImage(reader);
+            CollectionAssert.AreEqual(new byte[] { 1, (byte)'E', (byte)'I', 0xFF, 0, 0x10 }, image.GetStreamData());
+            Assert.AreEqual("Q", parser.GetObject(reader));
+        }
+
+        // a PDF with a classic xref of the given objects (1 = catalog) and extra trailer entries
+        private static byte[] ClassicPdf(string trailer, params string[] objects)
+        {
+            var pdf = new PdfBuilder("%PDF-1.4\n");
+            var offsets = objects.Select((o, i) => pdf.AddObject(i + 1, o)).ToList();
+            int xref = pdf.Position;
+            pdf.Append("xref\n0 " + (objects.Length + 1) + "\n0000000000 65535 f \n" + string.Join("", offsets.Select(o => o.ToString("D10") + " 00000 n \n"))
+                + "trailer\n<</Size " + (objects.Length + 1) + "/Root 1 0 R" + trailer + ">>\nstartxref\n" + xref + "\n%%EOF\n");
+            return pdf.ToArray();
+        }
+
+        private static BinaryReader ReaderAfter(PdfPage page, string keyword)
+        {
+            var reader = page.GetContent();
+            while (!keyword.Equals(page.Parser.GetObject(reader)))
+            {
+            }
+            return reader;
+        }
+
+        private static string Ascii85(byte[] data)
+        {
+            var sb = new StringBuilder();
+            for (int i = 0; i < data.Length; i += 4)
+            {
+                int n = System.Math.Min(4, data.Length - i);
+                uint value = 0;
+                for (int k = 0; k < 4; k++)
+                {
+                    value = (value << 8) | (k < n ? data[i + k] : 0u);
+                }
+                var chars = new char[5];
+                for (int k = 4; k >= 0; k--)
+                {
+                    chars[k] = (char)('!' + value % 85);
+                    value /= 85;
+                }
+                sb.Append(chars, 0, n + 1);
+            }
+            return sb.Append("~>").ToString();
         }
 
         private static List<object> ReadTokens(PdfParser parser, PdfPage page)
@@ -202,7 +261,8 @@ namespace C1.WPF.PdfViewer.Tests
             public int AddObject(int number, string value)
             {
                 int offset = Position;
-                Append(number + " 0 obj\n" + value + "\nendobj\n");
+                var bytes = Encoding.GetEncoding("iso-8859-1").GetBytes(number + " 0 obj\n" + value + "\nendobj\n");
+                _data.Write(bytes, 0, bytes.Length);
                 return offset;
             }
 
