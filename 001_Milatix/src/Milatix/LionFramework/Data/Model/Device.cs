@@ -16,7 +16,7 @@ namespace Milatix.LionFramework.Data.Model
     [XmlInclude(typeof(LogicControllerDevice))]
     public class Device : ICloneable
     {
-        private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(Device));
+        private static readonly Lazy<XmlSerializer> Serializer = new Lazy<XmlSerializer>(() => new XmlSerializer(typeof(Device)));
 
         public Device()
         {
@@ -66,7 +66,7 @@ namespace Milatix.LionFramework.Data.Model
         {
             using (var reader = new StringReader(ToXml()))
             {
-                return Serializer.Deserialize(reader);
+                return Serializer.Value.Deserialize(reader);
             }
         }
 
@@ -88,7 +88,7 @@ namespace Milatix.LionFramework.Data.Model
         {
             using (var writer = new StringWriter())
             {
-                Serializer.Serialize(writer, this);
+                Serializer.Value.Serialize(writer, this);
                 return writer.ToString();
             }
         }
