@@ -1,7 +1,9 @@
 using System.Windows.Controls;
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.LionMvbSlaveConfigurator.Content;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Modularity;
+using Milatix.LionFramework.LionMvbSlaveConfigurator.Definitions;
 
 namespace Milatix.LionFramework.LionMvbSlaveConfigurator
 {
@@ -19,8 +21,25 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator
         {
         }
 
+        /// <summary>
+        /// Announces the module's menu entries to the shell: New NSDB, Open NSDB and the report
+        /// command for the selected file.
+        /// </summary>
         protected override void CreateViews()
         {
+            var eventAggregator = ServiceLocator.Instance.Resolve<IEventAggregator>();
+            eventAggregator.GetEvent<RequestNewFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, Header = ModuleDefinitions.NewFileTag, Tooltip = "Create a new MVB slave configuration (NSDB)", SortId = 10
+            });
+            eventAggregator.GetEvent<RequestOpenFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, Header = "Open NSDB...", Tooltip = "Open an MVB slave configuration (NSDB)", FileFilter = ModuleDefinitions.FileFilter, SortId = 10
+            });
+            eventAggregator.GetEvent<RequestModuleMenuEntry>().Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, ModuleCommandId = ModuleDefinitions.CreateReportCommandId, Header = "NSDB Report", Tooltip = "Create the PDF report of the selected NSDB file", SortId = 10
+            });
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator
                 return;
             // Inserting the reversed set one by one at index 0 leaves the set in its own order,
             // above older entries. Results whose ID is already listed are skipped.
-            rs.Results.Reverse().ToList().ForEach(x => Add(x));
+            Enumerable.Reverse(rs.Results).ToList().ForEach(x => Add(x));
 
             OnPropertyChanged("InfoList");
         }

@@ -3,6 +3,8 @@ using Milatix.LionFramework.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Modularity;
 using Milatix.LionFramework.LionPlcSlaveConfigurator.Content;
+using Milatix.LionFramework.LionPlcSlaveConfigurator.Definitions;
+using Microsoft.Practices.Prism.Events;
 
 namespace Milatix.LionFramework.LionPlcSlaveConfigurator
 {
@@ -20,8 +22,25 @@ namespace Milatix.LionFramework.LionPlcSlaveConfigurator
 
     }
 
+    /// <summary>
+    /// Announces the module's menu entries to the shell: New, Open and the report command for the
+    /// selected file (command 0, as for the MVB slave).
+    /// </summary>
     protected override void CreateViews()
     {
+      var eventAggregator = ServiceLocator.Instance.Resolve<IEventAggregator>();
+      eventAggregator.GetEvent<RequestNewFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+      {
+        ModuleId = ModuleDefinitions.ModuleId, Header = ModuleDefinitions.NewFileTag, Tooltip = "Create a new PLC slave configuration (NSDB)", SortId = 20
+      });
+      eventAggregator.GetEvent<RequestOpenFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+      {
+        ModuleId = ModuleDefinitions.ModuleId, Header = "Open PLC NSDB...", Tooltip = "Open a PLC slave configuration (NSDB)", FileFilter = ModuleDefinitions.FileFilter, SortId = 20
+      });
+      eventAggregator.GetEvent<RequestModuleMenuEntry>().Publish(new RequestMenuEntryEventArgs
+      {
+        ModuleId = ModuleDefinitions.ModuleId, ModuleCommandId = 0, Header = "PLC NSDB Report", Tooltip = "Create the PDF report of the selected PLC NSDB file", SortId = 20
+      });
     }
 
     protected override void RegisterViewsAndServices()
@@ -34,8 +53,9 @@ namespace Milatix.LionFramework.LionPlcSlaveConfigurator
       // once.
       ServiceLocator.Instance.RegisterInstanceAsSingleton<ModuleFileViewHandler>(new ModuleFileViewHandler());
 
-      // Named registration lets the view be resolved by the key "NsdbFileView".
-      ServiceLocator.Instance.RegisterType<Object, NsdbPlcFileView>("NsdbFileView");
+      // Named registration lets the view be resolved by the key "NsdbPlcFileView" (the MVB slave
+      // module uses "NsdbFileView").
+      ServiceLocator.Instance.RegisterType<Object, NsdbPlcFileView>("NsdbPlcFileView");
       ServiceLocator.Instance.RegisterType<INsdbPlcFileViewModel, NsdbPlcFileViewModel>();
       ServiceLocator.Instance.RegisterType<IPlcNavigationViewModel, PlcNavigationViewModel>();
     }

@@ -63,6 +63,8 @@ namespace Milatix.LionFramework.LionPlcSlaveConfigurator
       // Passing true creates a scoped region manager for the file view, kept on the view model.
       newFileViewModel.SubRegionManager = fileRegion.Add(newNsdbFileView, null, true);
       ServiceLocator.Instance.RegisterInstance<NsdbPlcFileView>(newNsdbFileView, newFileViewModel.Guid.ToString());
+      // The file view model (the MVB slave's) looks its view up as NsdbFileView when closing.
+      ServiceLocator.Instance.RegisterInstance<Milatix.LionFramework.LionMvbSlaveConfigurator.Content.NsdbFileView>(newNsdbFileView, newFileViewModel.Guid.ToString());
       Trace.WriteLine("New NSDB File Guid " + newFileViewModel.Guid.ToString());
 
       // Filename is assigned here, and the check after it removes both views again when Filename
@@ -100,6 +102,8 @@ namespace Milatix.LionFramework.LionPlcSlaveConfigurator
       IRegion fileRegion = RegionManager.Regions["File"];
       newFileViewModel.SubRegionManager = fileRegion.Add(newNsdbFileView, null, true);
       ServiceLocator.Instance.RegisterInstance<NsdbPlcFileView>(newNsdbFileView, newFileViewModel.Guid.ToString());
+      // The file view model (the MVB slave's) looks its view up as NsdbFileView when closing.
+      ServiceLocator.Instance.RegisterInstance<Milatix.LionFramework.LionMvbSlaveConfigurator.Content.NsdbFileView>(newNsdbFileView, newFileViewModel.Guid.ToString());
       Trace.WriteLine("Opened NSDB File Guid " + newFileViewModel.Guid.ToString());
 
       newFileViewModel.Filename = eventInfo.Filename;

@@ -71,6 +71,12 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
 
         public ICommand CloseCommand { get; set; }
 
+        /// <summary>
+        /// Module whose file this tab is; a module that reuses this view model for its own files
+        /// overrides it.
+        /// </summary>
+        protected virtual int ModuleId { get { return ModuleDefinitions.ModuleId; } }
+
         public IRegionManager SubRegionManager { get; set; }
 
         public INsdbNavigationViewModel NavigationViewModel { get; set; }
@@ -213,7 +219,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                             Filename = IsNewFile ? ModuleDefinitions.NewFileTag : Filename,
                             IsDirty = IsDirty,
                             Guid = Guid,
-                            ModuleID = ModuleDefinitions.ModuleId,
+                            ModuleID = ModuleId,
                             SaveFileFilter = ModuleDefinitions.FileFilter,
                             SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
                         });
@@ -301,12 +307,21 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
         }
 
         /// <summary>
-        /// Restores signal names from the companion XML, whose path is the file path with ".bin"
-        /// replaced by ".xml". If that file is missing, the user may pick one or skip, and skipping
+        /// Path of a companion file: the file path with its extension replaced by ext, or with ext
+        /// appended when that would give the file path itself.
+        /// </summary>
+        private static string CompanionFile(string filename, string ext) {
+            var f = Path.ChangeExtension(filename, ext);
+            return string.Equals(f, filename, StringComparison.OrdinalIgnoreCase) ? filename + ext : f;
+        }
+
+        /// <summary>
+        /// Restores signal names from the companion XML, whose path is the file path with its
+        /// extension replaced by ".xml". If that file is missing, the user may pick one or skip, and skipping
         /// leaves the names as loaded.
         /// </summary>
         private void loadPVNames(string filename) {
-            var pvNameFilename = filename.Replace(".bin", ".xml");
+            var pvNameFilename = CompanionFile(filename, ".xml");
             if (!File.Exists(pvNameFilename)) {
                 if (MessageBox.Show("Mapping name file not be found. Do you want do load it manually?", "No file found", MessageBoxButton.YesNo, MessageBoxImage.Asterisk)
                     == MessageBoxResult.No) {
@@ -337,7 +352,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                                     // the checksum string, then on port and name ident. If the
                                     // checksum changes, earlier mappings for that NSDB no longer
                                     // match.
-                                    if (nsdb.NSDBIdent + ", CheckSUM " + nsdb.CSumStr == pvMapping.NSDBIdent &&
+                                    if ((nsdb.LoadedIdent ?? nsdb.NSDBIdent + ", CheckSUM " + nsdb.CSumStr) == pvMapping.NSDBIdent &&
                                         port.Ident == pvMapping.PortIdent &&
                                         pvName.Ident == pvMapping.PVNameIdent) {
                                         pvName.Name = pvMapping.PvName;
@@ -355,7 +370,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
         /// key format must stay identical to the one loadPVNames compares against.
         /// </summary>
         private void savePVNames(string filename) {
-            var pvNameFilename = filename.Replace(".bin", ".xml");
+            var pvNameFilename = CompanionFile(filename, ".xml");
 
             var pvNames = new Data.Tdb.Data.Tdb.PVMappingNames();
             List<Data.Tdb.Data.Tdb.PVMapping> pvMappings = new List<Data.Tdb.Data.Tdb.PVMapping>();
@@ -393,11 +408,11 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                 if (value != _textFilename) {
                     _textFilename = value;
                     // For a file on disk the value passed in is replaced by the file path with
-                    // ".bin" turned into ".txt". For a new file it becomes the new-file tag,
+                    // its extension turned into ".txt". For a new file it becomes the new-file tag,
                     // number and extension.
                     if (!IsNewFile) {
                         try {
-                            var fntxt = Filename.Replace(".bin", ".txt");
+                            var fntxt = CompanionFile(Filename, ".txt");
                             if (_textFilename.CompareTo(fntxt) != 0) {
                                 _textFilename = fntxt;
                             }
@@ -423,7 +438,9 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                 EventAggregator.GetEvent<SaveRequest>().Publish(new SaveRequest {
                     Guid = Guid,
                     Filename = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() : Filename,
-                    IsNewFile = IsNewFile
+                    IsNewFile = IsNewFile,
+                    SaveAsFilter = ModuleDefinitions.FileFilter,
+                    SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
                 });
             } else
                 CloseFile();
@@ -457,7 +474,9 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                         EventAggregator.GetEvent<SaveRequest>().Publish(new SaveRequest {
                             Guid = Guid,
                             Filename = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() : Filename,
-                            IsNewFile = IsNewFile
+                            IsNewFile = IsNewFile,
+                            SaveAsFilter = ModuleDefinitions.FileFilter,
+                            SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
                         });
                         return;
                     }
@@ -479,14 +498,16 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                 EventAggregator.GetEvent<SaveRequest>().Publish(new SaveRequest {
                     Guid = Guid,
                     Filename = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() : Filename,
-                    IsNewFile = IsNewFile
+                    IsNewFile = IsNewFile,
+                    SaveAsFilter = ModuleDefinitions.FileFilter,
+                    SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
                 });
             } else
                 CloseFile();
         }
 
         protected void OnModuleCommand(ModuleCommandEvent eventInfo) {
-            if (eventInfo.ModuleId == ModuleDefinitions.ModuleId) {
+            if (eventInfo.ModuleId == ModuleId) {
                 if (eventInfo.Guid == Guid) {
                     // Module command 0 opens the PDF report for this file.
                     if (eventInfo.ModuleCommandId == 0) {
@@ -532,7 +553,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                 Filename = IsNewFile ? ModuleDefinitions.NewFileTag : Filename,
                 IsDirty = IsDirty,
                 Guid = Guid,
-                ModuleID = ModuleDefinitions.ModuleId,
+                ModuleID = ModuleId,
                 SaveFileFilter = ModuleDefinitions.FileFilter,
                 SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
             });
@@ -550,7 +571,11 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                 _filename = filename;
 
                 ResultSet rs = _NsdbCollection.SaveNSDBFile(Filename, bSaveAsSecureNSDB);
-                savePVNames(filename);
+                // The names are keyed by the checksum on disk, so they are only written when the
+                // binary was (the collection is clean again).
+                if (!IsDirty) {
+                    savePVNames(filename);
+                }
                 log.Info("Nsdb '" + Filename + "' saved with result: " + rs.Condition.ToString());
                 UpdateHeader();
 
@@ -803,6 +828,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
         private void Cleanup() {
                 EventAggregator.GetEvent<CloseSelectedFileEvent>().Unsubscribe(OnCloseSelectedFile);
                 EventAggregator.GetEvent<CloseAllFilesEvent>().Unsubscribe(OnCloseAllFiles);
+                EventAggregator.GetEvent<ModuleCommandEvent>().Unsubscribe(OnModuleCommand);
                 EventAggregator.GetEvent<SaveSelectedFileEvent>().Unsubscribe(OnSaveSelectedFile);
                 EventAggregator.GetEvent<SaveSelectedFileAsEvent>().Unsubscribe(OnSaveSelectedFileAs);
             

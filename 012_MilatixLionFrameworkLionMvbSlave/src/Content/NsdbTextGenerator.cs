@@ -500,7 +500,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content
          String TextBuffer = String.Empty;
          // Relative setting paths are resolved against the assembly directory, not the working
          // directory.
-         string directory = Path.GetDirectoryName(Assembly.GetAssembly(typeof(LionMvbSlaveConfigurator.NsdbFileViewModel)).Location);
+         string directory = Path.GetDirectoryName(Assembly.GetAssembly(typeof(NsdbFileViewModel)).Location);
 
          try
          {
@@ -526,7 +526,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content
             }
             // The loop below reads keys 1 to Count, so the parsed dictionary must have consecutive
             // 1-based keys; a gap throws KeyNotFoundException.
-            Dictionary<int, Milatix.LionFramework.Infrastructure.LBusModulesOutput> modulesInOutdata = CurrTextFieldParser.CreateModuleStruct(TextBuffer);
+            Dictionary<int, LBusModulesOutput> modulesInOutdata = CurrTextFieldParser.CreateModuleStruct(TextBuffer);
 
 
             // All IOModules

@@ -37,6 +37,12 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
         public NSDBMVBCRecord MVBCRec;
         public NSDBVersionRec VersionRec;
 
+        /// <summary>
+        /// Key of the companion PV names (ident and checksum) as read from the file, taken before
+        /// any load warning dirties the NSDB; null for a new NSDB.
+        /// </summary>
+        public string LoadedIdent;
+
         #endregion
 
         #region PROPERTIES

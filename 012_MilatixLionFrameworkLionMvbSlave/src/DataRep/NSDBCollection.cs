@@ -334,6 +334,8 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
                 rs.Add(res);
             }
 
+            try
+            {
             do
             {
                 var rsNSDB = new ResultSet();
@@ -347,6 +349,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
 
                 nsdb.NSDBResultSet = rsNSDB;
                 nsdb.SaveWebServerVersion();
+                nsdb.LoadedIdent = nsdb.NSDBIdent + ", CheckSUM " + nsdb.CSumStr;
 
                 // This counts the warnings other than a safety-checksum mismatch. An unsecured
                 // file therefore loads without being marked dirty, since its safety checksum of 0
@@ -361,9 +364,12 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
 
                 ++iNSDBCount;
             } while (reader.LengthLeft > 0);
-
-
-            reader.Close();
+            }
+            finally
+            {
+                // Also on an exception, so the file is not left locked.
+                reader.Close();
+            }
             return rs;
         }
 
@@ -573,9 +579,10 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
                 rs.Add(res);
             }
 
-            // The MVB controller record is not required. MVBCRec stays null when the file has
-            // none.
-            nsdb.MVBCRec = MVBCRec;
+            // The MVB controller record is not required. The NSDB keeps its default record when
+            // the file has none.
+            if (MVBCRec != null)
+                nsdb.MVBCRec = MVBCRec;
 
             if (PVNamesRec == null)
             {
@@ -637,6 +644,13 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
                     else
                         EAModuleNew.Parameters = subStat_I.KonfigData;
                     nsdb.Station.Add(EAModuleNew);
+                }
+                else
+                {
+                    // A module unknown in the LDD keeps its slot as an empty module, so the PV
+                    // names attached by module index still find their own module.
+                    rs.Add(new Result_Text(ResultCondition.Warning, "L-Bus module ID " + subStat_I.SubStationID + " in slot " + (i_ss + 1) + " is not known in the device database"));
+                    nsdb.Station.Add(new EAModule(subStat_I.SubStationID, new EALengthDescr(0, 0, 0, 0, 0, 0, false)) { Parameters = subStat_I.KonfigData });
                 }
             }
 
@@ -1057,6 +1071,8 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
             {
                 foreach (var pvname in port.PVNames)
                 {
+                    if (pvname.LBusReferenz != null && !ModuleNumberFits(nsdb, pvname, ref rs))
+                        continue;
                     if (pvname.LBusReferenz != null)
                     {
                         var lbusref = pvname.LBusReferenz;
@@ -1082,6 +1098,8 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
             {
                 foreach (var pvname in port.PVNames)
                 {
+                    if (pvname.LBusReferenz != null && !ModuleNumberFits(nsdb, pvname, ref rs))
+                        continue;
                     if (pvname.LBusReferenz != null)
                     {
                         var lbusref = pvname.LBusReferenz;
@@ -1112,7 +1130,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
             writer.WriteUI16(NSDBPVNamesRecord.DeviceID);
             // This is the real module count, while the two fixed-size tables that follow always
             // have SubStationNumberMax entries. The loader keeps only the first count entries.
-            writer.WriteUI16((ushort)station.ModuleList.Count);
+            writer.WriteUI16((ushort)Math.Min(station.ModuleList.Count, NSDBPVNamesRecord.SubStationNumberMax));
 
             for (int i = 0; i < NSDBPVNamesRecord.SubStationNumberMax; i++)
             {
@@ -1166,6 +1184,19 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
             writer.Seek(iStartPosPVNRec + 2, SeekOrigin.Begin);
             writer.WriteUI16((ushort)(iEndPosPVNRec - iStartPosPVNRec));
             writer.Seek(iEndPosPVNRec, SeekOrigin.Begin);
+        }
+
+        /// <summary>
+        /// The module number of a PV name descriptor has 5 bits; a PV name on a module outside
+        /// 0..31 (or not in the station) cannot be saved and is reported instead.
+        /// </summary>
+        private static bool ModuleNumberFits(NSDB nsdb, PVName pvname, ref ResultSet rs)
+        {
+            var idx = nsdb.Station.GetModuleIdx(pvname.LBusReferenz.RefEAModule);
+            if (idx >= 0 && idx <= 31)
+                return true;
+            rs.Add(new Result_Text(ResultCondition.Warning, pvname + " of port " + pvname.PortRef.Ident + ": its L-Bus module is not within slots 1..32, not saved"));
+            return false;
         }
 
         private NSDBPVNamesRecord LoadPVNamesRecord(NSDBFileReader reader, ref ResultSet rs, long nRecordDataLen)
@@ -1573,8 +1604,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
 
         private static void UpdateIoModuleConfigDataStructure(IoDevice ioDevice, EAModule lbus2Device)
         {
-            // ConfigData is dereferenced here before the null test on the next line.
-            var sUnit = ioDevice.Io.DataStructure.ConfigData.Unit;
+            var sUnit = ioDevice.Io.DataStructure.ConfigData?.Unit;
 
             if (ioDevice.Io.DataStructure.ConfigData != null && ioDevice.Io.DataStructure.ConfigData.ConfigArea.Any())
             {

@@ -130,9 +130,15 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
       Write(buffer);
     }
 
+    /// <summary>
+    /// Strings are written one byte per char (ISO-8859-1), the way the reader maps bytes to chars,
+    /// so byte and char lengths agree.
+    /// </summary>
+    public static readonly Encoding StringEncoding = Encoding.GetEncoding(28591);
+
     public void WriteString(string line)
     {
-      byte[] buffer = Encoding.Default.GetBytes(line);
+      byte[] buffer = StringEncoding.GetBytes(line);
       Write(buffer);
     }
 
@@ -142,7 +148,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
     /// </summary>
     public void WriteString(string line, int length)
     {
-      byte[] buffer = Encoding.Default.GetBytes(line);
+      byte[] buffer = StringEncoding.GetBytes(line);
       byte[] buffer2 = new byte[length];
       for (int i = 0; i < length; i++)
       {

@@ -49,7 +49,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
     {
       string sLine ="";
       if(NameBytes.Length != 0)
-        sLine = Encoding.Default.GetString(NameBytes,0,NameBytes.Length-1);
+        sLine = NSDBFileWriter.StringEncoding.GetString(NameBytes,0,NameBytes.Length-1);
       return AddNames(sLine);
     }
 

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content
+{
+    public partial class NsdbPortListView : UserControl
+    {
+        public NsdbPortListView()
+        {
+            InitializeComponent();
+        }
+    }
+}
