@@ -23,5 +23,16 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                 base.InsertItem(index, item);
             }
         }
+
+        /// <summary>
+        /// Removes the item at startIndex and every item after it.
+        /// </summary>
+        public void RemoveRange(int startIndex)
+        {
+            while (Count > startIndex)
+            {
+                RemoveAt(Count - 1);
+            }
+        }
     }
 }

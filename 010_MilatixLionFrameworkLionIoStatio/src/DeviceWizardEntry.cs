@@ -42,10 +42,10 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
             // itself.
             _ldd = ServiceLocator.Instance.Resolve<ILddDataProvider>();
 
-            // Only these two levels are offered; the catalogue is filtered by whichever one is
-            // picked.
-            SiLevels.Add(SiLevel.Sil2);
-            SiLevels.Add(SiLevel.Sil3);
+            // Only SIL0 and SIL2 are offered, the two levels the wizard builds modules for; the
+            // catalogue is filtered by whichever one is picked.
+            SiLevels.Add(SiLevel.SIL0);
+            SiLevels.Add(SiLevel.SIL2);
         }
 
         public DeviceWizardEntry(bool isDesignTime)
@@ -55,8 +55,8 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                 _ldd = ServiceLocator.Instance.Resolve<ILddDataProvider>();
             }
 
-            SiLevels.Add(SiLevel.Sil2);
-            SiLevels.Add(SiLevel.Sil3);
+            SiLevels.Add(SiLevel.SIL0);
+            SiLevels.Add(SiLevel.SIL2);
         }
 
         #endregion

@@ -137,6 +137,16 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
         public static readonly string FileExtension = ".iodb";
         public static readonly string FileFilter = "IODB Files (*.iodb)|*.iodb|All Files (*.*)|*.*";
 
+        /// <summary>
+        /// Module commands of the IODB menu, sent as ModuleCommandEvent.ModuleCommandId.
+        /// </summary>
+        public enum IodbMenuEvents
+        {
+            createReport = 0,
+            Wizard = 1,
+            deleteAll = 2
+        }
+
     }
 
     public class IodbRegionNames

@@ -478,7 +478,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                 if (value != _errors)
                 {
                     _errors = value;
-                    OnPropertyChanged("ErrorCodes");
+                    OnPropertyChanged("Errors");
                 }
             }
         }
@@ -756,6 +756,12 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 
                                 CreateAnalogSil2Input(Sil0InputAnalogRequirements, ioDevices, DiDoDevices, range);
                             }
+
+                            // The SIL2 analog outputs follow the inputs.
+                            foreach (string range in Sil2InputAnalogRequirements.Keys)
+                            {
+                                CreateAnalogSil2Output(Sil2InputAnalogRequirements, ioDevices, DiDoDevices, range);
+                            }
                         }
                         catch (InvalidOperationException)
                         {
@@ -838,15 +844,15 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
             if (Iodb.IsDirty)
             {
                 SaveRequest saveRequest = EventAggregator.GetEvent<SaveRequest>();
-                saveRequest.SaveAsFilter = ModuleDefinitions.FileFilter;
-                saveRequest.SuggestedName = saveRequest.Filename + ModuleDefinitions.FileExtension;
 
                 saveRequest.Publish(
                     new SaveRequest()
                     {
                         Guid = Guid,
                         Filename = IsNewFile ? (ModuleDefinitions.NewFileTag + " " + NewFileId.ToString()) : Filename,
-                        IsNewFile = IsNewFile
+                        IsNewFile = IsNewFile,
+                        SaveAsFilter = ModuleDefinitions.FileFilter,
+                        SuggestedName = IsNewFile ? (ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension) : Filename
                     }
                 );
             }
@@ -993,15 +999,15 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                     if (eventInfo.SaveBeforeClose == null)
                     {
                         SaveRequest saveRequest = EventAggregator.GetEvent<SaveRequest>();
-                        saveRequest.SaveAsFilter = ModuleDefinitions.FileFilter;
-                        saveRequest.SuggestedName = saveRequest.Filename + ModuleDefinitions.FileExtension;
 
                         saveRequest.Publish(
                             new SaveRequest()
                             {
                                 Guid = Guid,
                                 Filename = IsNewFile ? (ModuleDefinitions.NewFileTag + " " + NewFileId.ToString()) : Filename,
-                                IsNewFile = IsNewFile
+                                IsNewFile = IsNewFile,
+                                SaveAsFilter = ModuleDefinitions.FileFilter,
+                                SuggestedName = IsNewFile ? (ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension) : Filename
                             }
                         );
                         return;
@@ -1030,15 +1036,15 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
             if (Iodb != null && Iodb.IsDirty)
             {
                 SaveRequest saveRequest = EventAggregator.GetEvent<SaveRequest>();
-                saveRequest.SaveAsFilter = ModuleDefinitions.FileFilter;
-                saveRequest.SuggestedName = saveRequest.Filename + ModuleDefinitions.FileExtension;
 
                 saveRequest.Publish(
                     new SaveRequest()
                     {
                         Guid = Guid,
                         Filename = IsNewFile ? (ModuleDefinitions.NewFileTag + " " + NewFileId.ToString()) : Filename,
-                        IsNewFile = IsNewFile
+                        IsNewFile = IsNewFile,
+                        SaveAsFilter = ModuleDefinitions.FileFilter,
+                        SuggestedName = IsNewFile ? (ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension) : Filename
                     }
                 );
             }
@@ -1255,8 +1261,16 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
         /// <returns></returns>
         protected static Data.Enum.AnalogType RangeToAnalogType(string range)
         {
-            // The match is exact and case sensitive. Any other text gives NotAvailable, which then
-            // matches only catalog devices whose analog type is also NotAvailable.
+            // The wizard lists analog ranges by their AnalogType member names, so those are
+            // accepted as they are.
+            Data.Enum.AnalogType analogType;
+            if (System.Enum.TryParse(range, out analogType))
+            {
+                return analogType;
+            }
+
+            // Otherwise the match is exact and case sensitive. Any other text gives NotAvailable,
+            // which then matches only catalog devices whose analog type is also NotAvailable.
             if(range == "U")
             {
                 return Data.Enum.AnalogType.RangeU;
@@ -1811,7 +1825,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 			{
 				IoDevice device = outputDevice.FirstOrDefault();
 
-				if (device.Io.Capability.DigitalInputChannelCount > 0)
+				if (device.Io.Capability.DigitalOutputChannelCount > 0)
 				{
 					// Ceiling division: the requirement is rounded up to whole modules, so a
 					// partly used module still counts.
@@ -1953,6 +1967,32 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 							throw new InvalidOperationException();
 						}
 					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Create all SIL2 analog output devices, matched like CreateAnalogSil2Input on the output channels
+		/// </summary>
+		private static void CreateAnalogSil2Output(Dictionary<string, int> AnalogSil2OutputRequirements, List<IoDevice> ioDevices, List<DeviceContainer<IoDevice>> DiDoDevices,
+			string range)
+		{
+			IoDevice device = ioDevices.FirstOrDefault(d =>
+				d.SafetyLevel == Data.Enum.SiLevel.SIL2 &&
+				d.Io.Direction == "2" &&
+				d.Io.Capability.AnalogOutputChannelCount > 0 &&
+				d.Io.Configuration.VoltageAnalogType == RangeToAnalogType(range));
+
+			int numberOfDevices = device == null ? 0 :
+				(AnalogSil2OutputRequirements[range] + (device.Io.Capability.AnalogOutputChannelCount - 1)) / device.Io.Capability.AnalogOutputChannelCount;
+
+			for (int number = 0; number < numberOfDevices; number++)
+			{
+				DiDoDevices.Add(new DeviceContainer<IoDevice>(device.Clone() as IoDevice));
+
+				if (DiDoDevices.Count >= ValidationRules.MaxIoDevicesTotal)
+				{
+					throw new InvalidOperationException();
 				}
 			}
 		}
@@ -2264,6 +2304,12 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                     }
                     default:
                     {
+                        // The last line has no next line to take devices; its errors stay shown.
+                        if (lineIndex + 1 >= Iodb.Lines.Count)
+                        {
+                            break;
+                        }
+
                         // The faulty device and all devices after it are copied to the next line
                         // before they are removed from this one. This keeps their order.
                         for (int index = diDoIndex; index < diDoDevices.Count; index++)
@@ -2312,8 +2358,9 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 
                 switch (diDo.Errors.FirstOrDefault())
                 {
-                    // Only a length overflow is repaired here. Any other error is left in place.
-                    case ValidationErrors.ErrorCodes.InvalidLineLength:
+                    // Only a length overflow is repaired here, and not in the last line. Any other
+                    // error is left in place.
+                    case ValidationErrors.ErrorCodes.InvalidLineLength when lineIndex + 1 < Iodb.Lines.Count:
                         {
                             for (int index = diDoIndex; index < diDoDevices.Count; index++)
                             {

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using Milatix.LionFramework.Infrastructure;
-using ValidationErrors;
 using System.Windows.Input;
 using System.Linq;
 

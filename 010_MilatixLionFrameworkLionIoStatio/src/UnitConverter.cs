@@ -129,7 +129,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
             switch (unit)
             {
                 case DimensionUnit.Meter:
-                    ret = value / 1000;
+                    ret = value * 1000;
                     break;
 
                 case DimensionUnit.Millimeter:
