@@ -35,12 +35,11 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
         {
             // Taken once, so every date shown in the report comes from the same moment.
             DateTime current = DateTime.Now;
-            // Images are loaded from an Images folder next to the assembly that contains
-            // UriToImageSourceConverter. The trailing backslash lets the file names be appended
-            // directly.
-            Assembly thisAssembly = Assembly.GetAssembly(typeof(UriToImageSourceConverter));
+            // Images are loaded from the Images folder this module ships next to its assembly. The
+            // trailing separator lets the file names be appended directly.
+            Assembly thisAssembly = Assembly.GetAssembly(typeof(IodbPdfReportGenerator));
             string path = Path.GetDirectoryName(thisAssembly.Location);
-            path += "\\Images\\";
+            path = Path.Combine(path, "Images") + Path.DirectorySeparatorChar;
 
             Document document = new Document();
             document.Info.Title = "IODB Report - " + iodbFilename;
@@ -89,9 +88,18 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
             }
             catch (Exception e)
             {
-                System.Windows.MessageBox.Show("Report could not be created : " + e.Message);
+                ShowError("Report could not be created : " + e.Message);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Kept apart from CreateReport so the report itself can be built where no message box
+        /// exists.
+        /// </summary>
+        private static void ShowError(string message)
+        {
+            System.Windows.MessageBox.Show(message);
         }
 
         private static void CreateImage()

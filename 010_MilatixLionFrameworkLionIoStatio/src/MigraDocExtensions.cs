@@ -35,7 +35,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                 ImageSource.ImageSourceImpl = new ImageSharpImageSource<Rgba32>();
             }
 
-            return ImageSource.FromFile(fileName, null);
+            return ImageSource.FromFile(fileName, 75);
         }
     }
 }
