@@ -6,6 +6,7 @@ using Milatix.LionFramework.Data.Enum;
 using Milatix.LionFramework.Data.Model;
 using Milatix.LionFramework.Data.Provider.Interface;
 using Milatix.LionFramework.Infrastructure;
+using static MoreLinq.Extensions.DistinctByExtension;
 
 namespace Milatix.LionFramework.LionIoStationConfigurator
 {

@@ -11,6 +11,7 @@ using Milatix.LionFramework.Data.Model;
 using System.Collections.ObjectModel;
 using System.Reflection;
 using System.Globalization;
+using static MoreLinq.Extensions.DistinctByExtension;
 
 namespace Milatix.LionFramework.LionIoStationConfigurator
 {

@@ -25,8 +25,40 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
         {
         }
 
+        /// <summary>
+        /// Announces the module's menu entries; the shell turns each into an entry that publishes
+        /// NewFileEvent, OpenFileEvent or ModuleCommandEvent with this module's id.
+        /// </summary>
         protected override void CreateViews()
         {
+            IEventAggregator eventAggregator = ServiceLocator.Instance.Resolve<IEventAggregator>();
+
+            eventAggregator.GetEvent<RequestNewFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, Header = ModuleDefinitions.NewFileTag, Tooltip = "Create a new IO station configuration"
+            });
+            eventAggregator.GetEvent<RequestOpenFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, Header = "Open " + ModuleDefinitions.ModuleFilename, Tooltip = "Open an IO station configuration",
+                FileFilter = ModuleDefinitions.FileFilter
+            });
+
+            RequestModuleMenuEntry moduleMenuEntry = eventAggregator.GetEvent<RequestModuleMenuEntry>();
+            moduleMenuEntry.Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, ModuleCommandId = (int)ModuleDefinitions.IodbMenuEvents.createReport, SortId = 0,
+                Header = "IODB Report", Tooltip = "Create the report of the selected IO station"
+            });
+            moduleMenuEntry.Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, ModuleCommandId = (int)ModuleDefinitions.IodbMenuEvents.Wizard, SortId = 1,
+                Header = "IODB Wizard", Tooltip = "Build the selected IO station from its I/O requirements"
+            });
+            moduleMenuEntry.Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, ModuleCommandId = (int)ModuleDefinitions.IodbMenuEvents.deleteAll, SortId = 2,
+                Header = "Delete all devices", Tooltip = "Remove every device from the selected IO station"
+            });
         }
 
         /// <summary>

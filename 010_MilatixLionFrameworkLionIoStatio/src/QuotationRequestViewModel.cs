@@ -8,6 +8,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using static MoreLinq.Extensions.DistinctByExtension;
 
 namespace Milatix.LionFramework.LionIoStationConfigurator
 {
