@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Media;
-using MigraDoc.Rendering;
+using MigraDocCore.Rendering;
 
 namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator
 {
@@ -34,7 +34,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator
 		/// Same lookup as GetColor but as a MigraDoc colour for PDF reports. Unknown keys give
 		/// Crimson and are never lightened.
 		/// </summary>
-		public static MigraDoc.DocumentObjectModel.Color GetMigraColor(TrdpColorKey key, bool bLight = false)
+		public static MigraDocCore.DocumentObjectModel.Color GetMigraColor(TrdpColorKey key, bool bLight = false)
 		{
 				if (ColDict.ContainsKey(key))
 				{
@@ -46,10 +46,10 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator
 				c.A = (byte)(c.A - 128 < 0 ? 0 : c.A - 128);
 						}
 
-					return new MigraDoc.DocumentObjectModel.Color(c.A, c.R, c.G, c.B);
+					return new MigraDocCore.DocumentObjectModel.Color(c.A, c.R, c.G, c.B);
 				}
 
-				return MigraDoc.DocumentObjectModel.Colors.Crimson;
+				return MigraDocCore.DocumentObjectModel.Colors.Crimson;
 		}
 
 		/// <summary>

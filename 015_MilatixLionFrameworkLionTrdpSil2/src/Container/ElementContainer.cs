@@ -1,4 +1,3 @@
-using Milatix.LionFramework.Data.Tdb;
 using Milatix.LionFramework.Data.Trdp;
 using Milatix.LionFramework.Infrastructure;
 using System;

@@ -356,16 +356,16 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
         /// <param name="sender">unused sender parameter</param>
         protected void OnAddCommand(object sender)
 		{
-            if (!IsIdValid) { this.Inform(Container.ResultCondition.Error, "Can't add Com-Parameter because it's not valid. Id have to be greater than 0", true); return; }
-            if (!IsTtlValid) { this.Inform(Container.ResultCondition.Error, "Can't add Com-Parameter because it's not valid. TTL have to be between 0 and 256", true); return; }
-            if (!IsQosValid) { this.Inform(Container.ResultCondition.Error, "Can't add Com-Parameter because it's not valid. Qos have to be between 0 and 7", true); return; }
-            if (!IsRetriesValid) { this.Inform(Container.ResultCondition.Error, "Can't add Com-Parameter because it's not valid. Retries have to be between 0 and 5", true); return; }
+            if (!IsIdValid) { this.Inform(ResultCondition.Error, "Can't add Com-Parameter because it's not valid. Id have to be greater than 0", true); return; }
+            if (!IsTtlValid) { this.Inform(ResultCondition.Error, "Can't add Com-Parameter because it's not valid. TTL have to be between 0 and 256", true); return; }
+            if (!IsQosValid) { this.Inform(ResultCondition.Error, "Can't add Com-Parameter because it's not valid. Qos have to be between 0 and 7", true); return; }
+            if (!IsRetriesValid) { this.Inform(ResultCondition.Error, "Can't add Com-Parameter because it's not valid. Retries have to be between 0 and 5", true); return; }
 
             var props = ServiceLocator.Instance.Resolve<AppProperties>();
 
             if (this.DeviceContainer.ComParameters.Count >= props.MaxCountComParameters)
             {
-                this.Inform(Container.ResultCondition.Error, "Can't add Com-Parameter. Reached maximum number of Com-Parameters ", true);
+                this.Inform(ResultCondition.Error, "Can't add Com-Parameter. Reached maximum number of Com-Parameters ", true);
                 return;
             }
             ComParameter newComParameter = new ComParameter();
@@ -382,10 +382,10 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
 
         protected void OnUpdateCommand(object sender)
         {
-            if (!IsIdValid) { this.Inform(Container.ResultCondition.Error, "Can't update Com-Parameter because it's not valid. Id have to be greater than 0", true); return; }
-            if (!IsTtlValid) { this.Inform(Container.ResultCondition.Error, "Can't update Com-Parameter because it's not valid. TTL have to be between 0 and 256", true); return; }
-            if (!IsQosValid) { this.Inform(Container.ResultCondition.Error, "Can't update Com-Parameter because it's not valid. Qos have to be between 0 and 7", true); return; }
-            if (!IsRetriesValid) { this.Inform(Container.ResultCondition.Error, "Can't update Com-Parameter because it's not valid. Retries have to be between 0 and 5", true); return; }
+            if (!IsIdValid) { this.Inform(ResultCondition.Error, "Can't update Com-Parameter because it's not valid. Id have to be greater than 0", true); return; }
+            if (!IsTtlValid) { this.Inform(ResultCondition.Error, "Can't update Com-Parameter because it's not valid. TTL have to be between 0 and 256", true); return; }
+            if (!IsQosValid) { this.Inform(ResultCondition.Error, "Can't update Com-Parameter because it's not valid. Qos have to be between 0 and 7", true); return; }
+            if (!IsRetriesValid) { this.Inform(ResultCondition.Error, "Can't update Com-Parameter because it's not valid. Retries have to be between 0 and 5", true); return; }
 
 
             if (this.HasSelectedItem)
@@ -400,7 +400,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                 ComParameterContainer existingCP = this.DeviceContainer.ComParameters.FirstOrDefault(cp => cp.Id == updateCP.Id);
                 if (existingCP != null && existingCP != SelectedComParameter)
                 {
-                    this.Inform(Container.ResultCondition.Error, string.Format("Com-Parameter with Id {0} already exists", existingCP.Id), true);
+                    this.Inform(ResultCondition.Error, string.Format("Com-Parameter with Id {0} already exists", existingCP.Id), true);
                     return;
                 }
 
@@ -435,7 +435,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                 // its dirty state.
                 this.SelectedComParameter = updatedCompParam;
                 DeviceContainer.ApplyComParameters();
-                this.Inform(Container.ResultCondition.Success, string.Format("Update of Com-Parameter with Id {0} was successful", this.SelectedComParameter == null ? 0 : this.SelectedComParameter.Id), true);
+                this.Inform(ResultCondition.Success, string.Format("Update of Com-Parameter with Id {0} was successful", this.SelectedComParameter == null ? 0 : this.SelectedComParameter.Id), true);
             }
         }
 
@@ -496,11 +496,11 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                 ComParameterContainer cp = new ComParameterContainer(comParam);
                 this.DeviceContainer.AddComParameter(cp);
                 this.SelectedComParameter = cp;
-                this.Inform(Container.ResultCondition.Success, string.Format("Com-Parameter with Id {0} added successfully", comParam.Id), true);
+                this.Inform(ResultCondition.Success, string.Format("Com-Parameter with Id {0} added successfully", comParam.Id), true);
             }
             else
             {
-                this.Inform(Container.ResultCondition.Error, string.Format("Com-Parameter with Id {0} already exists", comParam.Id), true);
+                this.Inform(ResultCondition.Error, string.Format("Com-Parameter with Id {0} already exists", comParam.Id), true);
             }
         }
 

@@ -4,7 +4,6 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
     using System.Collections.Generic;
     using System.Linq;
     using Milatix.LionFramework.Data.Trdp;
-    using Milatix.LionFramework.Data.Tdb;
     using Milatix.LionFramework.Infrastructure;
     using Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container;
 

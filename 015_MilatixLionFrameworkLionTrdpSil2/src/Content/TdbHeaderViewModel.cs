@@ -32,7 +32,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
         /// Lists every TargetDevice enum value once, in declaration order, as choices for the
         /// target device selector.
         /// </summary>
-        private List<TargetDevice> _tdlList = new List<TargetDevice>(Enum.GetValues(typeof(TargetDevice)).Cast<TargetDevice>());
+        private List<TargetDevice> _tdlList = new List<TargetDevice>(Enum.GetValues(typeof(TargetDevice)).Cast<TargetDevice>().Distinct());
 
         public TdbHeaderViewModel()
             : base()
@@ -637,7 +637,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
             Results.Clear();
             if (depth > 5)
             {
-                Inform(ResultCondition.Warning, "Dataset depth > 5 [" + treeStr + "]", commitMessage: true);
+                Inform(ResultCondition.Warning, "Dataset depth > 5 [" + treeStr + "]", bClearFirst: true);
             }
         }
         #endregion

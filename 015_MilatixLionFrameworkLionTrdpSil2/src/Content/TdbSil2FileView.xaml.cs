@@ -1,7 +1,5 @@
 using Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.ViewResources;
 using Microsoft.Practices.Prism.Regions;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.IO;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Resources;

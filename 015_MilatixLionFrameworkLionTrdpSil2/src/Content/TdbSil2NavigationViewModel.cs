@@ -164,9 +164,9 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                         telegramParameterInput.DestinationContainer = new DestinationContainer(destination);
                     }
 
-                    // Only the side matching the direction is copied into the edit model: Tx edits
+                    // Only the side matching the direction is copied into the edit model: Sink edits
                     // the source, anything else edits the destination.
-                    if (tel.Direction == TelegramDirection.Tx)
+                    if (tel.Direction == Directions.Sink)
                     {
                         telegramParameterInput.EditSource.IsSdtSelected = telegramParameterInput.SourceContainer.IsSdtSelected;
                         telegramParameterInput.EditSource.SDT = telegramParameterInput.SourceContainer.SDT;
@@ -193,7 +193,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
 
                     // Each telegram carries either MD or PD parameters; any value other than eMD
                     // is treated as PD.
-                    if (tel.Parameter == Parameters.eMD)
+                    if (tel.Parameter == Parameters.MD_Parameter)
                     {
                         telegramParameterInput.MdParameterContainer = tel.MDParameter;
                     }

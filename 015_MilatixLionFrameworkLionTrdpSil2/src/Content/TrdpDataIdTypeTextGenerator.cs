@@ -132,8 +132,19 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                 Trace.WriteLine("File TYB: Executing finally block.");
                 // The finally block runs on every path, so this "created" message also appears
                 // after a failure, and also when there are no datasets and nothing was written.
-                MessageBox.Show(string.Format(Settings.Default.MultiProgProjectTybFileCreatedMessage, filename), "File created", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                FileCreatedMessage(filename);
             }
+        }
+
+        /// <summary>
+        /// Tells the user that the type file was written. Replaceable, because the message box
+        /// needs WPF, which the unit tests do not have.
+        /// </summary>
+        public static Action<string> FileCreatedMessage = ShowFileCreatedMessage;
+
+        private static void ShowFileCreatedMessage(string filename)
+        {
+            MessageBox.Show(string.Format(Settings.Default.MultiProgProjectTybFileCreatedMessage, filename), "File created", MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
 
         // Create node properties file for the tdb plugin to MultiProgCodeSys object.
@@ -352,7 +363,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                     sw.WriteLine("    HighReal                             : DWORD;");
                     sw.WriteLine("    {0};", TrdpDataIdTypeTextDefinitions.HeaderStructLabels[1]);
                 }
-                if (item.Contains(EnumUtils.ToString(TypeDescription.ConstantTypeMask.DATETIME32)))
+                if (item.Contains(EnumUtils.ToString(TypeDescription.ConstantTypeMask.TIMEDATE32)))
                 {
                     sw.WriteLine("{0}                                      (* ProConOS type for TimeDate32 *)", TrdpDataIdTypeTextDefinitions.HeaderTypeLabels[0]);
                     sw.WriteLine("    DATETIME32                           :");
@@ -360,7 +371,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                     sw.WriteLine("    UNIXTime                             : UDINT;");
                     sw.WriteLine("    {0};", TrdpDataIdTypeTextDefinitions.HeaderStructLabels[1]);
                 }
-                if (item.Contains(EnumUtils.ToString(TypeDescription.ConstantTypeMask.DATETIME48)))
+                if (item.Contains(EnumUtils.ToString(TypeDescription.ConstantTypeMask.TIMEDATE48)))
                 {
                     sw.WriteLine("{0}                                      (* ProConOS type for TimeDate48 *)", TrdpDataIdTypeTextDefinitions.HeaderTypeLabels[0]);
                     sw.WriteLine("    DATETIME48                           :");
@@ -369,7 +380,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                     sw.WriteLine("    Tick                                 : UINT;");
                     sw.WriteLine("    {0};", TrdpDataIdTypeTextDefinitions.HeaderStructLabels[1]);
                 }
-                if (item.Contains(EnumUtils.ToString(TypeDescription.ConstantTypeMask.DATETIME64)))
+                if (item.Contains(EnumUtils.ToString(TypeDescription.ConstantTypeMask.TIMEDATE64)))
                 {
                     sw.WriteLine("{0}                                      (* ProConOS type for TimeDate64 *)", TrdpDataIdTypeTextDefinitions.HeaderTypeLabels[0]);
                     sw.WriteLine("    DATETIME64                           :");
