@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Reflection;
 using System.Windows;
@@ -79,8 +80,28 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                 _deviceContainer = value;
                 _deviceContainer.IsDirtyChanged += OnDeviceIsDirtyChanged;
                 _deviceContainer.ContentChanged += OnDeviceIsDirtyChanged;
+                _deviceContainer.BusInterfaces.CollectionChanged += OnBusInterfacesChanged;
+                foreach (var bi in _deviceContainer.BusInterfaces)
+                    bi.Telegrams.CollectionChanged += OnTelegramsChanged;
                 OnPropertyChanged("DeviceContainer");
             }
+        }
+
+        private void OnBusInterfacesChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.NewItems != null)
+                foreach (BusInterfaceContainer bi in e.NewItems)
+                    bi.Telegrams.CollectionChanged += OnTelegramsChanged;
+        }
+
+        /// <summary>
+        /// A telegram added, replaced or removed gets its navigation entry through a rebuild of the
+        /// tree, which keeps the selection.
+        /// </summary>
+        private void OnTelegramsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (NavigationViewModel != null)
+                NavigationViewModel.UpdateTdbTree();
         }
 
         public bool IsNewFile
