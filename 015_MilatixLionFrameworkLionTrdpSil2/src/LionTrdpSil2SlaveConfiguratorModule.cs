@@ -1,9 +1,11 @@
 using System;
 using System.Windows.Controls;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Modularity;
 
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content;
+using Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Definitions;
 using Milatix.LionFramework.DataProviders.Trdp;
 using Milatix.LionFramework.DataProviders.Tdb;
 
@@ -23,8 +25,32 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator
 	  {
 	  }
 
+	  /// <summary>
+	  /// Announces the module's menu entries to the shell: New and Open of TRDP SIL2 files and the
+	  /// creation of the MULTIPROG files for the selected file.
+	  /// </summary>
 	  protected override void CreateViews()
 	  {
+				IEventAggregator eventAggregator = ServiceLocator.Instance.Resolve<IEventAggregator>();
+				eventAggregator.GetEvent<RequestNewFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+				{
+					ModuleId = ModuleDefinitions.ModuleId,
+					Header = "TRDP SIL2 Slave",
+					Tooltip = "New TRDP SIL2 slave configuration"
+				});
+				eventAggregator.GetEvent<RequestOpenFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+				{
+					ModuleId = ModuleDefinitions.ModuleId,
+					Header = "TRDP SIL2 Slave",
+					Tooltip = "Open a TRDP SIL2 slave configuration",
+					FileFilter = ModuleDefinitions.FileFilter
+				});
+				eventAggregator.GetEvent<RequestProcessForMultiProgMenuEntry>().Publish(new RequestMenuEntryEventArgs
+				{
+					ModuleId = ModuleDefinitions.ModuleId,
+					Header = "TRDP SIL2 Slave MULTIPROG files",
+					Tooltip = "Create the MULTIPROG type and node properties files of the selected TRDP SIL2 file"
+				});
 	  }
 
 	  /// <summary>

@@ -140,7 +140,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
         /// Tells the user that the type file was written. Replaceable, because the message box
         /// needs WPF, which the unit tests do not have.
         /// </summary>
-        public static Action<string> FileCreatedMessage = ShowFileCreatedMessage;
+        public static Action<string> FileCreatedMessage = filename => ShowFileCreatedMessage(filename);
 
         private static void ShowFileCreatedMessage(string filename)
         {

@@ -17,7 +17,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Properties
         /// Most elements one dataset may hold (DatasetsHelper.checkConfigurationSettings).
         /// </summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("255")]
+        [global::System.Configuration.DefaultSettingValueAttribute("64")]
         public int MaxCountDatasetsElements
         {
             get { return ((int)(this["MaxCountDatasetsElements"])); }

@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Milatix.LionFramework.Data.Trdp;
+using Milatix.LionFramework.DataProviders.Trdp;
+using Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container;
+using Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content;
+
+namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
+{
+    /// <summary>
+    /// The jobs of the TRDP SIL2 slave configurator that run without WPF: the device file through
+    /// DeviceContainer, the MULTIPROG type and node-properties files and the configuration limits.
+    /// </summary>
+    [TestClass]
+    public class TrdpSil2Tests
+    {
+        private static readonly string SamplePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", "sil2device.xml");
+
+        private string _tempDir;
+
+        [TestInitialize]
+        public void Init()
+        {
+            _tempDir = Path.Combine(Path.GetTempPath(), "TrdpSil2Tests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_tempDir);
+            // The "file created" message box needs WPF.
+            TrdpDataIdTypeTextGenerator.FileCreatedMessage = filename => { };
+        }
+
+        [TestCleanup]
+        public void Cleanup()
+        {
+            Directory.Delete(_tempDir, true);
+        }
+
+        private static Device ReadSample()
+        {
+            return new DeviceDataProvider().Read(SamplePath);
+        }
+
+        [TestMethod]
+        public void SaveDevice_ChangedDevice_ReadsBackWithChangesAndUnchangedParts()
+        {
+            Device original = ReadSample();
+            Device unchanged = ReadSample();
+            var container = new DeviceContainer(original);
+            container.HostName = "changed-host";
+            container.AddDataSet(new DataSetContainer(new DataSet { Id = 1004, Name = "Added" }));
+            string path = Path.Combine(_tempDir, "saved.xml");
+
+            container.SaveDevice(path);
+            Device readBack = new DeviceDataProvider().Read(path);
+
+            Assert.AreEqual("changed-host", readBack.HostName);
+            CollectionAssert.AreEqual(new uint[] { 1001, 1002, 1003, 1004 }, readBack.DataSets.Select(ds => ds.Id).ToArray());
+            for (int i = 0; i < unchanged.DataSets.Length; i++)
+                Assert.AreEqual(unchanged.DataSets[i], readBack.DataSets[i], "data set " + unchanged.DataSets[i].Id);
+            CollectionAssert.AreEqual(unchanged.BusInterfaces[0].Telegrams, readBack.BusInterfaces[0].Telegrams);
+            CollectionAssert.AreEqual(unchanged.ComParameters, readBack.ComParameters);
+            CollectionAssert.AreEqual(unchanged.LBus2Config.Diagnostics, readBack.LBus2Config.Diagnostics);
+            Assert.AreEqual(unchanged.LBus2Config.FileProtection, readBack.LBus2Config.FileProtection);
+            Assert.AreEqual((ushort)DateTime.Now.Year, readBack.LBus2Config.TdbVersion.Year);
+            Assert.AreEqual("Sample", readBack.LBus2Config.TdbVersion.ConfigurationName);
+
+            // Loaded again, the telegram directions and the diagnostic data set come back.
+            var reloaded = new DeviceContainer(readBack);
+            CollectionAssert.AreEqual(new[] { Directions.Source, Directions.Sink }, reloaded.BusInterfaces[0].Telegrams.Select(t => t.Direction).ToArray());
+            Assert.IsTrue(reloaded.BusInterfaces[0].Telegrams[1].IsSafeTelegram);
+            CollectionAssert.AreEqual(new uint[] { 1002 }, reloaded.DiagnosticDatasets.Select(ds => ds.Id).ToArray());
+        }
+
+        [TestMethod]
+        public void GreateTYBFileStructure_NestedArrayAnd64BitElements_WritesTypeFile()
+        {
+            var container = new DeviceContainer(ReadSample());
+            string path = Path.Combine(_tempDir, "TRDPDataIdType.TYB");
+
+            TrdpDataIdTypeTextGenerator.GreateTYBFileStructure(path, container);
+            // Compared line by line with the padding collapsed.
+            string text = string.Join("\n", File.ReadAllLines(path).Select(l => Regex.Replace(l.Trim(), " +", " ")));
+
+            // Constant types, the first one each data set uses.
+            StringAssert.Contains(text, "TYPE (* ProConOS type for INT64 *)\nINT64 :\nSTRUCT\nLowDINT : DINT;\nHighDINT : DINT;\nEND_STRUCT;\nEND_TYPE\n");
+            StringAssert.Contains(text, "DATETIME48 :\nSTRUCT\nUNIXTime : UDINT;\nTick : UINT;\nEND_STRUCT;\nEND_TYPE\n");
+            // The array sub type comes before the data set type that uses it.
+            StringAssert.Contains(text, "TYPE\nDataId1001_SubType00 : ARRAY [ 0..3 ] of UINT;\nEND_TYPE\nTYPE\nDataId1001_Type : (* Speed *)\nSTRUCT\n"
+                + "Flag : BYTE;\nBig : INT64;\nValues : DataId1001_SubType00;\nSPARE00 : USINT;\nEND_STRUCT;\nEND_TYPE");
+            StringAssert.Contains(text, "DataId1002_Type : (* Clock *)\nSTRUCT\nTime : DATETIME48;\nEND_STRUCT;");
+            // A nested data set is referenced by its type; a space in a name becomes '_'.
+            StringAssert.Contains(text, "DataId1003_Type : (* Outer *)\nSTRUCT\nDoor_state : DataId1002_Type;\nEND_STRUCT;");
+        }
+
+        [TestMethod]
+        public void GreateNodePropsFileStructure_WritesGuidAndTimestamps()
+        {
+            Guid guid = Guid.NewGuid();
+            string path = Path.Combine(_tempDir, "NodeProperties.xml");
+
+            TrdpDataIdTypeTextGenerator.GreateNodePropsFileStructure(path, guid);
+            NodeProperties props;
+            using (var reader = new StreamReader(path))
+                props = new TrdpDataProvider().Read(reader);
+
+            Assert.AreEqual(1, props.Nodes.Count);
+            Assert.AreEqual(guid, props.Nodes[0].GUID);
+            Assert.AreEqual(DateTime.Now.Date, props.Nodes[0].Timestamp.Created.Date);
+            Assert.AreEqual(DateTime.Now.Date, props.Nodes[0].Timestamp.LastChange.Date);
+        }
+
+        [TestMethod]
+        public void CheckConfigurationSettings_ElementLimit()
+        {
+            var container = new DeviceContainer(ReadSample());
+            Assert.AreEqual("", DatasetsHelper.checkConfigurationSettings(container));
+
+            DataSetContainer speed = container.DataSets[0];
+            while (speed.Elements.Count < 65)
+                speed.AddElement(new ElementContainer(new Element { Name = "E" + speed.Elements.Count, Type = "UINT8" }));
+
+            StringAssert.Contains(DatasetsHelper.checkConfigurationSettings(container), "dataset [1001] : Speed. (configured: 65 , limit: 64)");
+        }
+    }
+}
