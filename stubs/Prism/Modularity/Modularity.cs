@@ -134,14 +134,23 @@ namespace Microsoft.Practices.Prism.Modularity
                 {
                     types = e.Types.Where(t => t != null).ToArray();
                 }
-                foreach (Type type in types.Where(t => typeof(IModule).IsAssignableFrom(t) && !t.IsAbstract))
+                foreach (Type type in types.Where(IsModuleClass))
                 {
-                    var attribute = (ModuleAttribute)type.GetCustomAttributes(typeof(ModuleAttribute), false).FirstOrDefault();
-                    if (attribute != null)
-                    {
-                        AddModule(new ModuleInfo(attribute.ModuleName ?? type.Name, type.AssemblyQualifiedName));
-                    }
+                    var attribute = (ModuleAttribute)type.GetCustomAttributes(typeof(ModuleAttribute), false).First();
+                    AddModule(new ModuleInfo(attribute.ModuleName ?? type.Name, type.AssemblyQualifiedName));
                 }
+            }
+        }
+
+        private static bool IsModuleClass(Type type)
+        {
+            try
+            {
+                return type.IsDefined(typeof(ModuleAttribute), false) && typeof(IModule).IsAssignableFrom(type) && !type.IsAbstract;
+            }
+            catch (Exception)
+            {
+                return false;   // a class whose parts cannot be loaded here
             }
         }
     }
