@@ -407,7 +407,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[0].Elements[0].ArraySize = 1234;
             deviceToWrite.DataSets[0].Elements[0].Unit = "Element 0 Unit";
             deviceToWrite.DataSets[0].Elements[0].Scale = 10.0f;
-            deviceToWrite.DataSets[0].Elements[0].Offset = 9876.0f;
+            deviceToWrite.DataSets[0].Elements[0].Offset = 9876;
 
             deviceToWrite.DataSets[0].Elements[1] = new Element();
             deviceToWrite.DataSets[0].Elements[1].Name = "Dataset 0 Element 1";
@@ -415,7 +415,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[0].Elements[1].ArraySize = 5896;
             deviceToWrite.DataSets[0].Elements[1].Unit = "Element 1 Unit";
             deviceToWrite.DataSets[0].Elements[1].Scale = 10.0f;
-            deviceToWrite.DataSets[0].Elements[1].Offset = 7894.0f;
+            deviceToWrite.DataSets[0].Elements[1].Offset = 7894;
 
             deviceToWrite.DataSets[1] = new DataSet();
             deviceToWrite.DataSets[1].Name = "Dataset_0";
@@ -428,7 +428,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[1].Elements[0].ArraySize = 1234;
             deviceToWrite.DataSets[1].Elements[0].Unit = "Element 0 Unit";
             deviceToWrite.DataSets[1].Elements[0].Scale = 10.0f;
-            deviceToWrite.DataSets[1].Elements[0].Offset = 9876.0f;
+            deviceToWrite.DataSets[1].Elements[0].Offset = 9876;
 
             deviceToWrite.DataSets[1].Elements[1] = new Element();
             deviceToWrite.DataSets[1].Elements[1].Name = "Dataset 0 Element 1";
@@ -436,7 +436,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[1].Elements[1].ArraySize = 5896;
             deviceToWrite.DataSets[1].Elements[1].Unit = "Element 1 Unit";
             deviceToWrite.DataSets[1].Elements[1].Scale = 10.0f;
-            deviceToWrite.DataSets[1].Elements[1].Offset = 7894.0f;
+            deviceToWrite.DataSets[1].Elements[1].Offset = 7894;
             #endregion
 
             #region Debug
@@ -763,7 +763,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[0].Elements[0].ArraySize = 1234; 
             deviceToWrite.DataSets[0].Elements[0].Unit = "Element 0 Unit"; 
             deviceToWrite.DataSets[0].Elements[0].Scale = 10.0f; 
-            deviceToWrite.DataSets[0].Elements[0].Offset = 9876.0f; 
+            deviceToWrite.DataSets[0].Elements[0].Offset = 9876; 
 
             deviceToWrite.DataSets[0].Elements[1] = new Element(); 
             deviceToWrite.DataSets[0].Elements[1].Name = "Dataset 0 Element 1"; 
@@ -771,7 +771,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[0].Elements[1].ArraySize = 5896; 
             deviceToWrite.DataSets[0].Elements[1].Unit = "Element 1 Unit"; 
             deviceToWrite.DataSets[0].Elements[1].Scale = 10.0f; 
-            deviceToWrite.DataSets[0].Elements[1].Offset = 7894.0f; 
+            deviceToWrite.DataSets[0].Elements[1].Offset = 7894; 
 
 
             deviceToWrite.DataSets[1] = new DataSet(); 
@@ -785,7 +785,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[1].Elements[0].ArraySize = 1234; 
             deviceToWrite.DataSets[1].Elements[0].Unit = "Element 0 Unit"; 
             deviceToWrite.DataSets[1].Elements[0].Scale = 10.0f; 
-            deviceToWrite.DataSets[1].Elements[0].Offset = 9876.0f; 
+            deviceToWrite.DataSets[1].Elements[0].Offset = 9876; 
 
             deviceToWrite.DataSets[1].Elements[1] = new Element(); 
             deviceToWrite.DataSets[1].Elements[1].Name = "Dataset 0 Element 1"; 
@@ -793,7 +793,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[1].Elements[1].ArraySize = 5896; 
             deviceToWrite.DataSets[1].Elements[1].Unit = "Element 1 Unit"; 
             deviceToWrite.DataSets[1].Elements[1].Scale = 10.0f; 
-            deviceToWrite.DataSets[1].Elements[1].Offset = 7894.0f; 
+            deviceToWrite.DataSets[1].Elements[1].Offset = 7894; 
             #endregion
 
             #region Debug
@@ -1100,7 +1100,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[0].Elements[0].ArraySize = 1234;
             deviceToWrite.DataSets[0].Elements[0].Unit = "Element 0 Unit";
             deviceToWrite.DataSets[0].Elements[0].Scale = 10.0f;
-            deviceToWrite.DataSets[0].Elements[0].Offset = 9876.0f;
+            deviceToWrite.DataSets[0].Elements[0].Offset = 9876;
 
             deviceToWrite.DataSets[0].Elements[1] = new Element();
             deviceToWrite.DataSets[0].Elements[1].Name = "Dataset 0 Element 1";
@@ -1108,7 +1108,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[0].Elements[1].ArraySize = 5896;
             deviceToWrite.DataSets[0].Elements[1].Unit = "Element 1 Unit";
             deviceToWrite.DataSets[0].Elements[1].Scale = 10.0f;
-            deviceToWrite.DataSets[0].Elements[1].Offset = 7894.0f;
+            deviceToWrite.DataSets[0].Elements[1].Offset = 7894;
 
             deviceToWrite.DataSets[1] = new DataSet();
             deviceToWrite.DataSets[1].Name = "Dataset_0";
@@ -1121,7 +1121,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[1].Elements[0].ArraySize = 1234;
             deviceToWrite.DataSets[1].Elements[0].Unit = "Element 0 Unit";
             deviceToWrite.DataSets[1].Elements[0].Scale = 10.0f;
-            deviceToWrite.DataSets[1].Elements[0].Offset = 9876.0f;
+            deviceToWrite.DataSets[1].Elements[0].Offset = 9876;
 
             deviceToWrite.DataSets[1].Elements[1] = new Element();
             deviceToWrite.DataSets[1].Elements[1].Name = "Dataset 0 Element 1";
@@ -1129,7 +1129,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[1].Elements[1].ArraySize = 5896;
             deviceToWrite.DataSets[1].Elements[1].Unit = "Element 1 Unit";
             deviceToWrite.DataSets[1].Elements[1].Scale = 10.0f;
-            deviceToWrite.DataSets[1].Elements[1].Offset = 7894.0f;
+            deviceToWrite.DataSets[1].Elements[1].Offset = 7894;
             #endregion
 
             #region Debug
@@ -1424,7 +1424,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[0].Elements[0].ArraySize = 1234;
             deviceToWrite.DataSets[0].Elements[0].Unit = "Element 0 Unit";
             deviceToWrite.DataSets[0].Elements[0].Scale = 10.0f;
-            deviceToWrite.DataSets[0].Elements[0].Offset = 9876.0f;
+            deviceToWrite.DataSets[0].Elements[0].Offset = 9876;
 
             deviceToWrite.DataSets[0].Elements[1] = new Element();
             deviceToWrite.DataSets[0].Elements[1].Name = "Dataset 0 Element 1";
@@ -1432,7 +1432,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[0].Elements[1].ArraySize = 5896;
             deviceToWrite.DataSets[0].Elements[1].Unit = "Element 1 Unit";
             deviceToWrite.DataSets[0].Elements[1].Scale = 10.0f;
-            deviceToWrite.DataSets[0].Elements[1].Offset = 7894.0f;
+            deviceToWrite.DataSets[0].Elements[1].Offset = 7894;
 
             deviceToWrite.DataSets[1] = new DataSet();
             deviceToWrite.DataSets[1].Name = "Dataset_0";
@@ -1445,7 +1445,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[1].Elements[0].ArraySize = 1234;
             deviceToWrite.DataSets[1].Elements[0].Unit = "Element 0 Unit";
             deviceToWrite.DataSets[1].Elements[0].Scale = 10.0f;
-            deviceToWrite.DataSets[1].Elements[0].Offset = 9876.0f;
+            deviceToWrite.DataSets[1].Elements[0].Offset = 9876;
 
             deviceToWrite.DataSets[1].Elements[1] = new Element();
             deviceToWrite.DataSets[1].Elements[1].Name = "Dataset 0 Element 1";
@@ -1453,7 +1453,7 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
             deviceToWrite.DataSets[1].Elements[1].ArraySize = 5896;
             deviceToWrite.DataSets[1].Elements[1].Unit = "Element 1 Unit";
             deviceToWrite.DataSets[1].Elements[1].Scale = 10.0f;
-            deviceToWrite.DataSets[1].Elements[1].Offset = 7894.0f;
+            deviceToWrite.DataSets[1].Elements[1].Offset = 7894;
             #endregion
 
             #region Debug

@@ -1,5 +1,6 @@
+using System.Linq;
 using Milatix.LionFramework.Data.Trdp;
-using Milatix.LionFramework.LionTrdpSlaveConfigurator;
+using Milatix.LionFramework.Data.TrdpToTdb;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using UnitTest.Milatix.LionFramework.Data.Trdp.Helper;
 
@@ -24,6 +25,14 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Tests
         [TestCategory("TRDP Verschachtelt")]
         public void TestVerschachtelteDatasets1()
         {
+            // An element whose type is another data set's id keeps that id as its TDB type code,
+            // and the code comes back as the same type name.
+            var device = ReadFileAndValidate("Samples/TestVerschachtelteDS.xml");
+            var tdb = device.Convert();
+            var vehicle = tdb.Device.DataSetList.Single(ds => ds.Id == 1003);
+            Assert.AreEqual(1002u, vehicle.Elements[0].ElementType);
+            Assert.AreEqual(2, (int)vehicle.Elements[0].ArraySize);
+            Assert.AreEqual("1001", tdb.Convert().DataSets.Single(ds => ds.Id == 1002).Elements[1].Type);
         }
     }
 }
