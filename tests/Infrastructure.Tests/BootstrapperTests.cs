@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Prism.Regions;
 using Milatix.LionFramework.Infrastructure.DataProviders;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
@@ -26,8 +27,9 @@ namespace Milatix.LionFramework.Infrastructure.Tests
 
         protected override void RegisterViewsAndServices()
         {
-            // The bootstrapper has registered the event aggregator before modules initialize.
-            Steps.Add(ServiceLocator.Instance.Resolve<IEventAggregator>() != null ? "Register" : "no aggregator");
+            // The bootstrapper has registered the event aggregator and the region manager before modules initialize.
+            bool registered = ServiceLocator.Instance.Resolve<IEventAggregator>() != null && ServiceLocator.Instance.Resolve<IRegionManager>() != null;
+            Steps.Add(registered ? "Register" : "not registered");
         }
 
         protected override void CreateViews()
