@@ -21,7 +21,11 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
             Item = item;
             Kind = kind;
             if (item != null)
+            {
                 item.MenuEntry = this;
+                // The shown name may follow the item (an NSDB's ident carries its date).
+                item.PropertyChanged += (s, e) => { if (e.PropertyName != "Header") OnPropertyChanged("Header"); };
+            }
         }
 
         public Action<NsdbNavItemVM> Selected { get; set; }
@@ -38,13 +42,6 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
         public string Header
         {
             get { return (Item != null) ? Item.MenuEntryName : _header; }
-        }
-
-        public void Refresh()
-        {
-            OnPropertyChanged("Header");
-            foreach (var c in _children)
-                c.Refresh();
         }
 
         public bool IsSelected
