@@ -41,3 +41,4 @@ using System.Windows;
 //
 [assembly: AssemblyVersion("1.3.5.5")]
 [assembly: AssemblyFileVersion("1.3.5.5")]
+[assembly: log4net.Config.XmlConfigurator(Watch = true)]
