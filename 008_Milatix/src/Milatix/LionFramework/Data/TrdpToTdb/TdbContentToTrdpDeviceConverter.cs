@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Milatix.LionFramework.Data.Tdb.Data.Tdb;
 using Milatix.LionFramework.Data.Trdp;
+using Milatix.LionFramework.Data.TrdpToTdb.Helper;
 
 namespace Milatix.LionFramework.Data.TrdpToTdb
 {
@@ -325,7 +326,7 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                         new Element()
                         {
                             ArraySize = (uint)tdbEl.ArraySize,
-                            Type = DetermineDataSetElementTypeAsString(tdbEl.ElementType, tdbEl.RelevantBitLength)
+                            Type = ElementTypeHelper.DetermineDataSetElementTypeAsString(tdbEl.ElementType, tdbEl.RelevantBitLength)
                         }); ;
                 }
                 trdpDs.Elements = trdpElements.ToArray();
@@ -518,60 +519,5 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
             return hexBuilder.ToString();
         }
 
-        /// <summary>
-        /// Maps a TDB fundamental type code to its TRDP type name. Codes of 1000 and above are
-        /// passed through as decimal text, so 1001 gives "1001". Any other unknown code gives null.
-        /// </summary>
-        private string DetermineDataSetElementTypeAsString(uint type, uint relevantBitLength)
-        {
-            switch(type)
-            {
-                // One code covers three types, told apart by the number of relevant bits: 1 gives
-                // BOOL8, 2 gives ANTIVALENT8, 8 gives BITSET8, and any other length gives null.
-                case (uint)TdbFundamentalDataTypes.BitOrBitSetOrAntivalent:
-                    return relevantBitLength switch
-                    {
-                        1 => "BOOL8",
-                        2 => "ANTIVALENT8",
-                        8 => "BITSET8",
-                        _ => null
-                    };
-
-                    case (uint)TdbFundamentalDataTypes.Char8:
-                    return "CHAR8";
-                case (uint)TdbFundamentalDataTypes.Utf16:
-                    return "UTF16";
-                case (uint)TdbFundamentalDataTypes.Int8:
-                    return "INT8";
-                case (uint)TdbFundamentalDataTypes.Int16:
-                    return "INT16";
-                case (uint)TdbFundamentalDataTypes.Int32:
-                    return "INT32";
-                case (uint)TdbFundamentalDataTypes.Int64:
-                    return "INT64";
-                case (uint)TdbFundamentalDataTypes.UInt8:
-                    return "UINT8";
-                case (uint)TdbFundamentalDataTypes.UInt16:
-                    return "UINT16";
-                case (uint)TdbFundamentalDataTypes.UInt32:
-                    return "UINT32";
-                case (uint)TdbFundamentalDataTypes.UInt64:
-                    return "UINT64";
-                case (uint)TdbFundamentalDataTypes.Real32:
-                    return "REAL32";
-                case (uint)TdbFundamentalDataTypes.Real64:
-                    return "REAL64";
-                case (uint)TdbFundamentalDataTypes.TimeDate32:
-                    return "TIMEDATE32";
-                case (uint)TdbFundamentalDataTypes.TimeDate48:
-                    return "TIMEDATE48";
-                case (uint)TdbFundamentalDataTypes.TimeDate64:
-                    return "TIMEDATE64";
-                default:
-                    if (type >= 1000)
-                        return type.ToString();
-                    return null;
-            }
-        }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using Milatix.LionFramework.Data.Tdb;
 using Milatix.LionFramework.Data.Tdb.Data.Tdb;
+using Milatix.LionFramework.Data.TrdpToTdb.Helper;
 using BusInterface = Milatix.LionFramework.Data.Tdb.BusInterface;
 using ComParameter = Milatix.LionFramework.Data.Tdb.ComParameter;
 using ComParameterList = Milatix.LionFramework.Data.Tdb.ComParameterList;
@@ -50,6 +51,9 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
             // telegrams, safe data sets, diagnostics, safe I/O mappings and LBus2 devices are
             // written into content.Cortex while the device is built.
             content.Device = ConvertTo(content.Cortex, device);
+            // A SIL2 target is written with the SIL2 versions and CRC (key 1), any other with those
+            // of SIL0 (key 0).
+            content.TargetDeviceKey = device.TargetDeviceType?.Type == global::Milatix.LionFramework.Data.Trdp.TargetDevice.SIL2 ? 1 : 0;
 
             return content;
         }
@@ -480,14 +484,14 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
                         tdbDataSet.Elements.Add(new Element()
                         {
                             ArraySize = (ushort)trdpElement.ArraySize,
-                            ElementType = ConvertDataSetElementType(trdpElement.Type),
-                            RelevantBitLength = DetermineDataSetElementTypeBitLength(trdpElement.Type),
+                            ElementType = ElementTypeHelper.ConvertDataSetElementType(trdpElement.Type),
+                            RelevantBitLength = ElementTypeHelper.DetermineDataSetElementTypeBitLength(trdpElement.Type),
                         });
                         safeTdbDataSet.Elements.Add(new Element()
                         {
                             ArraySize = (ushort)trdpElement.ArraySize,
-                            ElementType = ConvertDataSetElementType(trdpElement.Type),
-                            RelevantBitLength = DetermineDataSetElementTypeBitLength(trdpElement.Type),
+                            ElementType = ElementTypeHelper.ConvertDataSetElementType(trdpElement.Type),
+                            RelevantBitLength = ElementTypeHelper.DetermineDataSetElementTypeBitLength(trdpElement.Type),
                         });
                     }
                 }
@@ -743,78 +747,6 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
             // Length 0 or 1 makes the count negative, and Enumerable.Range throws
             // ArgumentOutOfRangeException. A pair that is not hex throws FormatException.
             return Enumerable.Range(1, hex.Length / 2 - 1).Select(x => System.Convert.ToByte(hex.Substring(x * 2, 2), 16)).ToArray();
-        }
-
-        private byte DetermineDataSetElementTypeBitLength(string type)
-        {
-            // Only the three bit-oriented 8-bit types get a relevant bit length. Every other type
-            // gets 0, including the types that ConvertDataSetElementType maps to a code.
-            switch (type)
-            {
-                case "BOOL8":
-                    return 1;
-                case "ANTIVALENT8":
-                    return 2;
-                case "BITSET8":
-                    return 8;
-                default:
-                    return 0x00;
-            }
-        }
-
-        /// <summary>
-        /// Maps an element type name to its numeric type code. BITSET8, BOOL8 and ANTIVALENT8 share
-        /// code 1 and differ only in the bit length from DetermineDataSetElementTypeBitLength.
-        /// </summary>
-        private uint ConvertDataSetElementType(string type)
-        {
-            switch (type)
-            {
-                case "BITSET8":
-                case "BOOL8":
-                case "ANTIVALENT8":
-                    return 0x00000001;
-                case "CHAR8":
-                    return 0x00000002;
-                case "UTF16":
-                    return 0x00000003;
-                case "INT8":
-                    return 0x00000004;
-                case "INT16":
-                    return 0x00000005;
-                case "INT32":
-                    return 0x00000006;
-                case "INT64":
-                    return 0x00000007;
-                case "UINT8":
-                    return 0x00000008;
-                case "UINT16":
-                    return 0x00000009;
-                case "UINT32":
-                    return 0x0000000a;
-                case "UINT64":
-                    return 0x0000000b;
-                case "REAL32":
-                    return 0x0000000c;
-                case "REAL64":
-                    return 0x0000000d;
-                case "TIMEDATE32":
-                    return 0x0000000e;
-                case "TIMEDATE48":
-                    return 0x0000000f;
-                case "TIMEDATE64":
-                    return 0x00000010;
-                default:
-                    uint length;
-                    // Type names not listed above end up here. A decimal number of 1000 or more is
-                    // passed on unchanged as the type code, so "1005" gives 1005. Anything else
-                    // gives 0, including "999", null and unknown names.
-                    if (uint.TryParse(type, out length) && length >= 1000)
-                    {
-                        return length;
-                    }
-                    return 0x00000000;
-            }
         }
 
         private uint ConvertTargetDeviceTypeToInt(global::Milatix.LionFramework.Data.Trdp.TargetDevice type)
