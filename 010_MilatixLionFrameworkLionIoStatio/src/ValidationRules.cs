@@ -2,18 +2,19 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 {
     /// <summary>
     /// Limits of an IO station that IodbConstraintValidator and the device wizard check against.
+    /// The sources name no values; these were chosen once here and are the only place to change
+    /// them.
     /// </summary>
     public static class ValidationRules
     {
         /// <summary>
-        /// Longest line in mm, compared with the summed widths of the devices in one line. Chosen
-        /// as 500 mm: the mounting rail length of one line in the station housing.
+        /// Longest line in mm, compared with the summed widths of the devices in one line (500 mm:
+        /// a station line of 16 to 18 modules).
         /// </summary>
         public const double MaxLineLength = 500;
 
         /// <summary>
-        /// Most I/O devices in a whole station (all lines), chosen as 32: the number of L-Bus
-        /// device addresses one bus coupler serves.
+        /// Most I/O devices in a whole station, counted over all lines.
         /// </summary>
         public const int MaxIoDevicesTotal = 32;
     }
