@@ -22,6 +22,14 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
         /// </summary>
         private void Slot_Drop(object sender, DragEventArgs e)
         {
+            DropDevice(sender, e);
+        }
+
+        /// <summary>
+        /// The drop itself, also used by the slots of the Safe CCU calculator view.
+        /// </summary>
+        public static void DropDevice(object sender, DragEventArgs e)
+        {
             var source = e.Data.GetData(typeof(DeviceContainer<Device>)) as DeviceContainer<Device>;
             var slot = sender as FrameworkElement;
             var line = slot?.DataContext as LineContainer;

@@ -21,6 +21,14 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
         /// </summary>
         private void Device_PreviewMouseMove(object sender, MouseEventArgs e)
         {
+            DragDevice(sender, e);
+        }
+
+        /// <summary>
+        /// The drag itself, also used by the Safe CCU calculator toolbox.
+        /// </summary>
+        public static void DragDevice(object sender, MouseEventArgs e)
+        {
             var device = (e.OriginalSource as FrameworkElement)?.DataContext as DeviceContainer<Device>;
 
             if (e.LeftButton == MouseButtonState.Pressed && device != null)

@@ -36,8 +36,36 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
         protected override void PreInitialize()
         { }
 
+        /// <summary>
+        /// Announces the module's menu entries; the shell turns each into an entry that publishes
+        /// NewFileEvent, OpenFileEvent or ModuleCommandEvent with this module's id.
+        /// </summary>
         protected override void CreateViews()
-        { }
+        {
+            IEventAggregator eventAggregator = ServiceLocator.Instance.Resolve<IEventAggregator>();
+
+            eventAggregator.GetEvent<RequestNewFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, Header = ModuleDefinitions.NewFileTag, Tooltip = "Create a new Safe CCU calculator"
+            });
+            eventAggregator.GetEvent<RequestOpenFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, Header = "Open " + ModuleDefinitions.ModuleFilename, Tooltip = "Open a Safe CCU calculator",
+                FileFilter = ModuleDefinitions.FileFilter
+            });
+
+            RequestModuleMenuEntry moduleMenuEntry = eventAggregator.GetEvent<RequestModuleMenuEntry>();
+            moduleMenuEntry.Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, ModuleCommandId = (int)ModuleCommand.CreateReport, SortId = 0,
+                Header = "Calculator Report", Tooltip = "Create the report of the selected calculator"
+            });
+            moduleMenuEntry.Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, ModuleCommandId = (int)ModuleCommand.DeleteAll, SortId = 1,
+                Header = "Delete all devices", Tooltip = "Remove every device from the selected calculator"
+            });
+        }
 
         /// <summary>
         /// Registers this module and a single file handler; creating the handler subscribes it to

@@ -5,10 +5,11 @@ using System.Reflection;
 using Milatix.LionFramework.Data.Model;
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.LionIoStationConfigurator;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using static MoreLinq.Extensions.DistinctByExtension;
 
 namespace Milatix.LionFramework.LionSafeCcuCalculator
 {
@@ -26,10 +27,10 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
                 {
 
             // setup image paths
-            var imageSource = Path.GetDirectoryName(Assembly.GetAssembly(typeof(UriToImageSourceConverter)).Location);
-            // All images are loaded from an Images folder next to the assembly that defines
-            // UriToImageSourceConverter. A missing file only fails later, during rendering.
-            imageSource += @"\Images\";
+            var imageSource = Path.GetDirectoryName(Assembly.GetAssembly(typeof(SafeCcuCalculatorPdfReportGenerator)).Location);
+            // All images are loaded from the Images folder shipped next to the module's assembly.
+            // A missing file only fails later, during rendering.
+            imageSource = Path.Combine(imageSource, "Images") + Path.DirectorySeparatorChar;
             string path = imageSource;
 
 
@@ -92,10 +93,16 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
             {
                 // Failure is shown to the user directly and reported to the caller only as false;
                 // the exception itself is not passed on.
-                System.Windows.MessageBox.Show("Report could not be created : " + ex.Message);
+                ShowError("Report could not be created : " + ex.Message);
                 return false;
             }
         }
+
+        /// <summary>
+        /// Tells the user why the report failed. Kept out of CreateReport, so the report itself
+        /// can be built where no message box exists.
+        /// </summary>
+        public static Action<string> ShowError { get; set; } = message => System.Windows.MessageBox.Show(message);
 
 
         private static void CreateImage()

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Milatix.LionFramework.LionIoStationConfigurator;
 
 
 namespace Milatix.LionFramework.LionSafeCcuCalculator
@@ -30,6 +31,15 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
         {
             // Leaving the preview event unhandled lets the ListBox still process the key itself.
             e.Handled = false;
+        }
+
+        /// <summary>
+        /// A device dragged from the toolbox is placed as a copy into the slot it is dropped on,
+        /// as in the IO station view.
+        /// </summary>
+        private void Slot_Drop(object sender, DragEventArgs e)
+        {
+            IoStationConfigFileView.DropDevice(sender, e);
         }
 
 #region IView

@@ -752,14 +752,14 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 				if (Iodb.IsDirty) // setup file is modified
 				{
 					SaveRequest saveRequest = EventAggregator.GetEvent<SaveRequest>();
-					saveRequest.SaveAsFilter = ModuleDefinitions.FileFilter;
-					saveRequest.SuggestedName = saveRequest.Filename + ModuleDefinitions.FileExtension;
 					saveRequest.Publish(
 						new SaveRequest()
 						{
 							Guid = Guid,
 							Filename = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() : Filename,
-							IsNewFile = IsNewFile
+							IsNewFile = IsNewFile,
+							SaveAsFilter = ModuleDefinitions.FileFilter,
+							SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
 						});
 				}
 				else                // device file is not modified -> close directly
@@ -868,14 +868,14 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 					if (Iodb.IsDirty && eventInfo.SaveBeforeClose == null)
 					{
 						SaveRequest saveRequest = EventAggregator.GetEvent<SaveRequest>();
-						saveRequest.SaveAsFilter = ModuleDefinitions.FileFilter;
-						saveRequest.SuggestedName = saveRequest.Filename + ModuleDefinitions.FileExtension;
 						saveRequest.Publish(
 							new SaveRequest()
 							{
 								Guid = Guid,
 								Filename = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() : Filename,
-								IsNewFile = IsNewFile
+								IsNewFile = IsNewFile,
+								SaveAsFilter = ModuleDefinitions.FileFilter,
+								SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
 							});
 					}
 					else
@@ -894,14 +894,14 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 				if (Iodb != null && Iodb.IsDirty)
 				{
 					SaveRequest saveRequest = EventAggregator.GetEvent<SaveRequest>();
-					saveRequest.SaveAsFilter = ModuleDefinitions.FileFilter;
-					saveRequest.SuggestedName = saveRequest.Filename + ModuleDefinitions.FileExtension;
 					saveRequest.Publish(
 						new SaveRequest()
 						{
 							Guid = Guid,
 							Filename = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() : Filename,
-							IsNewFile = IsNewFile
+							IsNewFile = IsNewFile,
+							SaveAsFilter = ModuleDefinitions.FileFilter,
+							SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
 						});
 				}
 				else
@@ -1086,15 +1086,29 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 					//Render the report in another thread
 					ThreadPool.QueueUserWorkItem(d =>
 					{
-                        // Runs on a thread-pool thread. Exceptions here are outside the
-                        // IOException catch below, and the splash screen is closed only on
-                        // success.
-                        SafeCcuCalculatorPdfReportGenerator.CreateReport(tmp, Iodb, Filename, 0.0, SystemPowerConsumption, LineInfos);
+                        // Runs on a thread-pool thread, so an exception while the document is
+                        // built counts as a failed report instead of escaping.
+                        bool created = false;
+                        try
+                        {
+                            created = SafeCcuCalculatorPdfReportGenerator.CreateReport(tmp, Iodb, Filename, 0.0, SystemPowerConsumption, LineInfos);
+                        }
+                        catch (Exception e)
+                        {
+                            log.Error("Report not created", e);
+                        }
 
 						//When complete back to MainWindows thread to create the ReportView and display it in the tab
 						Application.Current.Dispatch(() =>
 						{
 							EventAggregator.GetEvent<SplashScreenCloseEvent>().Publish(new SplashScreenCloseEvent());
+
+							// A failed report opens no window; its empty temporary file goes.
+							if (!created)
+							{
+								File.Delete(tmp);
+								return;
+							}
 
 							IReportViewModel viewModel = ServiceLocator.Instance.Resolve<IReportViewModel>();
 							viewModel.PdfFile = new Uri(tmp, UriKind.Absolute);
