@@ -4,15 +4,18 @@ namespace Milatix.LionFramework.Infrastructure
 {
     /// <summary>
     /// Editable copy of an entity: Init reads the entity into the container, ApplyChanges writes the container
-    /// back and Reset reads it again (both leave the container clean); SetDirtyFlag marks an edit.
+    /// back and Reset reads it again (both leave the container clean); SetDirtyFlag or a changed property marks
+    /// an edit, a property read from the entity does not.
     /// </summary>
     public abstract class EntityContainerBase<T> : BaseViewModel
     {
         private bool isDirty;
+        private bool reading;
 
         protected EntityContainerBase(T entity)
         {
             Entity = entity;
+            PropertyChanged += (sender, e) => { if (!reading && e.PropertyName != "IsDirty") SetDirty(true); };
         }
 
         public T Entity { get; private set; }
@@ -27,7 +30,7 @@ namespace Milatix.LionFramework.Infrastructure
 
         public void Init()
         {
-            OnReadFromEntity();
+            Read();
         }
 
         public void ApplyChanges()
@@ -39,8 +42,15 @@ namespace Milatix.LionFramework.Infrastructure
         /// <summary>Resets the data to the last applied data.</summary>
         public void Reset()
         {
-            OnReadFromEntity();
+            Read();
             SetDirty(false);
+        }
+
+        private void Read()
+        {
+            reading = true;
+            try { OnReadFromEntity(); }
+            finally { reading = false; }
         }
 
         protected void SetDirtyFlag()

@@ -73,6 +73,20 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
         }
 
         [TestMethod]
+        public void ContainerEdit_MarksDirtyUntilReset_ReadDoesNot()
+        {
+            var container = new ComParameterContainer(new ComParameter { Id = 3, TimeToLive = 64 });
+            Assert.IsFalse(container.IsDirty);
+
+            container.TimeToLive = 32;
+            Assert.IsTrue(container.IsDirty);
+
+            container.Reset();
+            Assert.IsFalse(container.IsDirty);
+            Assert.AreEqual(64u, container.TimeToLive);
+        }
+
+        [TestMethod]
         public void GreateTYBFileStructure_NestedArrayAnd64BitElements_WritesTypeFile()
         {
             var container = new DeviceContainer(ReadSample());
