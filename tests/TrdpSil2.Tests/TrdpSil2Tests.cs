@@ -4,6 +4,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Milatix.LionFramework.Data.Trdp;
+using Milatix.LionFramework.Data.TrdpToTdb;
+using Milatix.LionFramework.DataProviders.Tdb;
 using Milatix.LionFramework.DataProviders.Trdp;
 using Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container;
 using Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content;
@@ -122,6 +124,20 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
             Assert.AreEqual(guid, props.Nodes[0].GUID);
             Assert.AreEqual(DateTime.Now.Date, props.Nodes[0].Timestamp.Created.Date);
             Assert.AreEqual(DateTime.Now.Date, props.Nodes[0].Timestamp.LastChange.Date);
+        }
+
+        [TestMethod]
+        public void ExportTdb_WritesTdbThatConvertsBackToTheDevice()
+        {
+            var container = new DeviceContainer(ReadSample());
+            string path = Path.Combine(_tempDir, "sample.tdb");
+
+            TdbSil2FileViewModel.ExportTdb(container, path);
+            Device device = TrdpTdbConverter.Convert(new TdbDataProvider().Read(path));
+
+            CollectionAssert.AreEqual(new uint[] { 1001, 1002, 1003 }, device.DataSets.Select(ds => ds.Id).ToArray());
+            CollectionAssert.AreEqual(new uint[] { 1001, 1003 }, device.BusInterfaces[0].Telegrams.Select(t => t.ComId).ToArray());
+            Assert.AreEqual(1000u, device.BusInterfaces[0].Telegrams[1].Sources[0].SdtParameter.Smi1);
         }
 
         [TestMethod]
