@@ -47,7 +47,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container
         }
 
         /// <summary>
-        /// Null while the entity has no version; DeviceContainer.SaveDevice creates one.
+        /// A file without a version gets an empty one, which the header view shows and edits.
         /// </summary>
         public TdbVersionContainer TdbVersion
         {
@@ -70,7 +70,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container
 
         protected override void OnReadFromEntity()
         {
-            TdbVersion = Entity.TdbVersion != null ? new TdbVersionContainer(Entity.TdbVersion) : null;
+            TdbVersion = new TdbVersionContainer(Entity.TdbVersion ?? new Data.Trdp.TdbVersion());
             FileProtection = new FileProtectionContainer(Entity.FileProtection ?? new Data.Trdp.FileProtection());
 
             Diagnostics.Clear();
@@ -80,11 +80,8 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container
 
         protected override void OnWriteToEntity()
         {
-            if (TdbVersion != null)
-            {
-                TdbVersion.ApplyChanges();
-                Entity.TdbVersion = TdbVersion.Entity;
-            }
+            TdbVersion.ApplyChanges();
+            Entity.TdbVersion = TdbVersion.Entity;
             FileProtection.ApplyChanges();
             Entity.FileProtection = FileProtection.Entity;
             ApplyDiagnostics();
