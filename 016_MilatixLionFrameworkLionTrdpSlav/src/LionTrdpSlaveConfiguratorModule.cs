@@ -31,8 +31,21 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator
 
         protected override void CreateViews()
         {
-
-            
+            // The shell turns each announced entry into a menu item that publishes the file or
+            // module event with this module's id.
+            var events = ServiceLocator.Instance.Resolve<Microsoft.Practices.Prism.Events.IEventAggregator>();
+            events.GetEvent<RequestNewFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, Header = ModuleDefinitions.NewFileTag, Tooltip = "Create a new TRDP slave configuration", FileFilter = ModuleDefinitions.FileFilter, SortId = ModuleDefinitions.ModuleId
+            });
+            events.GetEvent<RequestOpenFileMenuEntry>().Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, Header = "Open TRDP Slave", Tooltip = "Open a TRDP slave configuration", FileFilter = ModuleDefinitions.FileFilter, SortId = ModuleDefinitions.ModuleId
+            });
+            events.GetEvent<RequestModuleMenuEntry>().Publish(new RequestMenuEntryEventArgs
+            {
+                ModuleId = ModuleDefinitions.ModuleId, ModuleCommandId = 0, Header = "TRDP Slave Report", Tooltip = "Show the PDF report of the selected TRDP slave file", SortId = ModuleDefinitions.ModuleId
+            });
         }
 
         protected override void RegisterViewsAndServices()

@@ -77,11 +77,10 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 			bool bRes = false;
 
 			switch (type) {
-			case LBus2DeviceItemType.ITEMTYPE_IS_INPUT:
-			case LBus2DeviceItemType.ITEMTYPE_IS_OUTPUT:
-			case LBus2DeviceItemType.ITEMTYPE_IS_FLAG_INPUT:
-			case LBus2DeviceItemType.ITEMTYPE_IS_FLAG_INPUT_HIDDEN:
-			case LBus2DeviceItemType.ITEMTYPE_IS_FLAG_OUTPUT:
+			case LBus2DeviceItemType.InputUnused:
+			case LBus2DeviceItemType.InputAnalogue:
+			case LBus2DeviceItemType.InputDigital:
+			case LBus2DeviceItemType.InputDiag:
 				bRes = true;
 				break;
 			default:

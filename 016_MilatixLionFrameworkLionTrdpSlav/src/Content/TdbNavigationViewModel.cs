@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Container;
+using Milatix.LionFramework.LionTrdpSlaveConfigurator.Views;
 
 namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 {
