@@ -30,7 +30,12 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator
         /// </summary>
         delete = 0,
 
-        clear
+        clear,
+
+        /// <summary>
+        /// The mapping process ends: the tree resets its selected element.
+        /// </summary>
+        end
     }
 
 

@@ -50,7 +50,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator
         /// Same as GetBrush, but an unknown key returns Crimson unlightened while a known key is
         /// lightened first.
         /// </summary>
-        public static MigraDoc.DocumentObjectModel.Color GetMigraColor(TrdpColorKey key, bool bLight = false)
+        public static MigraDocCore.DocumentObjectModel.Color GetMigraColor(TrdpColorKey key, bool bLight = false)
         {
             if (ColDict.ContainsKey(key))
             {
@@ -59,9 +59,9 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator
                 // becomes 16 and IsModified at 48 becomes 0.
                 if(bLight)
                     clr.A = (byte)(clr.A - 128 < 0 ? 0 : clr.A - 128);
-                return new MigraDoc.DocumentObjectModel.Color(clr.A, clr.R, clr.G, clr.B);
+                return new MigraDocCore.DocumentObjectModel.Color(clr.A, clr.R, clr.G, clr.B);
             }
-            return MigraDoc.DocumentObjectModel.Colors.Crimson;
+            return MigraDocCore.DocumentObjectModel.Colors.Crimson;
         }
 
         public static Brush GetBrush(TrdpColorKey key, bool bLight = false)

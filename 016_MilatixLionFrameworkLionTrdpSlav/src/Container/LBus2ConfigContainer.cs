@@ -8,7 +8,6 @@ using Milatix.LionFramework.Data.Provider.Interface;
 using Milatix.LionFramework.Data.Trdp;
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Helper;
-using Milatix.LionFramework.LionTrdpSlaveConfigurator.Properties;
 
 namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container {
     /// <summary>

@@ -246,22 +246,22 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
             var msg = "Can't add Com-Parameter because it's not valid.";
             if (!(IsIdValid))
             {
-                Inform(ResultCondition.Error, string.Format("{0} Id have to be greater than 0", msg), logIt: true);
+                Inform(ResultCondition.Error, string.Format("{0} Id have to be greater than 0", msg), true);
                 return;
             }
             if (!(IsTtlValid))
             {
-                Inform(ResultCondition.Error, string.Format("{0} TTL have to be between 0 and 256", msg), logIt: true);
+                Inform(ResultCondition.Error, string.Format("{0} TTL have to be between 0 and 256", msg), true);
                 return;
             }
             if (!(IsQosValid))
             {
-                Inform(ResultCondition.Error, string.Format("{0} Qos have to be between 0 and 7", msg), logIt: true);
+                Inform(ResultCondition.Error, string.Format("{0} Qos have to be between 0 and 7", msg), true);
                 return;
             }
             if (!(IsRetriesValid))
             {
-                Inform(ResultCondition.Error, string.Format("{0} Retries have to be between 0 and 5", msg), logIt: true);
+                Inform(ResultCondition.Error, string.Format("{0} Retries have to be between 0 and 5", msg), true);
                 return;
             }
             
@@ -270,7 +270,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
             // the can-execute check.
             if (DeviceContainer.ComParameters.Count >= ap.MaxCountComParameters)
             {
-                Inform(ResultCondition.Error, "Can't add Com-Parameter. Reached maximum number of Com-Parameters ", logIt: true);
+                Inform(ResultCondition.Error, "Can't add Com-Parameter. Reached maximum number of Com-Parameters ", true);
                 return;
             }
 
@@ -291,22 +291,22 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
             var msg = "Can't update Com-Parameter because it's not valid";
             if (!(IsIdValid))
             {
-                Inform(ResultCondition.Error, string.Format("{0} Id have to be greater than 0", msg), logIt: true);
+                Inform(ResultCondition.Error, string.Format("{0} Id have to be greater than 0", msg), true);
                 return;
             }
             if (!(IsTtlValid))
             {
-                Inform(ResultCondition.Error, string.Format("{0} TTL have to be between 0 and 256", msg), logIt: true);
+                Inform(ResultCondition.Error, string.Format("{0} TTL have to be between 0 and 256", msg), true);
                 return;
             }
             if (!(IsQosValid))
             {
-                Inform(ResultCondition.Error, string.Format("{0} Qos have to be between 0 and 7", msg), logIt: true);
+                Inform(ResultCondition.Error, string.Format("{0} Qos have to be between 0 and 7", msg), true);
                 return;
             }
             if (!(IsRetriesValid))
             {
-                Inform(ResultCondition.Error, string.Format("{0} Retries have to be between 0 and 5", msg), logIt: true);
+                Inform(ResultCondition.Error, string.Format("{0} Retries have to be between 0 and 5", msg), true);
                 return;
             }
 
@@ -324,7 +324,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                 var comParamByUpdateCP = DeviceContainer.ComParameters.FirstOrDefault<ComParameterContainer>((cp) => { return cp.Id == updateCP.Id; });
                 if (comParamByUpdateCP != null && comParamByUpdateCP != SelectedComParameter)
                 {
-                    Inform(ResultCondition.Error, string.Format("Com-Parameter with Id {0} already exists", comParamByUpdateCP.Id), logIt: true);
+                    Inform(ResultCondition.Error, string.Format("Com-Parameter with Id {0} already exists", comParamByUpdateCP.Id), true);
                     return;
                 }
                 // Only the first bus interface is scanned. Linked telegrams are moved to the new
@@ -350,7 +350,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                 // possibleId is only a fallback. SelectedComParameter was just set to a non-null
                 // container.
                 var possibleId = SelectedComParameter != null ? SelectedComParameter.Id : (uint)0;
-                Inform(ResultCondition.Success, string.Format("Update of Com-Parameter with Id {0} was successful", possibleId), logIt: true);
+                Inform(ResultCondition.Success, string.Format("Update of Com-Parameter with Id {0} was successful", possibleId), true);
             }
         }
         protected void OnClearCommand(object sender)
@@ -412,11 +412,11 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                 DeviceContainer.AddComParameter(newContainer);
                 SelectedComParameter = newContainer;
 
-                Inform(ResultCondition.Success, string.Format("Com-Parameter with Id {0} added successfully", comParam.Id), logIt: true);
+                Inform(ResultCondition.Success, string.Format("Com-Parameter with Id {0} added successfully", comParam.Id), true);
             }
             else
             {
-                Inform(ResultCondition.Error, string.Format("Com-Parameter with Id {0} already exists", comParam.Id), logIt: true);
+                Inform(ResultCondition.Error, string.Format("Com-Parameter with Id {0} already exists", comParam.Id), true);
             }
         }
 

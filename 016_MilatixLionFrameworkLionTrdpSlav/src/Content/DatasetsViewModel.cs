@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Milatix.LionFramework.Data.Trdp;
-using Milatix.LionFramework.Data.Tdb;
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.Infrastructure.Logging;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Container;

@@ -3,7 +3,6 @@ using Milatix.LionFramework.Data.Trdp;
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Container;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Content;
-using Milatix.LionFramework.LionTrdpSlaveConfigurator.Module;
 using System;
 namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 {

@@ -323,14 +323,14 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
             #endregion
 
             #region Input Data
-            PrepareEAModuleOfType(PortType.Input, selectedDevice, out _InputRowHeader, out _InputBitLine, out _InputBitLines);
+            PrepareEAModuleOfType(true, selectedDevice, out _InputRowHeader, out _InputBitLine, out _InputBitLines);
             OnPropertyChanged("InputBitLine");
             OnPropertyChanged("InputBitLines");
             OnPropertyChanged("InputRowHeader");
             #endregion
 
             #region Output Data
-            PrepareEAModuleOfType(PortType.Output, selectedDevice, out _OutputRowHeader, out _OutputBitLine, out _OutputBitLines);
+            PrepareEAModuleOfType(false, selectedDevice, out _OutputRowHeader, out _OutputBitLine, out _OutputBitLines);
             OnPropertyChanged("OutputBitLine");
             OnPropertyChanged("OutputBitLines");
             OnPropertyChanged("OutputRowHeader");
@@ -345,7 +345,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
         /// give 80 cells in rows labelled 0x0, 0x20 and 0x40, and the last row holds 16 cells. A
         /// null device leaves only the leading empty row header.
         /// </summary>
-        private void PrepareEAModuleOfType(PortType portType, LBus2DeviceContainer eam
+        private void PrepareEAModuleOfType(bool isInput, LBus2DeviceContainer eam
             , out ObservableCollection<DataPieceItem> RowHeader, out ObservableCollection<DataPieceItem> BitLine, out ObservableCollection<DataPieceItemLine> BitLines)
         {
             RowHeader = new ObservableCollection<DataPieceItem>();
@@ -359,7 +359,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                 int iByteLength;
                 LBus2DeviceDataItem[] ldmi;
 
-                if (portType == PortType.Input)
+                if (isInput)
                 {
                     iByteLength = eam.InputByteLength;
                     ldmi = eam.ListInputs.ToArray();

@@ -2,7 +2,6 @@ using Milatix.LionFramework.Data.Trdp;
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Container;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Helper;
-using Milatix.LionFramework.LionTrdpSlaveConfigurator.UI.Controls;
 using Microsoft.Practices.Prism.Regions;
 using System;
 using System.Collections.Generic;

@@ -1,18 +1,10 @@
 using Milatix.LionFramework.Data.Model;
 using Milatix.LionFramework.Data.Provider.Interface;
 using Milatix.LionFramework.Data.Trdp;
-using Milatix.LionFramework.Data.TrdpToTdb.Helper;
-using Milatix.LionFramework.Data.TrdpToTdb.Provider.Initialization;
 using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.Infrastructure.Logging;
 using Milatix.LionFramework.LionTrdpSlaveConfigurator.Container;
-using Milatix.LionFramework.LionTrdpSlaveConfigurator.Parser;
-using Milatix.LionFramework.LionTrdpSlaveConfigurator.UI.PageView;
-using Milatix.LionFramework.LionTrdpSlaveConfigurator.UI.Util;
-using Milatix.LionFramework.LionTrdpSlaveConfigurator.Util;
 using Microsoft.Practices.Prism.Regions;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -23,11 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Data;
-using PdfSharp;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
 using System.Windows.Controls.Primitives;
-using MigraDoc.Rendering;
 using System.Reflection;
 namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 {
@@ -617,7 +605,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 
         for (int deviceCounter = 0; deviceCounter < line.Devices.Count; deviceCounter++)
         {
-          Device device = line.Devices[deviceCounter];
+          Data.Model.Device device = line.Devices[deviceCounter];
 
           // Exact type match, so subclasses of IoDevice are skipped.
           if (device.GetType() == typeof(IoDevice))
