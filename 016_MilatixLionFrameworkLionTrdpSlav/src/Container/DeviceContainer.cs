@@ -443,9 +443,8 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
                     DataSetContainer ds = DataSets.FirstOrDefault(x => x.Id == tc.DataSetId && x.IsDiagnostic);
                     if (ds != null)
                     {
-                        // The port type crosses between two enum types by name. A name missing
-                        // from Data.Trdp.DiagnosticPortType makes Enum.Parse throw.
-                        tc.DiagPortType = (uint)(Milatix.LionFramework.Data.Trdp.DiagnosticPortType)Enum.Parse(typeof(Milatix.LionFramework.Data.Trdp.DiagnosticPortType), EnumUtils.ToString(ds.DiagPortType));
+                        // The telegram stores the data set's diagnostic port type as its number.
+                        tc.DiagPortType = (uint)ds.DiagPortType;
                     }
 
                     tc.ApplyChanges();

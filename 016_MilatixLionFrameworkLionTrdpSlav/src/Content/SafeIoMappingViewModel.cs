@@ -1209,7 +1209,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
             bool bElementCanBeEdit = false;
             // check if its an item configured by this dataset
             DataSetContainer refDataSet =
-              DeviceContainer.DataSets.FirstOrDefault(d => d.Id == SafeIoMappingContainer.ComId);
+              DeviceContainer.DataSets.FirstOrDefault(d => d.Id == TelegramContainer.DataSetId);
             if (refDataSet != null)
             {
                 foreach (var siomc in SafeIoMappingContainer.SafeElementMappings)
