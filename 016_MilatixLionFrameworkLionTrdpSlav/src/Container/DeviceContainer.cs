@@ -210,7 +210,8 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
 
             // Must come first, because the diagnostic lookup below and the DiagnosticDataset
             // setter both read LBus2Config.
-            LBus2Config = new LBus2ConfigContainer(Entity.LBus2Config);
+            // A device file without an L-Bus configuration gets an empty one.
+            LBus2Config = new LBus2ConfigContainer(Entity.LBus2Config ?? new LBus2Config());
             Type = Entity.Type;
             HostName = Entity.HostName;
             // A device file without a target device still gets a container, so UpdateTargetDevice

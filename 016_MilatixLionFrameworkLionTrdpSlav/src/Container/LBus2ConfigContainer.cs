@@ -102,8 +102,9 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container {
 
         protected override void OnReadFromEntity()
         {
-            TdbVersion = new TdbVersionContainer(Entity.TdbVersion);
-            FileProtection = new FileProtectionContainer(Entity.FileProtection);
+            // Both are optional in the file; a file without them gets empty ones.
+            TdbVersion = new TdbVersionContainer(Entity.TdbVersion ?? new TdbVersion());
+            FileProtection = new FileProtectionContainer(Entity.FileProtection ?? new FileProtection());
 
 		    // Load order matters. Module information is loaded before devices, so
 		    // AddModuleInformation's duplicate check keeps the stored entry for a ModuleId.
