@@ -161,17 +161,18 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
             this.StartPowerSupply = (Entity.StartPowerSupply != null) ? new DeviceContainer<Device>(Entity.StartPowerSupply) : null;
             this.StartCoupler = (Entity.StartCoupler != null) ? new DeviceContainer<Device>(Entity.StartCoupler) : null;
 
-            // The new collection is created before the devices are added so the collection handler
-            // marks those adds as dirty and subscribes them. This means reading a record also sets
-            // the dirty flag.
-            Devices = new DeviceObservableCollection<DeviceContainer<Device>>();
+            // The collection is filled before it is assigned, so reading a record leaves the line
+            // clean (a line left dirty would report no later edit); the setter subscribes the devices.
+            var devices = new DeviceObservableCollection<DeviceContainer<Device>>();
 
             foreach (Device device in Entity.Devices)
             {
                 // Any line or bus couplers among the record's devices are dropped by
                 // DeviceObservableCollection, so they are lost on the next write.
-                Devices.Add(new DeviceContainer<Device>(device));
+                devices.Add(new DeviceContainer<Device>(device));
             }
+
+            Devices = devices;
 
             EndCoupler = (Entity.EndCoupler != null) ? new DeviceContainer<Device>(Entity.EndCoupler) : null;
         }

@@ -182,5 +182,18 @@ namespace Milatix.LionFramework.LionIoStationConfigurator.Tests
             StringAssert.Contains(body, "<strong>A. Buyer</strong>");
             Assert.AreEqual("Quotation request Tram 7", EmailBuilder.SetEmailSubject(quotation, "Quotation request"));
         }
+
+        [TestMethod]
+        public void EditOfAnOpenedStationMakesItDirty()
+        {
+            // Opened as OpenFile does (read, then reset to clean); a device added to a line that
+            // already held devices must mark the station dirty, so closing asks to save it.
+            IodbContainer iodb = Station("LIO-PS-24-2", "LIO-BC-MVB-102", "LIO-DI16-24");
+            iodb.Reset();
+            Assert.IsFalse(iodb.IsDirty);
+
+            iodb.Lines[0].Devices.Add(new DeviceContainer<Device>(Catalogue("LIO-DO16-24")));
+            Assert.IsTrue(iodb.IsDirty);
+        }
     }
 }
