@@ -136,8 +136,10 @@ namespace Milatix.LionFramework.LionPlcSlaveConfigurator
 
         // Forces a collection so the objects from the failed load can be released at once.
         GC.Collect();
+        // A failed file is not selected: that would announce it to the shell as the current file
+        // and put its navigation view back into the toolbox.
+        return;
       }
-      // Runs on both paths, also after a failed open.
       newFileViewModel.IsSelected = true;
     }
   }
