@@ -118,6 +118,9 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                 return;
             }
 
+            // OpenFile may have announced the file to the shell before it failed (e.g. the timing of a
+            // station headed by a logic controller), so the shell is told it is gone.
+            EventAggregator.GetEvent<FileClosedEvent>().Publish(new FileClosedEvent { Guid = viewModel.Guid, IsSelected = false });
             MessageBox.Show("Can't open IODB file " + eventInfo.Filename,"Error",MessageBoxButton.OK,MessageBoxImage.Error);
             viewModel = null;
             GC.Collect();
