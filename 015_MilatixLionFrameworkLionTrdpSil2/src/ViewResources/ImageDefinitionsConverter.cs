@@ -7,8 +7,8 @@ using Milatix.LionFramework.Infrastructure;
 namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.ViewResources
 {
     /// <summary>
-    /// Turns a navigation icon (ImageDefinitions) into the image of the same name in Images/;
-    /// icons without an image show nothing.
+    /// Turns a navigation icon (ImageDefinitions) into the image of the same name in src/Images/
+    /// (resources keep their path below the project folder); icons without an image show nothing.
     /// </summary>
     public class ImageDefinitionsConverter : IValueConverter
     {
@@ -18,7 +18,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.ViewResources
                 return null;
             try
             {
-                return new BitmapImage(new Uri("pack://application:,,,/Milatix.LionFramework.LionTrdpSil2SlaveConfigurator;component/Images/" + value + ".png"));
+                return new BitmapImage(new Uri("pack://application:,,,/Milatix.LionFramework.LionTrdpSil2SlaveConfigurator;component/src/Images/" + value + ".png"));
             }
             catch (Exception)
             {
