@@ -108,10 +108,9 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                 case NotifyCollectionChangedAction.Replace:
                     foreach (DataSetContainer changedDataSet in args.NewItems)
                     {
-                        // Looks the node up by the selected dataset's id, not by the replaced
-                        // item, so this relies on SelectedDataSet still holding the old id when
-                        // the collection raises Replace; a null selection would throw.
-                        var navEntry = MenuEntry.Children.FirstOrDefault(m => ((DatasetViewModel)m.ViewModel).DataSetContainer.Id == SelectedDataSet.Id);
+                        // Looks the node up by the replaced item: the view models of an earlier
+                        // navigation tree still listen and have no selection.
+                        var navEntry = MenuEntry.Children.FirstOrDefault(m => ((DatasetViewModel)m.ViewModel).DataSetContainer == args.OldItems[0]);
                         if (navEntry != null)
                         {
                             ((DatasetViewModel)navEntry.ViewModel).DeviceContainer = DeviceContainer;
