@@ -2,11 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Milatix.LionFramework.Data.Trdp;
 using Milatix.LionFramework.Data.TrdpToTdb;
 using Milatix.LionFramework.DataProviders.Tdb;
 using Milatix.LionFramework.DataProviders.Trdp;
+using Milatix.LionFramework.Infrastructure;
 using Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container;
 using Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content;
 
@@ -72,6 +74,22 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
             CollectionAssert.AreEqual(new[] { Directions.Source, Directions.Sink }, reloaded.BusInterfaces[0].Telegrams.Select(t => t.Direction).ToArray());
             Assert.IsTrue(reloaded.BusInterfaces[0].Telegrams[1].IsSafeTelegram);
             CollectionAssert.AreEqual(new uint[] { 1002 }, reloaded.DiagnosticDatasets.Select(ds => ds.Id).ToArray());
+        }
+
+        [TestMethod]
+        public void OpenFailed_FileViewModelLeavesTheTdbExportToTheOtherFiles()
+        {
+            var events = new EventAggregator();
+            ServiceLocator.Instance.RegisterInstanceAsSingleton<IEventAggregator>(events);
+            // As the file view handler does: the new tab is selected, then the file is loaded.
+            var viewModel = new TdbSil2FileViewModel { IsSelected = true };
+
+            viewModel.Filename = Path.Combine(_tempDir, "missing.xml");
+
+            Assert.IsNull(viewModel.Filename);
+            Assert.AreEqual(ResultCondition.Error, viewModel.OpenResults.Condition);
+            // Another file's header exports: the tab that never opened has no device to export.
+            events.GetEvent<ExportTdbEvent>().Publish(new ExportTdbEvent());
         }
 
         [TestMethod]

@@ -87,11 +87,17 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
             }
         }
 
+        /// <summary>
+        /// A replaced bus interface comes with new telegram containers, so the tree is rebuilt: its
+        /// telegram entries would otherwise edit the replaced ones.
+        /// </summary>
         private void OnBusInterfacesChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.NewItems != null)
                 foreach (BusInterfaceContainer bi in e.NewItems)
                     bi.Telegrams.CollectionChanged += OnTelegramsChanged;
+            if (e.Action == NotifyCollectionChangedAction.Replace)
+                OnTelegramsChanged(sender, e);
         }
 
         /// <summary>
@@ -152,7 +158,8 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
 
         /// <summary>
         /// Assigning a path loads the device file; an empty string creates a new device. After a
-        /// failed load the filename is null and OpenResults holds the reason.
+        /// failed load the filename is null, OpenResults holds the reason and the view model no
+        /// longer answers file events (it stays marked selected and would otherwise answer the TDB export).
         /// </summary>
         public string Filename
         {
@@ -172,6 +179,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                     if (device == null)
                     {
                         _filename = null;
+                        Cleanup();
                         return;
                     }
                 }
