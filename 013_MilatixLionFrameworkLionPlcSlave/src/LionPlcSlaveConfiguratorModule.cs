@@ -5,6 +5,7 @@ using Microsoft.Practices.Prism.Modularity;
 using Milatix.LionFramework.LionPlcSlaveConfigurator.Content;
 using Milatix.LionFramework.LionPlcSlaveConfigurator.Definitions;
 using Microsoft.Practices.Prism.Events;
+using NsdbPlcFileView = Milatix.LionFramework.LionMvbSlaveConfigurator.Content.NsdbFileView;
 
 namespace Milatix.LionFramework.LionPlcSlaveConfigurator
 {

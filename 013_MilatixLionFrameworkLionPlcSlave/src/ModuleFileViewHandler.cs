@@ -8,6 +8,10 @@ using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Events;
 using System.IO;
 using System.Diagnostics;
+// The PLC tab shows the MVB slave's views: a view derived from them in this assembly cannot load their XAML
+// (WPF loads a compiled view only into a class of the view's own assembly).
+using NsdbPlcFileView = Milatix.LionFramework.LionMvbSlaveConfigurator.Content.NsdbFileView;
+using PlcNavigationView = Milatix.LionFramework.LionMvbSlaveConfigurator.Content.NsdbNavigationView;
 
 namespace Milatix.LionFramework.LionPlcSlaveConfigurator
 {

@@ -5,17 +5,20 @@ using Milatix.LionFramework.LionPlcSlaveConfigurator.Definitions;
 
 namespace Milatix.LionFramework.LionPlcSlaveConfigurator.Content
 {
-    public interface INsdbPlcFileViewModel
+    /// <summary>
+    /// Also an INsdbFileViewModel, so the tab uses the MVB slave's file view.
+    /// </summary>
+    public interface INsdbPlcFileViewModel : INsdbFileViewModel
     {
         Guid Guid { get; }
         object NavigationView { get; set; }
-        IPlcNavigationViewModel NavigationViewModel { get; set; }
+        new IPlcNavigationViewModel NavigationViewModel { get; set; }
         int NewFileId { get; set; }
         bool IsSelected { get; set; }
         IRegionManager SubRegionManager { get; set; }
         /// <summary>Setting it loads the file ("" = new file); null after a failed load.</summary>
         string Filename { get; set; }
-        Results.ResultSet OpenResults { get; }
+        new Results.ResultSet OpenResults { get; }
     }
 
     /// <summary>
@@ -50,24 +53,6 @@ namespace Milatix.LionFramework.LionPlcSlaveConfigurator.Content
         {
             get { return FileViewModel as INsdbPlcFileViewModel; }
             set { FileViewModel = (INsdbFileViewModel)value; }
-        }
-    }
-
-    /// <summary>File view of a PLC file tab: the MVB slave's file view.</summary>
-    public class NsdbPlcFileView : NsdbFileView
-    {
-        public NsdbPlcFileView(INsdbPlcFileViewModel viewModel)
-            : base((INsdbFileViewModel)viewModel)
-        {
-        }
-    }
-
-    /// <summary>Toolbox view of a PLC file tab: the MVB slave's navigation tree.</summary>
-    public class PlcNavigationView : NsdbNavigationView
-    {
-        public PlcNavigationView(IPlcNavigationViewModel viewModel)
-            : base(viewModel)
-        {
         }
     }
 }
