@@ -77,6 +77,9 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
         /// </summary>
         protected virtual int ModuleId { get { return ModuleDefinitions.ModuleId; } }
 
+        /// <summary>Name of an unsaved file of the module (followed by its number); overridden together with ModuleId.</summary>
+        protected virtual string NewFileTag { get { return ModuleDefinitions.NewFileTag; } }
+
         public IRegionManager SubRegionManager { get; set; }
 
         public INsdbNavigationViewModel NavigationViewModel { get; set; }
@@ -216,12 +219,12 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                 if (_isSelected) {
                     EventAggregator.GetEvent<SelectedFilenameChangedEvent>().Publish(
                         new SelectedFilenameChangedEvent {
-                            Filename = IsNewFile ? ModuleDefinitions.NewFileTag : Filename,
+                            Filename = IsNewFile ? NewFileTag : Filename,
                             IsDirty = IsDirty,
                             Guid = Guid,
                             ModuleID = ModuleId,
                             SaveFileFilter = ModuleDefinitions.FileFilter,
-                            SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
+                            SuggestedName = IsNewFile ? NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
                         });
 
                     var mgr = ServiceLocator.Instance.Resolve<IRegionManager>();
@@ -423,7 +426,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                             return;
                         }
                     } else {
-                        _textFilename = ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension;
+                        _textFilename = NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension;
                     }
                     OnPropertyChanged("TextFilename");
                 }
@@ -437,10 +440,10 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
             if (IsDirty) {
                 EventAggregator.GetEvent<SaveRequest>().Publish(new SaveRequest {
                     Guid = Guid,
-                    Filename = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() : Filename,
+                    Filename = IsNewFile ? NewFileTag + " " + NewFileId.ToString() : Filename,
                     IsNewFile = IsNewFile,
                     SaveAsFilter = ModuleDefinitions.FileFilter,
-                    SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
+                    SuggestedName = IsNewFile ? NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
                 });
             } else
                 CloseFile();
@@ -473,10 +476,10 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                     if (!eventInfo.SaveBeforeClose.HasValue) {
                         EventAggregator.GetEvent<SaveRequest>().Publish(new SaveRequest {
                             Guid = Guid,
-                            Filename = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() : Filename,
+                            Filename = IsNewFile ? NewFileTag + " " + NewFileId.ToString() : Filename,
                             IsNewFile = IsNewFile,
                             SaveAsFilter = ModuleDefinitions.FileFilter,
-                            SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
+                            SuggestedName = IsNewFile ? NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
                         });
                         return;
                     }
@@ -497,10 +500,10 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
             if (IsDirty) {
                 EventAggregator.GetEvent<SaveRequest>().Publish(new SaveRequest {
                     Guid = Guid,
-                    Filename = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() : Filename,
+                    Filename = IsNewFile ? NewFileTag + " " + NewFileId.ToString() : Filename,
                     IsNewFile = IsNewFile,
                     SaveAsFilter = ModuleDefinitions.FileFilter,
-                    SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
+                    SuggestedName = IsNewFile ? NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
                 });
             } else
                 CloseFile();
@@ -525,7 +528,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                     EventAggregator.GetEvent<SaveSelectedFileAsRequestEvent>()
                         .Publish(new SaveSelectedFileAsRequestEvent {
                             SaveAsFilter = ModuleDefinitions.FileFilter,
-                            SuggestedName = ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension
+                            SuggestedName = NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension
                         });
                 } else {
                     SaveFile(Filename);
@@ -546,16 +549,16 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
             if (_filename.Length > 0) {
                 Header = Path.GetFileName(_filename) + (IsDirty ? "*" : " ");
             } else {
-                Header = ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + (IsDirty ? "*" : " ");
+                Header = NewFileTag + " " + NewFileId.ToString() + (IsDirty ? "*" : " ");
             }
 
             EventAggregator.GetEvent<SelectedFilenameChangedEvent>().Publish(new SelectedFilenameChangedEvent {
-                Filename = IsNewFile ? ModuleDefinitions.NewFileTag : Filename,
+                Filename = IsNewFile ? NewFileTag : Filename,
                 IsDirty = IsDirty,
                 Guid = Guid,
                 ModuleID = ModuleId,
                 SaveFileFilter = ModuleDefinitions.FileFilter,
-                SuggestedName = IsNewFile ? ModuleDefinitions.NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
+                SuggestedName = IsNewFile ? NewFileTag + " " + NewFileId.ToString() + ModuleDefinitions.FileExtension : Filename
             });
 
             if (_ReportWindow != null) {

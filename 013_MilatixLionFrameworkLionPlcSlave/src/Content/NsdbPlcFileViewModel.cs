@@ -28,6 +28,7 @@ namespace Milatix.LionFramework.LionPlcSlaveConfigurator.Content
     public class NsdbPlcFileViewModel : NsdbFileViewModel, INsdbPlcFileViewModel
     {
         protected override int ModuleId { get { return ModuleDefinitions.ModuleId; } }
+        protected override string NewFileTag { get { return ModuleDefinitions.NewFileTag; } }
 
         IPlcNavigationViewModel INsdbPlcFileViewModel.NavigationViewModel
         {
