@@ -93,6 +93,23 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
         }
 
         [TestMethod]
+        public void SavedDevice_TargetDeviceOrMemorySizeEdit_MarksDeviceDirty()
+        {
+            var container = new DeviceContainer(ReadSample());
+            string path = Path.Combine(_tempDir, "saved.xml");
+            container.SaveDevice(path);
+            Assert.IsFalse(container.IsDirty);
+
+            // The header edits these without touching the (already reset) safety checksum.
+            container.TargetDevice.MajorVersion++;
+            Assert.IsTrue(container.IsDirty);
+
+            container.SaveDevice(path);
+            container.DeviceConfiguration.MemorySize++;
+            Assert.IsTrue(container.IsDirty);
+        }
+
+        [TestMethod]
         public void ContainerEdit_MarksDirtyUntilReset_ReadDoesNot()
         {
             var container = new ComParameterContainer(new ComParameter { Id = 3, TimeToLive = 64 });

@@ -247,9 +247,11 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container
 
             // targetDevice
             this.TargetDevice = new TargetDeviceContainer(Entity.TargetDeviceType ?? new TargetDeviceType());
+            this.TargetDevice.IsDirtyChanged += OnIsDirtyChanged;
 
             //deviceconfig
             this.DeviceConfiguration = new DeviceConfigurationContainer(Entity.DeviceConfiguration ?? new DeviceConfiguration());
+            this.DeviceConfiguration.IsDirtyChanged += OnIsDirtyChanged;
 
             // When the entity has a list, IDs 1 and 2 are always present afterwards. A missing one
             // gets a default: Id 1 is QoS 5, TTL 64, 0 retries, and Id 2 is QoS 3, TTL 64, 3
