@@ -943,7 +943,9 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 
         private void OnDeletePressed(DeletePressedEvent eventData)
         {
-            DeleteSelectedCommand.Execute(null);
+            // Every open file receives the Delete key; only the file on view deletes its selection.
+            if (IsSelected)
+                DeleteSelectedCommand.Execute(null);
         }
 
         private void Iodb_SelectionChanged()

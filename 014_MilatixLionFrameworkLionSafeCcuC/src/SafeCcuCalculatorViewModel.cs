@@ -835,7 +835,9 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 
 			private void OnDeletePressed(DeletePressedEvent eventData)
 			{
-				DeleteSelectedCommand.Execute(null);
+				// Every open file receives the Delete key; only the file on view deletes its selection.
+				if (IsSelected)
+					DeleteSelectedCommand.Execute(null);
 			}
 
 			private void Iodb_SelectionChanged()
