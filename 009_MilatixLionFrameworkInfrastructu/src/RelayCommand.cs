@@ -4,8 +4,10 @@ using System.Windows.Input;
 namespace Milatix.LionFramework.Infrastructure
 {
     /// <summary>
-    /// A command that runs a delegate, enabled by an optional predicate. CanExecuteChanged is raised only by
-    /// RaiseCanExecuteChanged.
+    /// A command that runs a delegate, enabled by an optional predicate. CanExecuteChanged is raised by
+    /// RaiseCanExecuteChanged and, like WPF's own commands, whenever the command manager suggests a requery
+    /// (input or focus changed): the modules' predicates read view model state (a selection, edited fields)
+    /// that raises nothing.
     /// </summary>
     public class RelayCommand<T> : ICommand
     {
@@ -27,7 +29,13 @@ namespace Milatix.LionFramework.Infrastructure
             this.canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        private EventHandler canExecuteChanged;
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { canExecuteChanged += value; CommandManager.RequerySuggested += value; }
+            remove { canExecuteChanged -= value; CommandManager.RequerySuggested -= value; }
+        }
 
         public bool CanExecute(object parameter)
         {
@@ -46,7 +54,7 @@ namespace Milatix.LionFramework.Infrastructure
 
         public void RaiseCanExecuteChanged(EventArgs e)
         {
-            EventHandler handler = CanExecuteChanged;
+            EventHandler handler = canExecuteChanged;
             if (handler != null)
             {
                 handler(this, e ?? EventArgs.Empty);
