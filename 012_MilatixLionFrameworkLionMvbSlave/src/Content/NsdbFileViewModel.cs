@@ -716,7 +716,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                             vm = _ReportWindow.ViewModel;
                             // The old PDF is deleted only after the view model points at the new
                             // one, so the window never shows a deleted file.
-                            var oldFile = vm.PdfFile.AbsolutePath;
+                            var oldFile = vm.PdfFile.LocalPath;
                             vm.PdfFile = new Uri(tmp, UriKind.Absolute);
                             vm.IsRefreshAvail = false;
                             File.Delete(oldFile);
@@ -818,7 +818,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
 
         private void nsdbReportViewModel_CloseWindow(IReportViewModel viewModel, object view) {
             if (viewModel.PdfFile != null) {
-                File.Delete(viewModel.PdfFile.AbsolutePath);
+                File.Delete(viewModel.PdfFile.LocalPath);
                 viewModel.PdfFile = null;
             }
             // Unhooking lets the report view model be reused or released without calling back into
