@@ -110,6 +110,26 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
         }
 
         [TestMethod]
+        public void RemoveAllDataSets_SavedWithoutDiagnosticDataSet_OpensAgain()
+        {
+            var container = new DeviceContainer(ReadSample());
+            string path = Path.Combine(_tempDir, "saved.xml");
+
+            // As the header's "Remove all datasets" and the file's save do.
+            foreach (BusInterfaceContainer bus in container.BusInterfaces)
+                bus.RemoveAllTelegrams();
+            foreach (Diagnostics diag in container.LBus2Config.Entity.Diagnostics)
+                diag.DatasetId = 0;
+            container.RemoveAllDataSets();
+            container.ApplyDiagnosticDatasets();
+            container.SaveDevice(path);
+
+            var reloaded = new DeviceContainer(new DeviceDataProvider().Read(path));
+            Assert.AreEqual(0, reloaded.DataSets.Count);
+            Assert.AreEqual(0, reloaded.DiagnosticDatasets.Count);
+        }
+
+        [TestMethod]
         public void ContainerEdit_MarksDirtyUntilReset_ReadDoesNot()
         {
             var container = new ComParameterContainer(new ComParameter { Id = 3, TimeToLive = 64 });

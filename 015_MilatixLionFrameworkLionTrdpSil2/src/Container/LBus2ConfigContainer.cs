@@ -88,11 +88,12 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container
         }
 
         /// <summary>
-        /// Writes only the diagnostics list to the entity.
+        /// Writes only the diagnostics list to the entity. Only edited entries are applied: the
+        /// header's "remove all datasets" clears the dataset ids in the entities.
         /// </summary>
         public void ApplyDiagnostics()
         {
-            foreach (var d in Diagnostics)
+            foreach (var d in Diagnostics.Where(d => d.IsDirty))
                 d.ApplyChanges();
             Entity.Diagnostics = Diagnostics.Select(d => d.Entity).ToArray();
         }
