@@ -77,5 +77,19 @@ namespace Milatix.LionFramework.Client.Tests
             Assert.AreEqual("/tmp/x.iodb", saved.SaveAsFilename);
             Assert.AreEqual(false, ((CloseSelectedFileEvent)_published[1]).SaveBeforeClose);
         }
+
+        [TestMethod]
+        public void ClosingAFileNotOnViewLeavesTheFileOnViewCurrent()
+        {
+            // b announces itself while a is on view (b is saved while all files close), then b closes.
+            var a = new System.Guid?(System.Guid.NewGuid());
+            var b = new System.Guid?(System.Guid.NewGuid());
+            _eventAggregator.GetEvent<SelectedFilenameChangedEvent>().Publish(new SelectedFilenameChangedEvent { Guid = a, Filename = "a.iodb" });
+            _eventAggregator.GetEvent<SelectedFilenameChangedEvent>().Publish(new SelectedFilenameChangedEvent { Guid = b, Filename = "b.iodb" });
+            _eventAggregator.GetEvent<FileClosedEvent>().Publish(new FileClosedEvent { Guid = b });
+
+            _shell.CloseCommand.Execute(null);
+            Assert.AreEqual(a, ((CloseSelectedFileEvent)_published.Single()).Guid);
+        }
     }
 }

@@ -24,6 +24,12 @@ namespace Milatix.LionFramework.Client
         private readonly Dictionary<Guid, SelectedFilenameChangedEvent> _openFiles = new Dictionary<Guid, SelectedFilenameChangedEvent>();
 
         private SelectedFilenameChangedEvent _selectedFile;
+
+        /// <summary>
+        /// The file selected before the current one: a file also announces itself when it is not on view (its
+        /// header changes while it is saved or opened), and once that file closes the one before is current again
+        /// </summary>
+        private Guid? _previousGuid;
         #endregion
 
         #region Properties
@@ -191,6 +197,8 @@ namespace Milatix.LionFramework.Client
         {
             if (file.Guid == null)
                 return;
+            if (SelectedGuid != null && SelectedGuid != file.Guid)
+                _previousGuid = SelectedGuid;
             _openFiles[file.Guid.Value] = file;
             SelectedFile = file;
         }
@@ -199,8 +207,9 @@ namespace Milatix.LionFramework.Client
         {
             if (closed.Guid != null)
                 _openFiles.Remove(closed.Guid.Value);
+            SelectedFilenameChangedEvent previous = null;
             if (closed.Guid == SelectedGuid)
-                SelectedFile = null;
+                SelectedFile = _previousGuid != null && _openFiles.TryGetValue(_previousGuid.Value, out previous) ? previous : null;
         }
 
         /// <summary>
