@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Milatix.LionFramework.Data.Trdp;
 
 namespace UnitTest.Milatix.LionFramework.Data.Trdp.Helper
@@ -13,10 +14,14 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Helper
         #region Fields
 
         /// <summary>
-        /// A single shared instance, so every generator call draws from one sequence instead of
-        /// reseeding from the clock and repeating values in quick succession.
+        /// One instance per thread, since Random is not thread-safe and tests call the generator
+        /// from Parallel.For; each is seeded from a Guid instead of the clock, so threads started
+        /// in the same tick do not repeat each other's values.
         /// </summary>
-        private static Random _random = new Random();
+        [ThreadStatic]
+        private static Random _threadRandom;
+        private static Random _random => _threadRandom ??= new Random(Guid.NewGuid().GetHashCode());
+        private static int _lastComId;
         private static MemBlockSize[] _memBlockSizeArray = null;
 
         #endregion
@@ -726,9 +731,8 @@ namespace UnitTest.Milatix.LionFramework.Data.Trdp.Helper
                 PDParameter = CreatePDParameter(),
                 Sources = CreateSourceArray(_random.Next(1, 10))
             };
-            // The ComId comes from the object's hash code, which is assigned after construction.
-            // Casting a negative hash to uint wraps it, for example -1 becomes 4294967295.
-            telegram.ComId = (uint)telegram.GetHashCode();
+            // A counter, because hash codes can repeat and the TDB finds a safe telegram by ComId.
+            telegram.ComId = (uint)Interlocked.Increment(ref _lastComId);
             return telegram;
         }
 
