@@ -54,6 +54,8 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 		{
 			ApplyCommand = new RelayCommand(OnApplyCommand, OnCanApply);
 			ClearCommand = new RelayCommand(OnClearCommand);
+			// RelayCommand asks CanExecute again only when told, so each IsApplyEnabled change is passed on.
+			PropertyChanged += (s, e) => { if (e.PropertyName == "IsApplyEnabled") ((RelayCommand)ApplyCommand).RaiseCanExecuteChanged(); };
 		}
 
 		/// <summary>
