@@ -352,6 +352,19 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
             }
         }
 
+        /// <summary>
+        /// Writes every edit to the entity for the report and the TDB export; unsaved changes stay
+        /// marked, since only SaveDevice writes the file.
+        /// </summary>
+        public void ApplyAllChangesKeepDirty()
+        {
+            bool dirty = IsDirty;
+            ApplyChanges();
+            ApplyChangesForChildren();
+            if (dirty)
+                SetDirtyFlag();
+        }
+
         public void ApplyDatasets()
         {
             Entity.DataSets = DataSets.Select(ds => ds.Entity).ToArray();

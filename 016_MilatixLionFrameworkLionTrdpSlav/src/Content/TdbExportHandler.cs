@@ -21,8 +21,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
             if (!string.IsNullOrEmpty(limitMessage))
                 return limitMessage;
 
-            device.ApplyChanges();
-            device.ApplyChangesForChildren();
+            device.ApplyAllChangesKeepDirty();
             var content = TrdpTdbConverter.Convert(device.Entity);
             var provider = ServiceLocator.Instance.Resolve<ITdbDataProvider>() ?? new TdbDataProvider();
             provider.Write(content, path);

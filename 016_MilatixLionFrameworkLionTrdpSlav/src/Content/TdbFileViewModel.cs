@@ -424,8 +424,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
         protected void CreateReport(string reason)
         {
             string tmp = Path.GetTempFileName();
-            DeviceContainer.ApplyChanges();
-            DeviceContainer.ApplyChangesForChildren();
+            DeviceContainer.ApplyAllChangesKeepDirty();
             Device device = DeviceContainer.Entity;
             string source = IsNewFile ? DisplayName : _filename;
             WaitForReport.CreateSplashScreen(reason);
