@@ -47,6 +47,13 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                 OnPropertyChanged("BusInterfaceContainer");
                 OnPropertyChanged("HeaderIdent");
                 ReadFromContainer();
+                // An updated bus interface replaces its container (and its telegram containers),
+                // so the telegram entries below are built anew on the containers the device holds.
+                if (MenuEntry != null && value != null)
+                {
+                    MenuEntry.RemoveAll();
+                    TdbNavigationViewModel.AddTelegramsEntry(DeviceContainer, MenuEntry, value);
+                }
             }
         }
 

@@ -94,13 +94,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                 var busIfcVm = new BusInterfaceParameterViewModel { DeviceContainer = DeviceContainer, BusInterfaceContainer = busIfc };
                 busIfcVm.MenuEntry = new TdbNavItemVM(typeof(BusInterfaceParameterView), busIfcVm, busInterfacesVm.MenuEntry, srm);
 
-                var telegramsVm = new TelegramsViewModel { DeviceContainer = DeviceContainer, BusInterfaceContainer = busIfc };
-                telegramsVm.MenuEntry = new TdbNavItemVM(typeof(TelegramsView), telegramsVm, busIfcVm.MenuEntry, srm);
-
-                foreach (TelegramContainer tel in busIfc.Telegrams)
-                {
-                    AddTelegramEntry(DeviceContainer, telegramsVm.MenuEntry, busIfc, tel);
-                }
+                AddTelegramsEntry(DeviceContainer, busIfcVm.MenuEntry, busIfc);
             }
 
             var lbusVm = new LBusSubdevicesViewModel { DeviceContainer = DeviceContainer };
@@ -109,6 +103,19 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
             if (lastSelectedItem != null)
             {
                 SelectRecursive(MenuEntries[0], lastSelectedItem.Header);
+            }
+        }
+
+        /// <summary>
+        /// Adds the telegram list of one bus interface below parent, with an entry per telegram.
+        /// </summary>
+        public static void AddTelegramsEntry(DeviceContainer deviceContainer, TdbNavItemVM parent, BusInterfaceContainer busIfc)
+        {
+            var telegramsVm = new TelegramsViewModel { DeviceContainer = deviceContainer, BusInterfaceContainer = busIfc };
+            telegramsVm.MenuEntry = new TdbNavItemVM(typeof(TelegramsView), telegramsVm, parent, parent.RegionManager);
+            foreach (TelegramContainer tel in busIfc.Telegrams)
+            {
+                AddTelegramEntry(deviceContainer, telegramsVm.MenuEntry, busIfc, tel);
             }
         }
 

@@ -217,8 +217,18 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
         private void RefreshMenuEntry(TelegramContainer telegram)
         {
             var entry = MenuEntry?.Children.FirstOrDefault(m => (m.ViewModel as TelegramParameterViewModel)?.TelegramContainer == telegram);
-            if (entry != null)
-                entry.Header = entry.ViewModel.MenuEntryName;
+            if (entry == null)
+                return;
+            entry.Header = entry.ViewModel.MenuEntryName;
+            // The mapping editor below shows the elements of the telegram's (maybe changed) data set.
+            var dataSet = DeviceContainer.DataSets.FirstOrDefault(ds => ds.Id == telegram.DataSetId);
+            foreach (var child in entry.Children)
+            {
+                if (child.ViewModel is IoMappingViewModel)
+                    ((IoMappingViewModel)child.ViewModel).DataSetContainer = dataSet;
+                else if (child.ViewModel is SafeIoMappingViewModel)
+                    ((SafeIoMappingViewModel)child.ViewModel).DataSetContainer = dataSet;
+            }
         }
     }
 }
