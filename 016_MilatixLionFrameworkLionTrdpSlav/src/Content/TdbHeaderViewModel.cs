@@ -619,7 +619,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
           }
         }
       }
-      DeviceContainer.ApplyChanges();
+      DeviceContainer.ApplyAllChangesKeepDirty();
     }
 
 
