@@ -652,9 +652,10 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
         }
 
         // Reset diagnostic dataset...
-        var diagnostic = DeviceContainer.LBus2Config.Entity.Diagnostics.FirstOrDefault();
-        // FirstOrDefault gives null when no diagnostics entry exists, and this line then throws.
-        diagnostic.DatasetId = 0;
+        var diagnostic = DeviceContainer.LBus2Config.Entity.Diagnostics?.FirstOrDefault();
+        // A file may have no diagnostics entry; then there is none to reset.
+        if (diagnostic != null)
+          diagnostic.DatasetId = 0;
 
         DeviceContainer.RemoveAllDataSets();
         OnPropertyChanged("DiagnosticDataSet");
