@@ -1367,7 +1367,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                 System.Threading.ThreadPool.QueueUserWorkItem(
                     delegate(object state)
                     {
-                        IodbPdfReportGenerator.CreateReport(tmp, Iodb, Filename, SystemWeight, SystemPowerConsumption, LineInfos);
+                        bool created = IodbPdfReportGenerator.CreateReport(tmp, Iodb, Filename, SystemWeight, SystemPowerConsumption, LineInfos);
 
                         // The report is built on a pool thread. Closing the splash screen and
                         // showing the window must run on the UI thread.
@@ -1375,6 +1375,13 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                             () =>
                             {
                                 EventAggregator.GetEvent<SplashScreenCloseEvent>().Publish(new SplashScreenCloseEvent());
+
+                                // A failed report opens no window; its empty temporary file goes.
+                                if (!created)
+                                {
+                                    File.Delete(tmp);
+                                    return;
+                                }
 
                                 // display the PDF
                                 var viewModel = ServiceLocator.Instance.Resolve<IReportViewModel>();
