@@ -681,9 +681,9 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                 System.Threading.ThreadPool.QueueUserWorkItem(delegate(object foo) {
                     // This runs on a pool thread, and fileCreatedAction also runs there, before
                     // the dispatch back to the UI thread.
-                    NsdbPdfReportGenerator.CreateReport(tmp, NsdbCollection, Filename);
+                    bool created = NsdbPdfReportGenerator.CreateReport(tmp, NsdbCollection, Filename);
 
-                    if (fileCreatedAction != null) {
+                    if (created && fileCreatedAction != null) {
                         fileCreatedAction(tmp);
                     }
 
@@ -691,6 +691,12 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                     Application.Current.Dispatch(() => {
                         // Report Window
                         EventAggregator.GetEvent<SplashScreenCloseEvent>().Publish(new SplashScreenCloseEvent());
+                        // A failed report opens or refreshes no window; its empty temporary file goes.
+                        if (!created) {
+                            File.Delete(tmp);
+                            System.Windows.MessageBox.Show("NSDB Report cannot be created.");
+                            return;
+                        }
                         IReportViewModel vm = null;
                         // A new window is built when none exists or the old one is hidden.
                         // Unsubscribing before subscribing keeps each handler attached once.
