@@ -213,6 +213,10 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 
 					var updatedDS = new DataSetContainer(updateDS);
 					DeviceContainer.UpdateDataSet(SelectedDataSet, updatedDS);
+					// The I/O and safe I/O mapping editors of the telegrams on this data set show
+					// the new container.
+					if (MenuEntry != null && MenuEntry.Parent != null)
+						ReplaceInMappingEditors(MenuEntry.Parent, SelectedDataSet, updatedDS);
 					// Assigning the selection reloads the edit fields from the new container and
 					// clears the modified state.
 					SelectedDataSet = updatedDS;
@@ -524,6 +528,16 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 		#endregion
 
 		#region private Methods
+
+		private static void ReplaceInMappingEditors(TdbNavItemVM entry, DataSetContainer replaced, DataSetContainer dataSet)
+		{
+			if (entry.ViewModel is IoMappingViewModel && ((IoMappingViewModel)entry.ViewModel).DataSetContainer == replaced)
+				((IoMappingViewModel)entry.ViewModel).DataSetContainer = dataSet;
+			else if (entry.ViewModel is SafeIoMappingViewModel && ((SafeIoMappingViewModel)entry.ViewModel).DataSetContainer == replaced)
+				((SafeIoMappingViewModel)entry.ViewModel).DataSetContainer = dataSet;
+			foreach (var child in entry.Children)
+				ReplaceInMappingEditors(child, replaced, dataSet);
+		}
 
 		private void setEditDataSet(DataSetContainer dataset)
 		{
