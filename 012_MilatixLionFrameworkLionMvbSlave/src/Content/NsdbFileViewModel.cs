@@ -636,6 +636,10 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                     if (mgr.Regions["Toolbox"].Views.Contains((vTool))) { mgr.Regions["Toolbox"].Remove((vTool)); }
                 } catch (ArgumentException ex) { System.Diagnostics.Trace.WriteLine("Toolbox View was not registered"); ex.ToString(); }
 
+                // An open report closes with its file (its Sign and Refresh act on this file).
+                if (_ReportWindow != null) {
+                    _ReportWindow.Close();
+                }
                 Cleanup();
                 // Detaching the data context drops the view's reference to this view model before
                 // collecting.
