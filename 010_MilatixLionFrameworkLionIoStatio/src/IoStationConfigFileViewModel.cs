@@ -54,6 +54,8 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 
         private string _filename = string.Empty;
         private IodbContainer _iodb;
+        /// <summary>The reports opened for this file, each in its own window; they close with the file.</summary>
+        private readonly List<IReportViewModel> _reports = new List<IReportViewModel>();
 
         #region validation
 
@@ -1406,6 +1408,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                                 window.ShowInTaskbar = false;
 
                                 window.Show();
+                                _reports.Add(viewModel);
                             }
                     );
                 }
@@ -1635,6 +1638,11 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 
             try
             {
+                // The reports shown in their own windows close through their own command.
+                foreach (var report in _reports)
+                {
+                    report.CloseCommand.Execute(0);
+                }
                 // An open report in this file's sub-region is closed through its own command
                 // before the view goes away.
                 if (SubRegionManager.Regions[IodbRegionNames.IodbReport].Views.Count() > 0)
