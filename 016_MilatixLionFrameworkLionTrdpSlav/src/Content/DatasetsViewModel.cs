@@ -194,9 +194,8 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 						return;
 					}
 
-					// Only the first bus interface is scanned when renumbering telegrams, while
-					// delete walks all of them; BusInterfaces must hold at least one entry.
-					ICollection<TelegramContainer> telegramContainers = DeviceContainer.BusInterfaces[0].Telegrams.Where(t => t.DataSetId == SelectedDataSet.Id).ToList();
+					// The telegrams of every bus interface are renumbered, as delete walks all of them.
+					ICollection<TelegramContainer> telegramContainers = DeviceContainer.BusInterfaces.SelectMany(b => b.Telegrams).Where(t => t.DataSetId == SelectedDataSet.Id).ToList();
 					if (telegramContainers != null && telegramContainers.Count > 0)
 					{
 						foreach (var telegramContainer in telegramContainers)
