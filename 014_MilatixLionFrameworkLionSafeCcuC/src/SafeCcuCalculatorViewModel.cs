@@ -174,6 +174,9 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 				}
 			}
 
+			/// <summary>The reports opened for this file, each in its own window; they close with the file.</summary>
+			private readonly List<IReportViewModel> _reports = new List<IReportViewModel>();
+
 			private string _filename = String.Empty;
 			/// <summary>
 			/// A file counts as new until it has a name; new files are shown as the new-file tag
@@ -1128,6 +1131,7 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 							window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 							window.ShowInTaskbar = false;
 							window.Show();
+							_reports.Add(viewModel);
 
 						});
 					}
@@ -1242,6 +1246,11 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 
 				try
 				{
+					// The reports shown in their own windows close through their own command.
+					foreach (var report in _reports)
+					{
+						report.CloseCommand.Execute(0);
+					}
 					if (SubRegionManager.Regions[IodbRegionNames.IodbReport].Views.Count() > 0)
 					{
 						ReportView oldView = (ReportView)SubRegionManager.Regions[IodbRegionNames.IodbReport].Views.First();
