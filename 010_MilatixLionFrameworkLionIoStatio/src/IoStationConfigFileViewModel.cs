@@ -1197,6 +1197,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 
                     Iodb = new IodbContainer(iodb);
                     Iodb.Init();
+                    Iodb.Reset();
                 }
 
                 // Each call builds a new container. Detaching first means a handler is never

@@ -1025,6 +1025,7 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 						iodb.Lines.Add(new Line());
 						Iodb = new IodbContainer(iodb);
 						Iodb.Init();
+						Iodb.Reset();
 					}
 
 					// Unsubscribe first so that repeated calls, such as from SaveFile, do not
