@@ -153,7 +153,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
             // Compared line by line with the padding collapsed.
             string text = string.Join("\n", File.ReadAllLines(path).Select(l => Regex.Replace(l.Trim(), " +", " ")));
 
-            // Constant types, the first one each data set uses.
+            // Constant types, each one a data set uses.
             StringAssert.Contains(text, "TYPE (* ProConOS type for INT64 *)\nINT64 :\nSTRUCT\nLowDINT : DINT;\nHighDINT : DINT;\nEND_STRUCT;\nEND_TYPE\n");
             StringAssert.Contains(text, "DATETIME48 :\nSTRUCT\nUNIXTime : UDINT;\nTick : UINT;\nEND_STRUCT;\nEND_TYPE\n");
             // The array sub type comes before the data set type that uses it.
@@ -162,6 +162,24 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
             StringAssert.Contains(text, "DataId1002_Type : (* Clock *)\nSTRUCT\nTime : DATETIME48;\nEND_STRUCT;");
             // A nested data set is referenced by its type; a space in a name becomes '_'.
             StringAssert.Contains(text, "DataId1003_Type : (* Outer *)\nSTRUCT\nDoor_state : DataId1002_Type;\nEND_STRUCT;");
+        }
+
+        [TestMethod]
+        public void GreateTYBFileStructure_TwoConstantTypesAndNestedArray_DefinesEachTypeAndNamesTheNestedType()
+        {
+            var container = new DeviceContainer(ReadSample());
+            container.AddDataSet(new DataSetContainer(new DataSet { Id = 1004, Name = "Both", Elements = new[] {
+                new Element { Name = "Real", Type = "REAL64" }, new Element { Name = "Stamp", Type = "TIMEDATE64", Offset = 64 },
+                new Element { Name = "Clocks", Type = "1002", ArraySize = 2, Offset = 128 } } }));
+            string path = Path.Combine(_tempDir, "TRDPDataIdType.TYB");
+
+            TrdpDataIdTypeTextGenerator.GreateTYBFileStructure(path, container);
+            string text = string.Join("\n", File.ReadAllLines(path).Select(l => Regex.Replace(l.Trim(), " +", " ")));
+
+            foreach (string type in new[] { "INT64", "REAL64", "DATETIME48", "DATETIME64" })
+                Assert.AreEqual(1, Regex.Matches(text, "^" + type + " :$", RegexOptions.Multiline).Count, type);
+            StringAssert.Contains(text, "DataId1004_SubType00 : ARRAY [ 0..1 ] of DataId1002_Type;");
+            StringAssert.Contains(text, "STRUCT\nReal : REAL64;\nStamp : DATETIME64;\nClocks : DataId1004_SubType00;\nEND_STRUCT;");
         }
 
         [TestMethod]

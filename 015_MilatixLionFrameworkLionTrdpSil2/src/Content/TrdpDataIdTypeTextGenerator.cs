@@ -57,17 +57,15 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
 
                     foreach (var ds in device.DataSets)
                     {
-                        // Each dataset adds at most the first constant type name it uses. A type
-                        // used only after a dataset's first match is not collected from that
-                        // dataset.
+                        // Every constant type name the dataset uses is collected once.
                         TypeName = TypeNameList.Select(cn => EnumUtils.ToString(cn.NewTypeMask)).Intersect(ds.Elements.Select(el => el.Type.Name)).ToList();
-                        if (TypeName.Any())
+                        foreach (var name in TypeName)
                         {
                             // StartsWith rather than equality, so a name that has an already
                             // collected name as its prefix is skipped.
-                            if (!conSubTypesList.Any(x => x.StartsWith(TypeName.First())))
+                            if (!conSubTypesList.Any(x => x.StartsWith(name)))
                             {
-                                conSubTypesList.Add(TypeName.First());
+                                conSubTypesList.Add(name);
                             }
                         }
                     }
@@ -310,7 +308,8 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
             if (tempElem != null)
             {
                 string MWTTypeName = TypeNameList.FirstOrDefault(x => x.ConfigName.Contains(tempElem.Type.Name)).MWTTypeName;
-                subType = MWTTypeName;
+                // An array of a nested dataset falls back to its type, as the struct lines do.
+                subType = string.IsNullOrEmpty(MWTTypeName) ? string.Format("DataId{0}_Type", tempElem.Type.Name) : MWTTypeName;
             }
 
             // The array is zero-based, so the upper bound is the size minus 1.
