@@ -144,6 +144,19 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
         }
 
         [TestMethod]
+        public void TelegramReset_AsClearDoes_KeepsOneDestination()
+        {
+            TelegramContainer telegram = new DeviceContainer(ReadSample()).BusInterfaces[0].Telegrams[0];
+
+            // The telegram parameter screen's Clear resets the telegram to its last applied state.
+            telegram.Reset();
+            telegram.ApplyChanges();
+
+            Assert.AreEqual(1, telegram.Destinations.Count);
+            Assert.AreEqual(1, telegram.Entity.Destinations.Length);
+        }
+
+        [TestMethod]
         public void GreateTYBFileStructure_NestedArrayAnd64BitElements_WritesTypeFile()
         {
             var container = new DeviceContainer(ReadSample());
