@@ -184,9 +184,22 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                     }
                 }
 
-                DeviceContainer = new DeviceContainer(device);
-                if (NavigationViewModel != null)
-                    NavigationViewModel.DeviceContainer = DeviceContainer;
+                // A device the containers or the navigation tree cannot take fails as a failed read.
+                try
+                {
+                    DeviceContainer = new DeviceContainer(device);
+                    if (NavigationViewModel != null)
+                        NavigationViewModel.DeviceContainer = DeviceContainer;
+                }
+                catch (Exception ex)
+                {
+                    log.Error("TRDP device not loaded", ex);
+                    OpenResults = OpenResults ?? new ResultSet();
+                    OpenResults.Add(new Result_TRDP_Load(ResultCondition.Error, ResultReason_TRDP_Load.ErrorFileRead, _filename, (ex.InnerException ?? ex).Message));
+                    _filename = null;
+                    Cleanup();
+                    return;
+                }
 
                 OnPropertyChanged("Filename");
                 UpdateHeader();
