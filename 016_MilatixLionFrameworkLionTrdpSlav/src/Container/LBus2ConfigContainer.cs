@@ -191,7 +191,9 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container {
             if (canLdfCompareInfo.IsExistFilterConfigData)
             {
                 var parameterBytes = new byte[16];
-                EAModuleHelper.ConvertString2Param(canLdfCompareInfo.Parameter, ref parameterBytes);
+                // A module without stored parameters (IODB import, a file without them) starts from zero bytes.
+                if (canLdfCompareInfo.Parameter != null)
+                    EAModuleHelper.ConvertString2Param(canLdfCompareInfo.Parameter, ref parameterBytes);
 
                 var temp = EAModuleHelper.ConvertParam2String(parameterBytes);
                 var updatedParameterBytes = EAModuleHelper.ReplaceFilterConstantBytes(parameterBytes);
