@@ -9,7 +9,8 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
     /// <summary>
     /// One I/O module on the L-Bus: slot, device id and 16-byte parameter string come from the
     /// file; name, image, I/O items and filter constants are filled from the LDD catalogue
-    /// (Helper.IoModuleHelper) and are not stored.
+    /// (Helper.IoModuleHelper) and are not stored. The file (and 008's TDB converter) holds the
+    /// parameter packed, "0x0301…"; Parameter holds it as EAModuleHelper writes it, " 0x03 0x01 …".
     /// </summary>
     public class LBus2DeviceContainer : EntityContainerBase<LBus2Device>
     {
@@ -99,14 +100,14 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
         {
             Slot = Entity.Slot;
             DeviceID = Entity.DeviceID;
-            _parameter = Entity.Parameter;
+            _parameter = Entity.Parameter == null ? null : EAModuleHelper.ConvertParam2String(EAModuleHelper.ConvertHexStringToByte(Entity.Parameter));
         }
 
         protected override void OnWriteToEntity()
         {
             Entity.Slot = Slot;
             Entity.DeviceID = DeviceID;
-            Entity.Parameter = Parameter;
+            Entity.Parameter = Parameter == null ? null : "0x" + Parameter.Replace(" 0x", "").ToUpper();
         }
     }
 }
