@@ -142,9 +142,9 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
             else
                 telegram.PDParameter = new PDParameter();
             if (Direction == Directions.Sink)
-                telegram.Sources = new[] { new Source { Id = 1, SdtParameter = new SdtParameter() } };
+                telegram.Sources = new[] { new Source { Id = 1 } };
             else
-                telegram.Destinations = new[] { new Destination { Id = 1, SdtParameter = new SdtParameter() } };
+                telegram.Destinations = new[] { new Destination { Id = 1 } };
             return telegram;
         }
 
