@@ -119,7 +119,8 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 
         /// <summary>
         /// Assigning a path loads the device file; an empty string creates a new device. After a
-        /// failed load the filename is null and OpenResults holds the reason.
+        /// failed load the filename is null, OpenResults holds the reason and the view model no
+        /// longer answers file events (it stays marked selected and would otherwise answer the TDB export).
         /// </summary>
         public string Filename
         {
@@ -139,6 +140,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                     if (device == null)
                     {
                         _filename = null;
+                        Cleanup();
                         return;
                     }
                 }
@@ -153,6 +155,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                     OpenResults = OpenResults ?? new ResultSet();
                     OpenResults.Add(new Result_TRDP_Load(ResultCondition.Error, ResultReason_TRDP_Load.ErrorFileRead, _filename, (ex.InnerException ?? ex).Message));
                     _filename = null;
+                    Cleanup();
                     return;
                 }
                 if (NavigationViewModel != null)
