@@ -297,6 +297,10 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
             }
 
 
+            // Reset reads the children again, so the lists are emptied first.
+            Sources.Clear();
+            Destinations.Clear();
+
             // Each AddSource call also sets the dirty flag, so loading stored children marks the
             // telegram dirty.
             if (Entity.Sources != null && Entity.Sources.Length != 0)
