@@ -46,8 +46,8 @@ namespace C1.WPF.PdfViewer
             double x2 = Util.ParseDouble(cells[2]);
             double y2 = Util.ParseDouble(cells[3]);
             // PDF corners can come in any order, so width and height use absolute differences. The
-            // origin stays at the first corner as given.
-            return new Rect(x1, y1, Math.Abs(x2 - x1), Math.Abs(y2 - y1));
+            // origin is the smaller coordinate on each axis.
+            return new Rect(Math.Min(x1, x2), Math.Min(y1, y2), Math.Abs(x2 - x1), Math.Abs(y2 - y1));
         }
 
         /// <summary>
@@ -57,10 +57,9 @@ namespace C1.WPF.PdfViewer
         {
             uint ff = 0;
             PdfObject parent = GetParent(annot);
-            if (parent == null)
+            if (parent == null || annot.ContainsKey("/Ff"))
             {
-                // When a /Parent exists, only the parent's /Ff is read and the widget's own flags
-                // are ignored.
+                // The widget's own /Ff is used when present; otherwise the parent's /Ff is read.
                 if (annot.ContainsKey("/Ff"))
                 {
                     ff = uint.Parse(annot["/Ff"].ToString());
@@ -121,10 +120,10 @@ namespace C1.WPF.PdfViewer
             PdfObject pdfObject = GetParent(annot);
             if (pdfObject != null)
             {
-                // The parent's name is joined directly in front of the child's name, with no
+                // The parent's name is joined in front of the child's name with a period
                 // separator, and only one level up is read.
                 string parentFieldName = pdfObject.GetValue("/T") == null ? "" : PdfEncoding.GetString(pdfObject.GetValue("/T") as byte[]);
-                fieldFullName = parentFieldName + fieldFullName;
+                fieldFullName = (parentFieldName.Length > 0 && fieldFullName.Length > 0) ? parentFieldName + "." + fieldFullName : parentFieldName + fieldFullName;
             }
             return fieldFullName;
         }

@@ -276,7 +276,7 @@ namespace C1.WPF.PdfViewer
             double top = Util.ParseDouble(apRect[3]);
 
             Rectangle r = new Rectangle();
-            r.SetValue(Canvas.LeftProperty, left);
+            r.SetValue(Canvas.LeftProperty, Math.Min(left, right));
             r.SetValue(Canvas.TopProperty, Math.Min(bottom, top));
             r.Width = Math.Abs(right - left);
             r.Height = Math.Abs(top - bottom);
@@ -372,7 +372,7 @@ namespace C1.WPF.PdfViewer
             }
 
             SaveGraphicsState();
-            _gState.Matrix = Util.AppendMatrix(new System.Windows.Media.Matrix(1, 0, 0, 1, left, bottom), _gState.Matrix);
+            _gState.Matrix = Util.AppendMatrix(new System.Windows.Media.Matrix(1, 0, 0, 1, Math.Min(left, right), Math.Min(bottom, top)), _gState.Matrix);
             AddInset(normalObj,annot);
             RestoreGraphicsState();
         }
@@ -2328,12 +2328,7 @@ namespace C1.WPF.PdfViewer
         }
         private ItemsControl ShowFormChoice(Dictionary<string, object> annot)
         {
-            object objectChoice = null;
-            if (!annot.TryGetValue("/Ff", out objectChoice))
-            {
-                return ShowFormListBox(annot);
-            }
-            uint Ff = uint.Parse(objectChoice.ToString());
+            uint Ff = AnnotationHelper.GetFf(annot);
             bool isComboBox = IsCombobox(Ff);
             if (isComboBox)
             {
