@@ -119,8 +119,8 @@ namespace C1.WPF.PdfViewer
                         tt2.Y = Height;
                         break;
                     case 270:
-                        tt2.X = Width - Height;
-                        tt2.Y = Height;
+                        tt2.X = 0;
+                        tt2.Y = Width;
                         break;
                 }
                 tg.Children.Add(tt2);
@@ -785,7 +785,7 @@ namespace C1.WPF.PdfViewer
                                 foreach (var m in dic)
                                 {
                                     SetGraphicsState(m.Key, m.Value);
-                                    if (m.Key == "/BM" && m.Value.ToString() == "/Normal")
+                                    if (m.Key == "/BM" && m.Value.ToString() != "/Normal")
                                     {
                                         isExitBlendMode = true;
                                     }
@@ -2368,7 +2368,20 @@ namespace C1.WPF.PdfViewer
         }
         private void InitChProperty(Dictionary<string, object> annot, ItemsControl itemsControl)
         {
-            var optList = annot["/Opt"] as List<object>;
+            object optObj = null;
+            if (!annot.TryGetValue("/Opt", out optObj))
+            {
+                var parent = AnnotationHelper.GetParent(annot);
+                if (parent != null)
+                {
+                    optObj = parent.GetValue("/Opt");
+                }
+            }
+            var optList = optObj as List<object>;
+            if (optList == null)
+            {
+                return;
+            }
             for (int i = 0; i < optList.Count; i++)
             {
                 var item = optList[i] as List<object>;
