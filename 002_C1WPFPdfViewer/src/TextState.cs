@@ -241,6 +241,16 @@ namespace C1.WPF.PdfViewer
 				if (obj is string)
 				{
 					currentCharIndex = int.Parse(obj.ToString());
+					if (i + 2 < widths.Count && widths[i + 1] is string)
+					{
+						int lastCharIndex = int.Parse(widths[i + 1].ToString());
+						var rangeWidth = double.Parse(widths[i + 2].ToString(), System.Globalization.CultureInfo.InvariantCulture);
+						for (int c = currentCharIndex; c <= lastCharIndex; c++)
+						{
+							dicCharIndexWidth.Add(c, rangeWidth);
+						}
+						i += 2;
+					}
 				}
 				else if (obj is List<object>)
 				{
