@@ -64,8 +64,9 @@ namespace Milatix.LionFramework.Client
             }
             catch (Exception ex)
             {
-                // Any other startup error is only logged, and startup carries on.
+                // Any other startup error is logged and the application shuts down.
                 this.log.Fatal("Exception caught", ex);
+                Application.Current.Shutdown();
             }
 
             // Initialize EventAggregator
