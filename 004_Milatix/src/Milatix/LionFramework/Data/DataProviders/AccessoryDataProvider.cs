@@ -48,7 +48,7 @@ namespace Milatix.LionFramework.Data.DataProviders
         public List<Accessory> GetAllAccessories()
         {
             // Returns a copy, so callers cannot change the stored list.
-            return AllAccessories.Accessories.ToList();
+            return AllAccessories?.Accessories?.ToList() ?? new List<Accessory>();
         }
     }
 }
