@@ -614,7 +614,7 @@ namespace Milatix.LionFramework.Data.Tdb.Tests
         {
             DeviceConfiguration dc = new DeviceConfiguration { MemorySize = { Value = 12345 } };
 
-            dc.GetBytes();
+            byte[] data = dc.GetBytes();
 
             // Generate byte array to compare elements
             byte[] compare = new byte[8];
@@ -628,6 +628,8 @@ namespace Milatix.LionFramework.Data.Tdb.Tests
             Encoding.ASCII.GetBytes(t).CopyTo(compare, 0);
             BitConverter.GetBytes((UInt16)l).CopyTo(compare, 2);
             BitConverter.GetBytes(dc.MemorySize.Value).CopyTo(compare, 4);
+
+            CompareByteData(compare, data);
         }
 
         [TestMethod(), TestCategory("TDB")]
