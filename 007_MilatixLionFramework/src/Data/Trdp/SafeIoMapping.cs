@@ -77,7 +77,7 @@ namespace Milatix.LionFramework.Data.Trdp
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.ComID.GetHashCode();
         }
     }
 }
