@@ -98,6 +98,10 @@ namespace Milatix.LionFramework.Data.Trdp {
                 return true;
             }
 
+            if (!(obj is Destination)) {
+                return false;
+            }
+
             if (obj is Destination e) {
                 if (this.Id != e.Id) {
                     return false;
@@ -290,6 +294,10 @@ namespace Milatix.LionFramework.Data.Trdp {
                 return true;
             }
 
+            if (!(obj is Device)) {
+                return false;
+            }
+
             if (obj is Device e) {
                 // Scalar fields and single child elements are compared before the arrays, so a
                 // differing attribute returns before any sequence is walked.
@@ -405,6 +413,10 @@ namespace Milatix.LionFramework.Data.Trdp {
 
             if (obj == (object)this) {
                 return true;
+            }
+
+            if (!(obj is DeviceConfiguration)) {
+                return false;
             }
 
             if (obj is DeviceConfiguration e) {
@@ -523,6 +535,10 @@ namespace Milatix.LionFramework.Data.Trdp {
 
             if (obj == (object)this) {
                 return true;
+            }
+
+            if (!(obj is Element)) {
+                return false;
             }
 
             if (obj is Element e) {
@@ -707,6 +723,10 @@ namespace Milatix.LionFramework.Data.Trdp {
                 return true;
             }
 
+            if (!(obj is MDComParameter)) {
+                return false;
+            }
+
             if (obj is MDComParameter e) {
                 if (this.Callback != e.Callback) {
                     return false;
@@ -854,6 +874,10 @@ namespace Milatix.LionFramework.Data.Trdp {
                 return true;
             }
 
+            if (!(obj is MDParameter)) {
+                return false;
+            }
+
             if (obj is MDParameter e) {
                 if (this.Callback != e.Callback) {
                     return false;
@@ -922,6 +946,10 @@ namespace Milatix.LionFramework.Data.Trdp {
 
             if (obj == (object)this) {
                 return true;
+            }
+
+            if (!(obj is MemBlock)) {
+                return false;
             }
 
             if (obj is MemBlock e) {
@@ -1037,6 +1065,10 @@ namespace Milatix.LionFramework.Data.Trdp {
 
             if (obj == (object)this) {
                 return true;
+            }
+
+            if (!(obj is PDComParameter)) {
+                return false;
             }
 
             if (obj is PDComParameter e) {
@@ -1224,6 +1256,10 @@ namespace Milatix.LionFramework.Data.Trdp {
 
             // All nine attributes take part, so two parameter sets differing only in a defaulted
             // value such as n-guard are unequal.
+            if (!(obj is SdtParameter)) {
+                return false;
+            }
+
             if (obj is SdtParameter e) {
                 if (this.CmThr != e.CmThr) {
                     return false;
@@ -1353,6 +1389,10 @@ namespace Milatix.LionFramework.Data.Trdp {
             }
 
             // Strings compare by content, and SdtParameter compares by value through its operator.
+            if (!(obj is Source)) {
+                return false;
+            }
+
             if (obj is Source e) {
                 if (this.Id != e.Id) {
                     return false;

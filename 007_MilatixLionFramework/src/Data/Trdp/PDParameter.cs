@@ -85,6 +85,7 @@ namespace Milatix.LionFramework.Data.Trdp
 
             // Every serialized field takes part, so a change to any attribute makes two parameter
             // sets unequal.
+            if (!(obj is PDParameter)) return false;
             if (obj is PDParameter p)
             {
                 if (Callback != p.Callback) return false;

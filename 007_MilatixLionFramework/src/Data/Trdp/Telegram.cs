@@ -79,6 +79,7 @@ namespace Milatix.LionFramework.Data.Trdp
             if (obj is null) return false;
             if (ReferenceEquals(this, obj)) return true;
 
+            if (!(obj is Telegram)) return false;
             if (obj is Telegram t)
             {
                 if (ComId != t.ComId) return false;

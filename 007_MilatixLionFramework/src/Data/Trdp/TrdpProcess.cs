@@ -75,6 +75,7 @@ namespace Milatix.LionFramework.Data.Trdp
             if (obj is null) return false;
             if (ReferenceEquals(this, obj)) return true;
 
+            if (!(obj is TrdpProcess)) return false;
             if (obj is TrdpProcess t)
             {
                 if (Blocking != t.Blocking) return false;
