@@ -79,8 +79,8 @@ namespace Milatix.LionFramework.Infrastructure
             _TypeNameList.Add(new TypeNameTranslateType { ConfigName = "BOOL8", MWTTypeName = "BYTE", NewTypeMask = ConstantTypeMask.None });
             _TypeNameList.Add(new TypeNameTranslateType { ConfigName = "BITSET8", MWTTypeName = "BYTE", NewTypeMask = ConstantTypeMask.None });
             _TypeNameList.Add(new TypeNameTranslateType { ConfigName = "BYTE", MWTTypeName = "BYTE", NewTypeMask = ConstantTypeMask.None });
-            _TypeNameList.Add(new TypeNameTranslateType { ConfigName = "WORD", MWTTypeName = "DWORD", NewTypeMask = ConstantTypeMask.None });
-            _TypeNameList.Add(new TypeNameTranslateType { ConfigName = "DWORD", MWTTypeName = "BYTE", NewTypeMask = ConstantTypeMask.None });
+            _TypeNameList.Add(new TypeNameTranslateType { ConfigName = "WORD", MWTTypeName = "WORD", NewTypeMask = ConstantTypeMask.None });
+            _TypeNameList.Add(new TypeNameTranslateType { ConfigName = "DWORD", MWTTypeName = "DWORD", NewTypeMask = ConstantTypeMask.None });
             // The TYPE_NO24 to TYPE_NO29 placeholders keep their list positions but have no MWT
             // type.
             _TypeNameList.Add(new TypeNameTranslateType { ConfigName = "TYPE_NO24", MWTTypeName = "NONE", NewTypeMask = ConstantTypeMask.None });
