@@ -61,9 +61,12 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 
                 foreach (var accessory in viewModel.AccessorySelections)
                 {
+                    if (accessory.SelectedAccessory == null)
+                        continue;
+
                     // Drops the five characters "Pos. " and keeps the number; with a last device
                     // at "Pos. 30", accessories become Pos. 40, Pos. 50 and so on.
-                    int lastIodbId = Convert.ToInt32(position.Remove(0, 5));
+                    int lastIodbId = position.Length > 5 ? Convert.ToInt32(position.Remove(0, 5)) : 0;
                     position = $"Pos. {(lastIodbId + 10).ToString()}";
 
                     sb.AppendLine($"<li><u>{position}</u> / Part no. - " +
