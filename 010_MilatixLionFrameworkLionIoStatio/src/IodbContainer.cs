@@ -61,9 +61,9 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
         public void SelectNext(DeviceContainer<Device> device)
         {
             int index = _deviceList.IndexOf(device);
-            // A device that is not found gives index -1, which passes this test and then throws on
-            // _deviceList[-1].
-            if (index + 1 < _deviceList.Count)
+            // A device that is not found gives index -1, which this test rejects before any
+            // indexing.
+            if (index >= 0 && index + 1 < _deviceList.Count)
             {
                 _deviceList[index].IsSelected = false;
                 _deviceList[index + 1].IsSelected = true;
