@@ -54,6 +54,8 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content
             {
                // Create a new file     
                StreamWriter sw = new StreamWriter(nsdbFilename, true, System.Text.Encoding.ASCII);
+               try
+               {
                // The headline shows only the file name, not its directory.
                String nsdbFilenameShort = Path.GetFileName(nsdbFilename);
                CreateDefaultHeadline(ref sw, nsdbFilenameShort);
@@ -130,9 +132,13 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content
                // writes its own separator.
                CreateTableRowline(ref sw, nsdbCollection.NSDBList, 5);
                
-               // The writer is only closed on the success path; an IOException thrown mid-report
-               // leaves it open and unflushed.
-               sw.Close();
+               }
+               finally
+               {
+                  // The writer is closed and flushed on every path, including when an exception
+                  // is thrown mid-report.
+                  sw.Close();
+               }
             }
             // This trace is written whenever no exception escapes, including when nothing was
             // written.
