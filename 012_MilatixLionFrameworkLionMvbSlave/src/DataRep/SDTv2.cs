@@ -35,9 +35,9 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
         return true;
       // Es sind keine zwei unterschiedlichen Typen, die wir hier vergleichen
       var sdtv2 = obj as SDTv2;
-      // Equality compares XOR hashes only, so different parameter sets whose hashes coincide count
-      // as equal.
-      return ((sdtv2 != null) && (this.GetHashCode() == sdtv2.GetHashCode()));
+      // Equality compares the parameter fields themselves (Tguard excluded).
+      return ((sdtv2 != null) && SMI == sdtv2.SMI && CMThr == sdtv2.CMThr && Ttx_period == sdtv2.Ttx_period
+              && Trx_period == sdtv2.Trx_period && UDV == sdtv2.UDV && Nrx_safe == sdtv2.Nrx_safe);
     }
 
     public override int GetHashCode()
