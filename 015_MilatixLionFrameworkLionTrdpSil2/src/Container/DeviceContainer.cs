@@ -297,7 +297,8 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container
                         foreach (var ds in datasetDiagnostics1)
                         {
                             var d = this.DataSets.FirstOrDefault(x => x.Id == ds.DatasetId);
-                            d.IsDiagnostic = true;
+                            if (d != null)
+                                d.IsDiagnostic = true;
                         }
                     }
                     // A second pass over the same entries picks the port by element count. More
@@ -309,6 +310,8 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container
                         foreach (var diagnostics in datasetDiagnostics2)
                         {
                             var ds = this.DataSets.FirstOrDefault(x => x.Id == diagnostics.DatasetId);
+                            if (ds == null)
+                                continue;
                             if (ds.Elements.Count > 14)
                                 ds.DiagPortType = DiagnosticPortType.Sil2;
                             else
