@@ -26,9 +26,9 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
         {
             ValidationErrorEventArgs args = (ValidationErrorEventArgs)e;
 
-            // Only errors from exception and IDataErrorInfo rules change the count, so
-            // ErrorCounter reflects just those bindings' active errors.
-            if (args.Error.RuleInError is ExceptionValidationRule || args.Error.RuleInError is DataErrorValidationRule)
+            // Only errors from exception, IDataErrorInfo and conversion rules change the count,
+            // so ErrorCounter reflects just those bindings' active errors.
+            if (args.Error.RuleInError is ExceptionValidationRule || args.Error.RuleInError is DataErrorValidationRule || args.Error.RuleInError.GetType().Name == "ConversionValidationRule")
             {
 
                 // The counter lives on the shared screen model, so DataContext must be a

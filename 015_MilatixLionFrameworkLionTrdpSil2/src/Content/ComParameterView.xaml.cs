@@ -27,8 +27,8 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
         private void OnValidationRaised(object sender, RoutedEventArgs e)
         {
             ValidationErrorEventArgs args = (ValidationErrorEventArgs) e;
-            // Errors raised by any other validation rule are not counted.
-            if (args.Error.RuleInError is ExceptionValidationRule || args.Error.RuleInError is DataErrorValidationRule)
+            // Errors raised by any validation rule are counted.
+            if (args.Error != null)
             {
                 TdbSil2BaseViewModel context = DataContext as TdbSil2BaseViewModel;
                 switch (args.Action)

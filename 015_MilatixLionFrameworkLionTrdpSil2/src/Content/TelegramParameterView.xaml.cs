@@ -22,12 +22,13 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
         private void OnValidationRaised(object sender, RoutedEventArgs e)
         {
             var typedE = (ValidationErrorEventArgs)e;
-            // Only exception and IDataErrorInfo failures are tallied; other rule types are
-            // ignored.
+            // Exception, IDataErrorInfo and conversion failures are tallied; other rule types
+            // are ignored.
             if (typedE.Error.RuleInError
                 is ExceptionValidationRule
                 || typedE.Error.RuleInError
-                is DataErrorValidationRule)
+                is DataErrorValidationRule
+                || typedE.Error.RuleInError.GetType().Name == "ConversionValidationRule")
             {
                 var dataContext = DataContext as TdbSil2BaseViewModel;
 

@@ -20,10 +20,11 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
         void OnValidationRaised(object sender, RoutedEventArgs e)
         {
             ValidationErrorEventArgs args = (ValidationErrorEventArgs)e;
-            // Only exception and data-error rule failures change the shared counter. Added
-            // increments it and Removed decrements it.
+            // Only exception, data-error and conversion failures change the shared counter.
+            // Added increments it and Removed decrements it.
             if (args.Error.RuleInError is ExceptionValidationRule ||
-                args.Error.RuleInError is DataErrorValidationRule)
+                args.Error.RuleInError is DataErrorValidationRule ||
+                args.Error.RuleInError.GetType().Name == "ConversionValidationRule")
             {
                 TdbSil2BaseViewModel vm = this.DataContext as TdbSil2BaseViewModel;
                 if (args.Action == ValidationErrorEventAction.Added)

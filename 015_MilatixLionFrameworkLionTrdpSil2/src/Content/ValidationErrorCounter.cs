@@ -18,7 +18,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
         {
             ValidationErrorEventArgs args = (ValidationErrorEventArgs)e;
             TdbSil2BaseViewModel vm = ((FrameworkElement)sender).DataContext as TdbSil2BaseViewModel;
-            if (vm == null || !(args.Error.RuleInError is ExceptionValidationRule || args.Error.RuleInError is DataErrorValidationRule))
+            if (vm == null || !(args.Error.RuleInError is ExceptionValidationRule || args.Error.RuleInError is DataErrorValidationRule || args.Error.RuleInError.GetType().Name == "ConversionValidationRule"))
                 return;
             if (args.Action == ValidationErrorEventAction.Added)
                 vm.ErrorCounter++;
