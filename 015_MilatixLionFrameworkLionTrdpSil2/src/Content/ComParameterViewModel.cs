@@ -41,10 +41,10 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
         public ComParameterViewModel()
             : base()
         {
-            // Add and Update share one can-execute check, and OnErrorCounterUpdate raises its
+            // Add and Update each have a can-execute check, and OnErrorCounterUpdate raises its
             // re-evaluation for both.
             this.AddCommand = new RelayCommand(this.OnAddCommand, this.OnCanAddOrUpdate);
-            this.UpdateCommand = new RelayCommand(this.OnUpdateCommand, this.OnCanAddOrUpdate);
+            this.UpdateCommand = new RelayCommand(this.OnUpdateCommand, this.OnCanUpdate);
             this.ClearCommand = new RelayCommand(this.OnClearCommand);
             this.DeleteCommand = new RelayCommand(this.OnDeleteCommand);
             // This runs before SelectedComParameter is assigned, so EditComParameter is never null
@@ -351,6 +351,17 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
         }
 
         /// <summary>
+        /// Determines if the current item can be updated, depending on its validity
+        /// </summary>
+        /// <param name="arg">unused paramenter</param>
+        /// <returns>true if update is possible</returns>
+        private bool OnCanUpdate(object arg)
+        {
+            return (this.IsIdValid && this.IsTtlValid && this.IsQosValid && this.IsRetriesValid) &&
+                !(ErrorCounter > 0);
+        }
+
+        /// <summary>
         /// Invoked when the ADD com-parameter button is pressed
         /// </summary>
         /// <param name="sender">unused sender parameter</param>
@@ -454,11 +465,11 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                 TelegramContainer tc = null;
                 foreach (BusInterfaceContainer busIf in DeviceContainer.BusInterfaces)
                 {
-                    // Only the first telegram that references the set is found and confirmed in
+                    // Every telegram that references the set is found and confirmed in
                     // each bus interface.
-                    tc = busIf.Telegrams.FirstOrDefault(tc2 => tc2.ComParameterId == this.SelectedComParameter.Id);
-                    if (tc != null)
+                    foreach (TelegramContainer refTc in busIf.Telegrams.Where(tc2 => tc2.ComParameterId == this.SelectedComParameter.Id).ToList())
                     {
+                        tc = refTc;
                         MessageBoxResult result = MessageBox.Show(string.Format
                                         ("The Com-Parameter with Id {0} is referenced in Telegram  \"{1}\". If you delete this Com-Parameter the Telegram and all of its children will be  deleted too. Continue?",
                                         this.SelectedComParameter.Id, tc.Name), "Deletion of Com-Parameter", MessageBoxButton.YesNo, MessageBoxImage.Warning);
@@ -470,9 +481,6 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
 
                         busIf.RemoveTelegram(tc);
                         busIf.ApplyChanges();
-                        // After one removal the loop stops, so telegrams in later bus interfaces
-                        // can still refer to the deleted Id.
-                        break;
                     }
                 }
 
