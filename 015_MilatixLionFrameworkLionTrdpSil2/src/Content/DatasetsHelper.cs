@@ -14,11 +14,20 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
     public static class DatasetsHelper
     {
         /// <summary>
-        /// This returns true when datasetId appears anywhere below parentId. The recursion has no
-        /// depth guard, so a cyclic reference does not terminate.
+        /// This returns true when datasetId appears anywhere below parentId. Each dataset is
+        /// visited at most once, so a cyclic reference terminates.
         /// </summary>
         public static bool IsChildOf(List<DataSetContainer> datasets, uint parentId, uint datasetId)
         {
+            return IsChildOf(datasets, parentId, datasetId, new HashSet<uint>());
+        }
+
+        private static bool IsChildOf(List<DataSetContainer> datasets, uint parentId, uint datasetId, HashSet<uint> visited)
+        {
+            if (!visited.Add(parentId))
+            {
+                return false;
+            }
 
             DataSetContainer parentDataset = datasets.FirstOrDefault(ds => ds.Id == parentId);
             if (parentDataset != null)
@@ -33,7 +42,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                             childFound = true;
                             break;
                         }
-                        else if (IsChildOf(datasets, element.Type.TypeID, datasetId))
+                        else if (IsChildOf(datasets, element.Type.TypeID, datasetId, visited))
                         {
                             childFound = true;
                             break;
