@@ -523,6 +523,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
             OnPropertyChanged("IsDirtySafetyCSum");
             OnPropertyChanged("SafetyCSum");
             OnPropertyChanged("SafetyCSumStr");
+            OnPropertyChanged("CSumColor");
             OnPropertyChanged("DiagnosticDataSet");
             OnPropertyChanged("DiagnosticDataSetStr");
         }
