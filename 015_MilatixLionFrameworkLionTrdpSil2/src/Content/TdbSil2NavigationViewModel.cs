@@ -143,10 +143,11 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                     }
                     else // Create empty Source
                     {
-                        Milatix.LionFramework.Data.Trdp.Source source = new Data.Trdp.Source()
+                        Milatix.LionFramework.Data.Trdp.Source source = new Data.Trdp.Source();
+                        if (tel.Destinations != null && tel.Destinations.Count > 0)
                         {
-                            SdtParameter = tel.Destinations[0].Entity.SdtParameter
-                        };
+                            source.SdtParameter = tel.Destinations[0].Entity.SdtParameter;
+                        }
                         telegramParameterInput.SourceContainer = new SourceContainer(source);
                     }
 
@@ -157,10 +158,11 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                     }
                     else // Create empty Destination
                     {
-                        Milatix.LionFramework.Data.Trdp.Destination destination = new Data.Trdp.Destination()
+                        Milatix.LionFramework.Data.Trdp.Destination destination = new Data.Trdp.Destination();
+                        if (tel.Sources != null && tel.Sources.Count > 0)
                         {
-                            SdtParameter = tel.Sources[0].Entity.SdtParameter
-                        };
+                            destination.SdtParameter = tel.Sources[0].Entity.SdtParameter;
+                        }
                         telegramParameterInput.DestinationContainer = new DestinationContainer(destination);
                     }
 
