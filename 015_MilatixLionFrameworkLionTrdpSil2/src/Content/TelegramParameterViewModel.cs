@@ -914,32 +914,37 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
             // SDT Validation, only the first invalid value is reported
             bool isEditing = EditSource != null || EditDestination != null;
 
-            // Only the first failing SDT rule in this chain is reported. These branches do not
-            // return, so Apply still writes the data after showing the error; only an empty PD
-            // source URI stops it below.
+            // Only the first failing SDT rule in this chain is reported, and Apply stops after
+            // showing the error.
             if (isEditing && _editPdParameter != null && IsSdtSelected && SDT != null && !IsSmiValid)
             {
                 Inform(ResultCondition.Error, "Can't apply changes because SDT is not valid. SDT's SMI have to be >= 1000", true);
+                return;
             }
             else if (isEditing && _editPdParameter != null && IsSmi2Checked && SDT != null && !IsSmi2Valid)
             {
                 Inform(ResultCondition.Error, "Can't apply changes because SDT is not valid: SDT's SMI2 must be not 0", false);
+                return;
             }
             else if (isEditing && _editPdParameter != null && IsSdtSelected && SDT != null && !IsUdvValid)
             {
                 Inform(ResultCondition.Error, "Can't apply changes because SDT is not valid. SDT's UDV have to be between 1 and 255.", true);
+                return;
             }
             else if (isEditing && _editPdParameter != null && IsSdtSelected && SDT != null && !IsNrxSafeValid)
             {
                 Inform(ResultCondition.Error, "Can't apply changes because SDT is not valid. SDT's NRX_safe have to between 0 and 128.", true);
+                return;
             }
             else if (isEditing && _editPdParameter != null && IsSdtSelected && SDT != null && !IsTxPeriodValid)
             {
                 Inform(ResultCondition.Error, "Can't apply changes because TX Period is not valid. SDT's TX Period have to between 0 and 65535.", true);
+                return;
             }
             else if (isEditing && _editPdParameter != null && IsSdtSelected && SDT != null && !IsRxPeriodValid)
             {
                 Inform(ResultCondition.Error, "Can't apply changes because RX Period is not valid. SDT's RX Period have to between 0 and 65535.", true);
+                return;
             }
 
             // Uri validation for PD Source
