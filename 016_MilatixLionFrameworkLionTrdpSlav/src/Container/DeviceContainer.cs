@@ -128,7 +128,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
 
                     // Needs LBus2Config to be set. Only the first diagnostics entry is used, and
                     // clearing the data set stores id 0 in it.
-                    if (LBus2Config.Entity.Diagnostics.FirstOrDefault() != null)
+                    if (LBus2Config.Entity.Diagnostics?.FirstOrDefault() != null)
                     {
                         // Entity and container list are both written so they agree before
                         // ApplyDiagnostics runs.
@@ -150,7 +150,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
                     }
 
                     // Subscribers get the id as stored in the entity, which is 0 after a clear.
-                    if (IsDiagnosticChanged != null && LBus2Config.Entity.Diagnostics.FirstOrDefault() != null)
+                    if (IsDiagnosticChanged != null && LBus2Config.Entity.Diagnostics?.FirstOrDefault() != null)
                     {
                         IsDiagnosticChanged(LBus2Config.Entity.Diagnostics.First().DatasetId);
                     }
@@ -273,7 +273,11 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
                 // as specified. The matching data set is flagged and then selected.
                 if (LBus2Config.Entity.Diagnostics != null && LBus2Config.Entity.Diagnostics.Any() && LBus2Config.Entity.Diagnostics.First().DatasetIdSpecified)
                 {
-                    DataSets.FirstOrDefault(ds => ds.Id == LBus2Config.Entity.Diagnostics.First().DatasetId).IsDiagnostic = true;
+                    DataSetContainer diagDataSet = DataSets.FirstOrDefault(ds => ds.Id == LBus2Config.Entity.Diagnostics.First().DatasetId);
+                    if (diagDataSet != null)
+                    {
+                        diagDataSet.IsDiagnostic = true;
+                    }
                     DiagnosticDataset = Entity.LBus2Config.Diagnostics.First().DatasetIdSpecified ? DataSets.FirstOrDefault(ds => ds.Id == Entity.LBus2Config.Diagnostics.First().DatasetId) : null;
                 }
             }
@@ -508,6 +512,10 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
 
         public void RemoveDataSet(DataSetContainer dataset)
         {
+            if (dataset == DiagnosticDataset)
+            {
+                DiagnosticDataset = null;
+            }
             dataset.IsDirtyChanged -= OnIsDirtyChanged;
             DataSets.Remove(dataset);
             SetDirtyFlag();
