@@ -1484,9 +1484,8 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
             IoDevice ioDevice;
             try
             {
-                // ushort.Parse throws on a device Id that is not numeric. One such device in the
-                // database makes every lookup return null here.
-                ioDevice = ioDevices.Find(x => ushort.Parse(x.Id) == nModuleID);
+                // A device Id that is not numeric matches no module id.
+                ioDevice = ioDevices.Find(x => { ushort id; return ushort.TryParse(x.Id, out id) && id == nModuleID; });
             }
             catch (Exception)
             {

@@ -166,7 +166,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container {
             try
             {
                 // Ids are compared as parsed ushort values, so "0012" matches moduleId 12.
-                ioDevice = ioDevices.Find(x => ushort.Parse(x.Id) == moduleId);
+                ioDevice = ioDevices.Find(x => { ushort id; return ushort.TryParse(x.Id, out id) && id == moduleId; });
             }
             catch (Exception ex)
             {
@@ -323,14 +323,14 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container {
             // An empty power supply list goes straight to the bus coupler search.
             if (psDevices.Any())
             {
-                dev = psDevices.Find(x => ushort.Parse(x.Id) == moduleId);
+                dev = psDevices.Find(x => { ushort id; return ushort.TryParse(x.Id, out id) && id == moduleId; });
             }
 
             var moduleInfo = new ModuleInformation();
 
             if (dev == null)
             {
-                dev = bc.Find(x => ushort.Parse(x.Id) == moduleId);
+                dev = bc.Find(x => { ushort id; return ushort.TryParse(x.Id, out id) && id == moduleId; });
                 if (dev != null && dev is BusCouplerDevice)
                 {
                     moduleInfo.ArticleNumber = (dev as BusCouplerDevice).OrderNumber;
