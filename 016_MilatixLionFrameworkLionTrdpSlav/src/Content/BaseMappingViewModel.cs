@@ -263,11 +263,11 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 				telegramDatasetMatches = FindComIdSinkTelegramMatches(ioMappings, null, busInterfaces);
 			}
 
-			// When both collections are non-empty, the safe result replaces the one computed from
-			// ioMappings.
+			// When both collections are non-empty, the safe result is appended to the one computed
+			// from ioMappings.
 			if (safeIomappings != null && safeIomappings.Any())
 			{
-				telegramDatasetMatches = FindComIdSinkTelegramMatches(null, safeIomappings, busInterfaces);
+				telegramDatasetMatches = (telegramDatasetMatches ?? new List<ComIdMatch>()).Concat(FindComIdSinkTelegramMatches(null, safeIomappings, busInterfaces)).ToList();
 			}
 
 
