@@ -31,7 +31,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
         public ComParameterViewModel()
         {
             AddCommand = new RelayCommand(OnAddCommand, OnCanAddOrUpdate);
-            UpdateCommand = new RelayCommand(OnUpdateCommand, OnCanAddOrUpdate);
+            UpdateCommand = new RelayCommand(OnUpdateCommand, OnCanUpdate);
             ClearCommand = new RelayCommand(OnClearCommand);
             DeleteCommand = new RelayCommand(OnDeleteCommand);
 
@@ -235,10 +235,14 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
         private bool OnCanAddOrUpdate(object arg)
         {
             var ap = (ServiceLocator.Instance.Resolve<AppProperties>());
-            // Add and Update both need all four fields valid, no errors, and room below
-            // MaxCountComParameters. The count limit also applies to Update, so at the maximum an
-            // update is blocked as well.
+            // Add needs all four fields valid, no errors, and room below MaxCountComParameters.
+            // Update uses OnCanUpdate, which skips the count limit since an update adds no entry.
             return (IsIdValid && IsTtlValid && IsQosValid && IsRetriesValid && DeviceContainer.ComParameters.Count < ap.MaxCountComParameters && ErrorCounter == 0);
+        }
+
+        private bool OnCanUpdate(object arg)
+        {
+            return (IsIdValid && IsTtlValid && IsQosValid && IsRetriesValid && ErrorCounter == 0);
         }
 
         protected void OnAddCommand(object sender)
@@ -327,9 +331,9 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                     Inform(ResultCondition.Error, string.Format("Com-Parameter with Id {0} already exists", comParamByUpdateCP.Id), true);
                     return;
                 }
-                // Only the first bus interface is scanned. Linked telegrams are moved to the new
+                // All bus interfaces are scanned. Linked telegrams are moved to the new
                 // Id before the entry is replaced, so the references follow the change.
-                var telegramsByCP = DeviceContainer.BusInterfaces[0].Telegrams.Where((t) => { return t.ComParameterId == SelectedComParameter.Id; })
+                var telegramsByCP = DeviceContainer.BusInterfaces.SelectMany((b) => b.Telegrams).Where((t) => { return t.ComParameterId == SelectedComParameter.Id; })
                                                                               .ToList<TelegramContainer>();
                 if (telegramsByCP != null && telegramsByCP.Count > 0)
                 {
@@ -370,8 +374,8 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
             {
                 TelegramContainer telegram = null;
                 // Stops at the first referencing telegram found across the interfaces and asks
-                // once. With No the whole delete is cancelled. With Yes that one telegram is
-                // removed, and any later telegrams that reference the same Id are left in place.
+                // once. With No the whole delete is cancelled. With Yes every telegram that
+                // references the same Id is removed from all interfaces.
                 foreach (var i in DeviceContainer.BusInterfaces)
                 {
                     telegram = i.Telegrams.FirstOrDefault((tc2) => { return tc2.ComParameterId == SelectedComParameter.Id; });
@@ -380,8 +384,15 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                         var result = MessageBox.Show(string.Format("The Com-Parameter with Id {0} is referenced in Telegram \"{1}\". If you delete this Com-Parameter the Telegram and all of its children will be deleted too. Continue?", SelectedComParameter.Id, telegram.Name), "Deletion of Com-Parameter", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
                         if (result == MessageBoxResult.Yes)
                         {
-                            i.RemoveTelegram(telegram);
-                            i.ApplyChanges();
+                            foreach (var bi in DeviceContainer.BusInterfaces)
+                            {
+                                var refs = bi.Telegrams.Where((tc2) => { return tc2.ComParameterId == SelectedComParameter.Id; }).ToList();
+                                if (refs.Count > 0)
+                                {
+                                    foreach (var t in refs) bi.RemoveTelegram(t);
+                                    bi.ApplyChanges();
+                                }
+                            }
                         }
                         else
                         {
