@@ -36,6 +36,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 			ValidationErrorEventArgs validationEventArgs = (ValidationErrorEventArgs)e;
 			// Only conversion and IDataErrorInfo failures are counted.
 			if ((validationEventArgs.Error.RuleInError is ExceptionValidationRule) ||
+			    (validationEventArgs.Error.RuleInError.GetType().Name == "ConversionValidationRule") ||
 			    (validationEventArgs.Error.RuleInError is DataErrorValidationRule))
 			{
 				TdbBaseViewModel viewModel = DataContext as TdbBaseViewModel;

@@ -18,7 +18,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
         {
             var args = (ValidationErrorEventArgs)e;
             var viewModel = (sender as FrameworkElement)?.DataContext as TdbBaseViewModel;
-            if (viewModel == null || !(args.Error.RuleInError is ExceptionValidationRule || args.Error.RuleInError is DataErrorValidationRule))
+            if (viewModel == null || !(args.Error.RuleInError is ExceptionValidationRule || args.Error.RuleInError is DataErrorValidationRule || args.Error.RuleInError.GetType().Name == "ConversionValidationRule"))
                 return;
             if (args.Action == ValidationErrorEventAction.Added)
                 viewModel.ErrorCounter++;
