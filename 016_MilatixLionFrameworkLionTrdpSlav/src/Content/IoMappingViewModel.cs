@@ -388,12 +388,12 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content {
             get { return _editElementMapping.IoOffset; }
             set {
                 if (value != _editElementMapping.IoOffset) {
-                    if ((_editElementMapping != null) && (ElementsList.Count > 0)) {
+                    if ((_editElementMapping != null) && (ElementsList.Count > 0) && (ElementsList.Count > _editElementMapping.DatasetElementIdx)) {
                         TdbDataType refElType = ElementsList[(int) _editElementMapping.DatasetElementIdx].Type;
                         EAModArea_MarkEARange(_editElementMapping.IoOffset, refElType, false);
                     }
                     _editElementMapping.IoOffset = value;
-                    if ((_editElementMapping != null) && (ElementsList.Count > 0)) {
+                    if ((_editElementMapping != null) && (ElementsList.Count > 0) && (ElementsList.Count > _editElementMapping.DatasetElementIdx)) {
                         TdbDataType refElType = ElementsList[(int)_editElementMapping.DatasetElementIdx].Type;
                         EAModArea_MarkEARange(_editElementMapping.IoOffset, refElType, true);
                     }
