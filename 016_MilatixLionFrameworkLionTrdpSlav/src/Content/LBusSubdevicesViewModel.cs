@@ -85,14 +85,14 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
             }
             set
             {
-                // The setter reads the new device without a null check, so assigning null here
-                // throws. The order matters: Parameter must be set before the views are rebuilt,
+                // Assigning null clears the selection and leaves the views empty. The order
+                // matters: Parameter must be set before the views are rebuilt,
                 // because the filter area reads the parameter string.
                 if (value != _selectedDevice)
                 {
                     _selectedDevice = value;
-                    ActualItem_IsExistConfigFilter = _selectedDevice.IsExistFilterConfigData;
-                    Parameter = _selectedDevice.Parameter;
+                    ActualItem_IsExistConfigFilter = _selectedDevice != null ? _selectedDevice.IsExistFilterConfigData : false;
+                    Parameter = _selectedDevice != null ? _selectedDevice.Parameter : null;
                     PrepareEAModuleViewArea();
                     OnPropertyChanged();
                 }
@@ -532,11 +532,11 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                 }
                 FilterConfigLine.Add(line);
             }
-            else
+            else if (eam != null)
             {
                 // Without filter config data, four fixed, disabled drop-downs are shown, each
                 // offering only the first constant. This branch also reads SelectedDevice, so it
-                // expects a non-null device. This line is never added to FilterConfigLine.
+                // runs only for a non-null device. This line is never added to FilterConfigLine.
                 ComboBoxItemLine line = new ComboBoxItemLine();
                 for (int i = 0; i < 4; i++)
                 {
