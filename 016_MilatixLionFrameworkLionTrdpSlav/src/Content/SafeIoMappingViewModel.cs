@@ -567,10 +567,10 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                     // unmark area
                     if (_editSafeElementMapping != null)
                     {
-                        if (ElementsList.Count > 0)
+                        if (ElementsList.Count > _editSafeElementMapping.DatasetElementIdx)
                         {
-                            // Unlike the element setter, this indexes ElementsList without
-                            // checking that DatasetElementIdx is below Count.
+                            // Like the element setter, this checks that DatasetElementIdx is
+                            // below Count before indexing ElementsList.
                             TdbDataType DType = ElementsList[_editSafeElementMapping.DatasetElementIdx].Type;
                             EAModArea_MarkEARange(_editSafeElementMapping.IoOffset, DType, false);
                         }
@@ -581,7 +581,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                     #region Module area
                     if (_editSafeElementMapping != null)
                     {
-                        if (ElementsList.Count > 0)
+                        if (ElementsList.Count > _editSafeElementMapping.DatasetElementIdx)
                         {
                             TdbDataType DType = ElementsList[_editSafeElementMapping.DatasetElementIdx].Type;
                             EAModArea_MarkEARange(_editSafeElementMapping.IoOffset, DType, true);
