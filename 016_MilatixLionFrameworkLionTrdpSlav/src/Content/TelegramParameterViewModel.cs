@@ -1261,7 +1261,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 				TelegramContainer.AddSource(EditSource);
 				TelegramContainer.ApplyChanges();
 			}
-			else
+			else if (EditSource != null)
 			{
 				EditSource.ApplyChanges();
 			}
