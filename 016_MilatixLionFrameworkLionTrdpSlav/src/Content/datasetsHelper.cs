@@ -18,6 +18,12 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content {
     /// <param name="datasetId"></param>
     /// <returns></returns>
     public static bool IsChildOf(List<DataSetContainer> datasets, uint parentId, uint datasetId) {
+      return IsChildOf(datasets, parentId, datasetId, new HashSet<uint>());
+    }
+    private static bool IsChildOf(List<DataSetContainer> datasets, uint parentId, uint datasetId, HashSet<uint> visited) {
+      if (!visited.Add(parentId)) {
+        return false;
+      }
       DataSetContainer ds = datasets.FirstOrDefault(d => d.Id == parentId);
       if (ds != null) {
         bool dataSetIdFound = false;
@@ -28,7 +34,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content {
             if (e.Type.TypeID == datasetId) {
               dataSetIdFound = true;
               break;
-            } else if (IsChildOf(datasets, e.Type.TypeID, datasetId)) {
+            } else if (IsChildOf(datasets, e.Type.TypeID, datasetId, visited)) {
               dataSetIdFound = true;
               break;
             }
