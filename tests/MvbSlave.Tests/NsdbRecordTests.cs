@@ -64,6 +64,14 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Tests
         /// length matches and the name references resolve when read back.
         /// </summary>
         [TestMethod]
+        public void SdtV2WithSwappedPeriodsIsNotEqualAndTguardIsIgnored()
+        {
+            var sdt = new SDTv2 { SMI = 7, Ttx_period = 100, Trx_period = 200 };
+            Assert.IsFalse(sdt.Equals(new SDTv2 { SMI = 7, Ttx_period = 200, Trx_period = 100 }));
+            Assert.IsTrue(sdt.Equals(new SDTv2 { SMI = 7, Ttx_period = 100, Trx_period = 200, Tguard = 40 }));
+        }
+
+        [TestMethod]
         public void SignalNameTableRoundTripsNonAsciiNames()
         {
             var rec = new NSDBSignalsRecord();

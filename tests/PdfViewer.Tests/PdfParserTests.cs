@@ -114,6 +114,31 @@ namespace C1.WPF.PdfViewer.Tests
             Assert.AreEqual("Q", parser.GetObject(reader));
         }
 
+        [TestMethod]
+        public void CidFontWidthRangeFormGivesEachCodeItsWidthInAnyCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var font = new PdfObject(null, new Dictionary<string, object>
+                {
+                    { "/Subtype", "/Type0" },
+                    { "/DescendantFonts", new List<object> { new PdfObject(null, new Dictionary<string, object>
+                        { { "/W", new List<object> { "1", new List<object> { "250", "333" }, "10", "12", "500.5" } } }, null) } }
+                }, null);
+                var widths = new TextState().CreateFontWidths(font).DicCharIndexWidth;
+                Assert.AreEqual(333.0, widths[2]);
+                Assert.AreEqual(500.5, widths[10]);
+                Assert.AreEqual(500.5, widths[12]);
+                Assert.IsFalse(widths.ContainsKey(13));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         // a PDF with a classic xref of the given objects (1 = catalog) and extra trailer entries
         private static byte[] ClassicPdf(string trailer, params string[] objects)
         {

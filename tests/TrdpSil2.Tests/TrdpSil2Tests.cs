@@ -144,6 +144,29 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
         }
 
         [TestMethod]
+        public void Open_DiagnosticsNamingMissingDataSet_LoadsWithoutThatDiagnosticDataSet()
+        {
+            Device device = ReadSample();
+            device.LBus2Config.Diagnostics = new[] { new Diagnostics { DatasetId = 1002 }, new Diagnostics { DatasetId = 4711 } };
+
+            var container = new DeviceContainer(device);
+
+            CollectionAssert.AreEqual(new uint[] { 1002 }, container.DiagnosticDatasets.Select(ds => ds.Id).ToArray());
+        }
+
+        [TestMethod]
+        public void IsChildOf_CycleWithoutSearchedDataSet_ReturnsFalse()
+        {
+            var a = new DataSetContainer(new DataSet { Id = 1001, Name = "A", Elements = new[] { new Element { Name = "b", Type = "1002" } } });
+            var b = new DataSetContainer(new DataSet { Id = 1002, Name = "B", Elements = new[] { new Element { Name = "a", Type = "1001" } } });
+            var c = new DataSetContainer(new DataSet { Id = 1003, Name = "C", Elements = new[] { new Element { Name = "x", Type = "UINT8" } } });
+            var datasets = new System.Collections.Generic.List<DataSetContainer> { a, b, c };
+
+            Assert.IsFalse(DatasetsHelper.IsChildOf(datasets, 1001, 1003));
+            Assert.IsTrue(DatasetsHelper.IsChildOf(datasets, 1001, 1002));
+        }
+
+        [TestMethod]
         public void TelegramReset_AsClearDoes_KeepsOneDestination()
         {
             TelegramContainer telegram = new DeviceContainer(ReadSample()).BusInterfaces[0].Telegrams[0];

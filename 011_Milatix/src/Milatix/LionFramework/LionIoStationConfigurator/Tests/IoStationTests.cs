@@ -158,6 +158,21 @@ namespace Milatix.LionFramework.LionIoStationConfigurator.Tests
         }
 
         [TestMethod]
+        public void QuotationOfAStationWithoutDevicesLeavesOutAccessoryRowsWithoutAccessory()
+        {
+            var quotation = new QuotationRequestViewModel();
+            quotation.Iodb = Station(null, null);
+            quotation.AccessorySelections[0].SelectedAccessory = quotation.AllAccessories[2];
+            quotation.AccessorySelections[0].Quantity = 4;
+            quotation.AccessorySelections.Add(new AccessorySelection { Quantity = 1 });
+
+            string body = EmailBuilder.GenerateHtmlBody(quotation);
+
+            StringAssert.Contains(body, "<li><u>Pos. 10</u> / Part no. - 100201 / <strong>4</strong> units</li>");
+            Assert.IsFalse(body.Contains("Pos. 20"));
+        }
+
+        [TestMethod]
         public void QuotationListsDevicesAndAccessoriesInTheEmail()
         {
             var quotation = new QuotationRequestViewModel();
