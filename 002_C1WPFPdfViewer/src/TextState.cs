@@ -72,7 +72,7 @@ namespace C1.WPF.PdfViewer
 				 // The leading character of the name is dropped and "#20" escapes become spaces
 				 // before matching.
 				 ft = ft.Substring(1).Replace("#20", " ");
-				 string ofr = ft;
+				 string baseFontName = ft;
 				 if (ft.Contains("Bold") || ft.Contains("-Bd") || ft.Contains("Gras"))
 				 {
 					 tb.FontWeight = FontWeights.Bold;
@@ -88,10 +88,10 @@ namespace C1.WPF.PdfViewer
 					 tb.FontStyle = FontStyles.Italic;
 				 }
 				 // Text up to and including '+' is removed, so "ABCDEF+Arial" becomes "Arial".
-				 int commaIndex = ft.IndexOf('+');
-				 if (commaIndex > -1)
+				 int plusIndex = ft.IndexOf('+');
+				 if (plusIndex > -1)
 				 {
-					 ft = ft.Substring(commaIndex + 1);
+					 ft = ft.Substring(plusIndex + 1);
 				 }
 				 string[] strs = ft.Split(',');
 				 string ff = strs[0].Trim();
@@ -106,7 +106,7 @@ namespace C1.WPF.PdfViewer
 				 }
 				 // The family string lists candidates in order: the stripped name, the full
 				 // original name, any matched system family, then the part before the first '-'.
-				 GetEmbeddedFont(ff + "," + ofr + "," + fname + ff.Split('-')[0], tb);
+				 GetEmbeddedFont(ff + "," + baseFontName + "," + fname + ff.Split('-')[0], tb);
 			 }
 		 }
 

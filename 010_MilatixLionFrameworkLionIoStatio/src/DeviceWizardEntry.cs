@@ -104,7 +104,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                         // Counts devices at this level with any digital or relay channel.
                         // Relay-only devices count as digital, so "Digital" can appear with only
                         // "Relay" as its range later.
-                        var aic = _ldd.GetAllDevices().Where(d =>
+                        var digitalOrRelayDeviceCount = _ldd.GetAllDevices().Where(d =>
                         {
                             if (d is IoDevice)
                             {
@@ -143,7 +143,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                             Types.Add("Analog");
                         }
 
-                        if (aic > 0)
+                        if (digitalOrRelayDeviceCount > 0)
                         {
                             Types.Add("Digital");
                         }

@@ -2571,7 +2571,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 
         private void CalculateTiming()
         {
-            double powerSupplyDelay = 0;
+            double lBusDelay = 0;
 
             IEnumerable<DeviceContainer<Device>> ioDeviceContainers = Iodb.DeviceList.Where(d => d.Device is IoDevice);
 
@@ -2649,7 +2649,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
             // Bus time is the larger of the computed transfer time and MaxLBusTime_us, divided by
             // 1000 to give ms. Example: 1.2 × 0.5 × 400 = 240 µs against a maximum of 1000 µs
             // gives 1 ms.
-            powerSupplyDelay = Math.Max(lBusFactor*timePerByte*sumOfBits, maxLBusTime)/1000;
+            lBusDelay = Math.Max(lBusFactor*timePerByte*sumOfBits, maxLBusTime)/1000;
 
             foreach(var deviceContainer in ioDeviceContainers)
             {
@@ -2663,7 +2663,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                     if (device.Io.IoTiming.IoCycleTimeInput > 0)
                     {
                         double ioCycleTime = UnitConverter.GetTimeInMS(device.Io.IoTiming.IoCycleTimeInput, device.Io.IoTiming.Unit);
-                        double ioDeviceTimeInput = cycleTimeAP1 + cycleTimeAP2 + powerSupplyDelay + ioCycleTime;
+                        double ioDeviceTimeInput = cycleTimeAP1 + cycleTimeAP2 + lBusDelay + ioCycleTime;
 
                         deviceContainer.IsInputTimingAvailable = true;
                         deviceContainer.InputTiming = ioDeviceTimeInput;
@@ -2672,7 +2672,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                     if (device.Io.IoTiming.IoCycleTimeOutput > 0)
                     {
                         double ioCycleTime = UnitConverter.GetTimeInMS(device.Io.IoTiming.IoCycleTimeOutput, device.Io.IoTiming.Unit);
-                        double ioDeviceTimeOutput = cycleTimeAP1 + cycleTimeAP2 + powerSupplyDelay + ioCycleTime;
+                        double ioDeviceTimeOutput = cycleTimeAP1 + cycleTimeAP2 + lBusDelay + ioCycleTime;
 
                         deviceContainer.IsOutputTimingAvailable = true;
                         deviceContainer.OutputTiming = ioDeviceTimeOutput;

@@ -91,26 +91,26 @@ namespace Milatix.LionFramework.Data.Tdb
             AppProperties appProperities = ServiceLocator.Instance.Resolve<AppProperties>();
 
             // Update TargetDeviceType 
-            byte[] versionSil0 = null;
-            byte[] versionSil2 = null;
+            byte[] majorVersionBytes = null;
+            byte[] minorVersionBytes = null;
             // A negative key skips the target device type and leaves prefix bytes 0-1 at zero.
             if (this.TargetDeviceType != null && TargetDeviceKey >= 0)
             {
                 if (TargetDeviceKey.Equals(0))
                 {
-                    versionSil0 = System.BitConverter.GetBytes(appProperities.MajorVersionSil0);
-                    versionSil2 = System.BitConverter.GetBytes(appProperities.MinorVersionSil0);
+                    majorVersionBytes = System.BitConverter.GetBytes(appProperities.MajorVersionSil0);
+                    minorVersionBytes = System.BitConverter.GetBytes(appProperities.MinorVersionSil0);
                 }
                 else
                 {
-                    versionSil0 = System.BitConverter.GetBytes(appProperities.MajorVersionSil2);
-                    versionSil2 = System.BitConverter.GetBytes(appProperities.MinorVersionSil2);
+                    majorVersionBytes = System.BitConverter.GetBytes(appProperities.MajorVersionSil2);
+                    minorVersionBytes = System.BitConverter.GetBytes(appProperities.MinorVersionSil2);
                 }
 
 
                 // Only the low byte of each version value is used.
-                this.TargetDeviceType.MajorVersion = versionSil0[0];
-                this.TargetDeviceType.MinorVersion = versionSil2[0];
+                this.TargetDeviceType.MajorVersion = majorVersionBytes[0];
+                this.TargetDeviceType.MinorVersion = minorVersionBytes[0];
 
                 targetDeviceTypeBytes = this.TargetDeviceType.GetBytes(TargetDeviceKey);
                 length += targetDeviceTypeBytes.Length;
@@ -149,8 +149,8 @@ namespace Milatix.LionFramework.Data.Tdb
             {
                 // Prefix layout is byte 0 major, byte 1 minor, bytes 2-3 zero, and bytes 4-7
                 // Sil0CheckSum.
-                result[0] = versionSil0[0];
-                result[1] = versionSil2[0];
+                result[0] = majorVersionBytes[0];
+                result[1] = minorVersionBytes[0];
             }
             byte[] sillcrc = System.BitConverter.GetBytes(this.Sil0CheckSum);
             result[4] = sillcrc[0];

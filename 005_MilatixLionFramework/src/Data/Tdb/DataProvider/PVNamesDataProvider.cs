@@ -20,9 +20,9 @@ namespace Milatix.LionFramework.Data.Tdb.DataProvider
 
       // The reader is disposed when the call returns, so the file handle is released even if
       // deserialization throws.
-      using (var i = new StreamReader(path))
+      using (var reader = new StreamReader(path))
       {
-        return this.Read(i);
+        return this.Read(reader);
       }
     }
 
@@ -33,7 +33,7 @@ namespace Milatix.LionFramework.Data.Tdb.DataProvider
     {
       if (textReader == null)
       {
-        throw new ArgumentNullException("streamReader");
+        throw new ArgumentNullException("textReader");
       }
 
       // Reads as PVMappingNames; input whose root element is not PVMappingNames makes Deserialize
@@ -43,13 +43,13 @@ namespace Milatix.LionFramework.Data.Tdb.DataProvider
     }
 
     /// <summary>The method writes the PVMappingNames instance to a specific path.</summary>
-    /// <param name="device">The PVMappingNames instance to serialize.</param>
+    /// <param name="pvMappingNames">The PVMappingNames instance to serialize.</param>
     /// <param name="path">The filesystem path where to write the file.</param>
-    public void Write(PVMappingNames device, string path)
+    public void Write(PVMappingNames pvMappingNames, string path)
     {
-      if (device == null)
+      if (pvMappingNames == null)
       {
-        throw new ArgumentNullException("device");
+        throw new ArgumentNullException("pvMappingNames");
       }
 
       if (string.IsNullOrEmpty(path))
@@ -59,31 +59,31 @@ namespace Milatix.LionFramework.Data.Tdb.DataProvider
 
       // StreamWriter overwrites any existing file at the path; disposing it flushes the XML, so
       // the file is incomplete until this block exits.
-      using (var i = new StreamWriter(path))
+      using (var writer = new StreamWriter(path))
       {
-        this.Write(device, i);
+        this.Write(pvMappingNames, writer);
       }
     }
 
     /// <summary>The method writes the PVMappingNames instance to a text writer.</summary>
-    /// <param name="device">The PVMappingNames instance to serialize.</param>
+    /// <param name="pvMappingNames">The PVMappingNames instance to serialize.</param>
     /// <param name="textWriter">The TextWriter instance used for writing.</param>
-    public void Write(PVMappingNames device, TextWriter textWriter)
+    public void Write(PVMappingNames pvMappingNames, TextWriter textWriter)
     {
-      if (device == null)
+      if (pvMappingNames == null)
       {
-        throw new ArgumentNullException("device");
+        throw new ArgumentNullException("pvMappingNames");
       }
 
       if (textWriter == null)
       {
-        throw new ArgumentNullException("streamWriter");
+        throw new ArgumentNullException("textWriter");
       }
 
       // Serializes to the caller's writer without flushing or closing it; the caller keeps
       // ownership and must flush.
       var xmlSerializer = new XmlSerializer(typeof(PVMappingNames));
-      xmlSerializer.Serialize(textWriter, device);
+      xmlSerializer.Serialize(textWriter, pvMappingNames);
     }
   }
 }

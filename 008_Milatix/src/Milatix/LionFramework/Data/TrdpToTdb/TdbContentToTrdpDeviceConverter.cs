@@ -233,17 +233,17 @@ namespace Milatix.LionFramework.Data.TrdpToTdb
         /// <summary>
         /// The validity flag maps the same way as for the interface PD parameters.
         /// </summary>
-        private Trdp.PDParameter ConvertTo(Milatix.LionFramework.Data.Tdb.PdParameter tdbMdParameter)
+        private Trdp.PDParameter ConvertTo(Milatix.LionFramework.Data.Tdb.PdParameter tdbPdParameter)
         {
             Trdp.PDParameter trdpPdParameter = new()
             {
-                Callback = tdbMdParameter.Callback ? SwitchTriState.on : SwitchTriState.off,
-                Cycle = tdbMdParameter.Cycle,
-                Marshall = tdbMdParameter.Marshall ? Switch.on : Switch.off,
-                OffsetAddress = tdbMdParameter.OffsetAddress,
-                Redundant = tdbMdParameter.Redundant,
-                Timeout = tdbMdParameter.Timeout,
-                ValidityBehavior = tdbMdParameter.ValidityBehaviour ? ValidityBehavior.keepValueAndSetToInvalid : ValidityBehavior.useZeroValueAndSetToInvalid
+                Callback = tdbPdParameter.Callback ? SwitchTriState.on : SwitchTriState.off,
+                Cycle = tdbPdParameter.Cycle,
+                Marshall = tdbPdParameter.Marshall ? Switch.on : Switch.off,
+                OffsetAddress = tdbPdParameter.OffsetAddress,
+                Redundant = tdbPdParameter.Redundant,
+                Timeout = tdbPdParameter.Timeout,
+                ValidityBehavior = tdbPdParameter.ValidityBehaviour ? ValidityBehavior.keepValueAndSetToInvalid : ValidityBehavior.useZeroValueAndSetToInvalid
 
             };
             return trdpPdParameter;
