@@ -64,10 +64,10 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                     }
                     else
                     {
-                        T completed = GetFirstChildByType<T>(child);
-                        if (completed != null)
+                        T descendant = GetFirstChildByType<T>(child);
+                        if (descendant != null)
                         {
-                            return completed;
+                            return descendant;
                         }
                     }
                 }

@@ -99,13 +99,13 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                     foreach (var device in line.Devices)
                     {
                         // Guards against CounterPS being 0, which would give index -1.
-                        int index2 = CounterPS == 0 ? CounterPS : CounterPS - 1;
+                        int powerGroupIndex = CounterPS == 0 ? CounterPS : CounterPS - 1;
                         if (device.Device is IoDevice)
                         {
                             // Each I/O device is assigned to the most recent supply to its left.
                             // For example, with the start supply, then A, then supply S2, then B,
                             // A goes to group 0 and B goes to group 1.
-                            powerConsumptions[index2].DevicesOnPowerSupply.Add(device);
+                            powerConsumptions[powerGroupIndex].DevicesOnPowerSupply.Add(device);
                         }
                         else
                         {

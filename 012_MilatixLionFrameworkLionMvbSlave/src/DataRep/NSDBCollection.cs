@@ -268,14 +268,14 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
             if (rs.Condition != ResultCondition.Error)
             {
                 // Abfangen bzw. Ausgabe wenn ein Problem bzgl. der PortContainer Dirty festgestellt wird.
-                var achres = rs.Results.Where(r => r is Result_NSDB_Load &&
+                var sdtv2Warnings = rs.Results.Where(r => r is Result_NSDB_Load &&
                     r.Condition == ResultCondition.Warning &&
                     ((Result_NSDB_Load)r).Reason == ResultReason_NSDB_Load.SDTv2ConfigDirty).ToList();
 
-                if (achres.Any())
+                if (sdtv2Warnings.Any())
                 {
-                    var rfres = achres.FirstOrDefault();
-                    MessageBox.Show(rfres.ResultDescription, "SDTv2 configurations are incorrect", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    var firstWarning = sdtv2Warnings.FirstOrDefault();
+                    MessageBox.Show(firstWarning.ResultDescription, "SDTv2 configurations are incorrect", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 else
                 {
@@ -1461,9 +1461,9 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
             }
 
 
-            var noi = reader.NextBytes((int)(posNextRecord - reader.Position));
+            var nameBytes = reader.NextBytes((int)(posNextRecord - reader.Position));
 
-            if (!SigRec.AddNames(noi))
+            if (!SigRec.AddNames(nameBytes))
             {
                 var res = new Result_NSDB_Load(ResultCondition.Error, ResultReason_NSDB_Load.RecordSignalWrongNameRef);
                 res.RecType = NSDBRecordType.SignalsRecord;

@@ -418,16 +418,16 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content {
 		public void AddBusInterface(Milatix.LionFramework.Data.Trdp.BusInterface busInterface) {
 			// NetworkId must be unique within the device; a duplicate is reported and nothing is
 			// added.
-			var tmpBusInterface	= DeviceContainer.BusInterfaces.FirstOrDefault(x => x.NetworkId == busInterface.NetworkId);
-			if (tmpBusInterface == null) {
+			var existingBusInterface	= DeviceContainer.BusInterfaces.FirstOrDefault(x => x.NetworkId == busInterface.NetworkId);
+			if (existingBusInterface == null) {
 				// Create the new businterface cointainer with the businterface and telegrams
-				var tmptmpBusInterface	= new BusInterfaceContainer(busInterface);
+				var newBusInterface	= new BusInterfaceContainer(busInterface);
 
 				// add to model
-				DeviceContainer.AddBusInterface(tmptmpBusInterface);
+				DeviceContainer.AddBusInterface(newBusInterface);
 
 				// select it
-				SelectedBusInterface	= tmptmpBusInterface;
+				SelectedBusInterface	= newBusInterface;
 				var msg = String.Format(@"Businterface with networkId {0} added successfully", busInterface.NetworkId);
 				Inform(ResultCondition.Success, msg, true);
 			} else {

@@ -179,42 +179,41 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container {
             if (ioDevice.Io == null)
                 return false;
            
-            var canLdfCompareInfo = new LBus2DeviceContainer(new LBus2Device { DeviceID = moduleId, Slot = slot, Parameter = parameter });
-            canLdfCompareInfo.Name = ioDevice.Name;
-            canLdfCompareInfo.ImagePath = ioDevice.Image;
-            canLdfCompareInfo.IsSdtModule = (int)ioDevice.SafetyLevel != 0;
-            canLdfCompareInfo.Category = ioDevice.Category;
+            var lbus2Device = new LBus2DeviceContainer(new LBus2Device { DeviceID = moduleId, Slot = slot, Parameter = parameter });
+            lbus2Device.Name = ioDevice.Name;
+            lbus2Device.ImagePath = ioDevice.Image;
+            lbus2Device.IsSdtModule = (int)ioDevice.SafetyLevel != 0;
+            lbus2Device.Category = ioDevice.Category;
 
-            IoModuleHelper.UpdateIoModuleConfigDataStructure(ioDevice, canLdfCompareInfo);
+            IoModuleHelper.UpdateIoModuleConfigDataStructure(ioDevice, lbus2Device);
 
             // Add filter constant bytes if necessary.
-            if (canLdfCompareInfo.IsExistFilterConfigData)
+            if (lbus2Device.IsExistFilterConfigData)
             {
                 var parameterBytes = new byte[16];
                 // A module without stored parameters (IODB import, a file without them) starts from zero bytes.
-                if (canLdfCompareInfo.Parameter != null)
-                    EAModuleHelper.ConvertString2Param(canLdfCompareInfo.Parameter, ref parameterBytes);
+                if (lbus2Device.Parameter != null)
+                    EAModuleHelper.ConvertString2Param(lbus2Device.Parameter, ref parameterBytes);
 
-                var temp = EAModuleHelper.ConvertParam2String(parameterBytes);
                 var updatedParameterBytes = EAModuleHelper.ReplaceFilterConstantBytes(parameterBytes);
 
                 if (EAModuleHelper.ConvertParam2String(parameterBytes) != EAModuleHelper.ConvertParam2String(updatedParameterBytes))
-                    canLdfCompareInfo.Parameter = EAModuleHelper.ConvertParam2String(updatedParameterBytes);
+                    lbus2Device.Parameter = EAModuleHelper.ConvertParam2String(updatedParameterBytes);
             }
 
             // The configuration data structure is committed before UpdateIoModuleDataStructure
             // runs. It is committed again afterwards, so the container starts out clean before it
             // is added.
-            canLdfCompareInfo.ApplyChanges();
+            lbus2Device.ApplyChanges();
 
-            IoModuleHelper.UpdateIoModuleDataStructure(ioDevice, canLdfCompareInfo);
+            IoModuleHelper.UpdateIoModuleDataStructure(ioDevice, lbus2Device);
 
             if (!tdType.Equals((TargetDevice)(-1)))
                 LoadSingleModuleInfoLBus2DeviceFromLDD(ioDevice, moduleId);
 
-            canLdfCompareInfo.ApplyChanges();
+            lbus2Device.ApplyChanges();
 
-            AddLBus2Device(canLdfCompareInfo);
+            AddLBus2Device(lbus2Device);
 
             return true;
         }

@@ -698,15 +698,15 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 
     public void OnNavigatedTo(NavigationContext navigationContext)
     {
-      string deepset;
-      // Checks the dataset nesting against a limit of 5; deepset names the deepest path found.
-      int depth = DatasetsHelper.DetermineDepth(DeviceContainer.DataSets.ToList(), 5, out deepset);
+      string deepestPath;
+      // Checks the dataset nesting against a limit of 5; deepestPath names the deepest path found.
+      int depth = DatasetsHelper.DetermineDepth(DeviceContainer.DataSets.ToList(), 5, out deepestPath);
       // Earlier results are cleared on every navigation, so the warning lists only the current
       // state.
       Results.Clear();
       if (depth > 5)
       {
-        Inform(ResultCondition.Warning, "Dataset depth > 5 [" + deepset + "]", true);
+        Inform(ResultCondition.Warning, "Dataset depth > 5 [" + deepestPath + "]", true);
       }
     }
   }

@@ -35,14 +35,14 @@ namespace Milatix.LionFramework.Data.DataProviders
         public T Read<T>(string filename)
         {
             var serializer = new XmlSerializer(typeof(T));
-            T wired;
+            T result;
             using (var filestream = new FileStream(filename, FileMode.Open, FileAccess.Read))
             using (var reader = XmlReader.Create(filestream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }))
             {
-                wired = (T)serializer.Deserialize(reader);
+                result = (T)serializer.Deserialize(reader);
             }
 
-            return wired;
+            return result;
         }
 
         public List<Accessory> GetAllAccessories()
