@@ -707,7 +707,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
                 res.PosOffset = sig_descr.SigOffset;
                 // The error value packs the type into the bits above bit 16 and the length into
                 // the low bits. For example, type 3 with length 8 gives 3 << 16 + 8 = 196616.
-                res.ErrValue = (sig_descr.SigType << SumNSDBNumberMax) + sig_descr.SigLen;
+                res.ErrValue = (sig_descr.SigType << 16) + sig_descr.SigLen;
                 rs.Add(res);
                 return;
             }
@@ -758,7 +758,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
                 var res = new Result_NSDB_Load(ResultCondition.Error, ResultReason_NSDB_Load.UnknownDataType);
                 res.RecType = NSDBRecordType.PVNamesRecord;
                 res.PosOffset = pvn_descr.pvoff;
-                res.ErrValue = (pvn_descr.pvtyp << SumNSDBNumberMax) + pvn_descr.pvlen;
+                res.ErrValue = (pvn_descr.pvtyp << 16) + pvn_descr.pvlen;
                 rs.Add(res);
                 return;
             }
@@ -1231,10 +1231,9 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
 
             for (var i_ss = 0; i_ss < NSDBPVNamesRecord.SubStationNumberMax; i_ss++)
             {
-                // The configuration blocks are read with a length of SumNSDBNumberMax (16) bytes,
-                // while the writer uses KonfigDataBytelen. Both lengths have to match, or the
-                // following fields will be misaligned.
-                var value = reader.NextBytes(SumNSDBNumberMax);
+                // The configuration blocks are read with KonfigDataBytelen bytes, as the writer
+                // writes them.
+                var value = reader.NextBytes(NSDBPVNamesRecord.SubStationRec.KonfigDataBytelen);
                 if (i_ss < nCountLBus2Device)
                     PVNamesRec.SubStationList[i_ss].KonfigData = value;
             }

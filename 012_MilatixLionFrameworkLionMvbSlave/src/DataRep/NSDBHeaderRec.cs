@@ -3,7 +3,7 @@ using System;
 namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
 {
   /// <summary>
-  /// Header record; bytes 0..13 carry the fields below, the two 32-byte strings make up the
+  /// Header record; bytes 0..13 carry the fields below, the two 16-byte strings make up the
   /// extended length.
   /// </summary>
   public class NSDBHeaderRec
