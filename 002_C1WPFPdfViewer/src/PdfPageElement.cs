@@ -1054,8 +1054,7 @@ namespace C1.WPF.PdfViewer
                 path.Stroke = _gState.Stroke;
                 foreach (double v in _gState.StrokeDashArray)
                 {
-                    var vv = (double)v;
-                    path.StrokeDashArray.Add(vv);
+                    path.StrokeDashArray.Add(v);
 
                 }
                 path.StrokeDashOffset = _gState.StrokeDashOffset;

@@ -289,8 +289,7 @@ namespace C1.WPF.PdfViewer
 		{
 			// This is a shallow copy, so the clone shares the FontWidths dictionary and the
 			// embedded font cache with the original.
-			TextState clone = (TextState)this.MemberwiseClone();
-			return clone;
+			return (TextState)this.MemberwiseClone();
 		}
 
 		/// <summary>

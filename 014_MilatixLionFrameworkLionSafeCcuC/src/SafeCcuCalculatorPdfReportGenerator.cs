@@ -31,7 +31,6 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
             // All images are loaded from the Images folder shipped next to the module's assembly.
             // A missing file only fails later, during rendering.
             imageSource = Path.Combine(imageSource, "Images") + Path.DirectorySeparatorChar;
-            string path = imageSource;
 
 
             // Create a Report Document.
@@ -56,10 +55,10 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
             sectionFirst.PageSetup.BottomMargin = 70;
 
             // Add a first Page to the Document.
-            CreateFirstPage(path, sectionFirst);
+            CreateFirstPage(imageSource, sectionFirst);
 
             // Add the I/O configuration pages
-            InitIodbPages(iodbFilename, path, sectionMiddleman);
+            InitIodbPages(iodbFilename, imageSource, sectionMiddleman);
 
             // Add the General Information
             CreateGeneralInformation(iodb, sectionMiddleman);
@@ -71,7 +70,7 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
             CreateIoStationComposition(iodb, LineInfos, sectionMiddleman);
 
             // Add a last Page to the Document.
-            CreateLastPage(path, sectionLast);
+            CreateLastPage(imageSource, sectionLast);
 
             // Create Document
             PdfDocumentRenderer pdfRenderer = new PdfDocumentRenderer(true);
@@ -178,7 +177,7 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
             headerMarkStyle.Font.Name = "Arial";
             headerMarkStyle.Font.Size = "28pt";
             // This is the same RGB green used for the header bar of the content pages.
-            headerMarkStyle.Font.Color = new Color(Convert.ToByte(118), Convert.ToByte(176), Convert.ToByte(67));
+            headerMarkStyle.Font.Color = new Color(118, 176, 67);
             headerMarkStyle.Font.Bold = true;
 
             // Get the predefined style strings.
@@ -818,7 +817,7 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 
             // The same RGB green is set on the table, columns, row and cells so the bar stays
             // solid, whichever level the renderer applies.
-            headerTable.Shading.Color = new Color(Convert.ToByte(118), Convert.ToByte(176), Convert.ToByte(67));
+            headerTable.Shading.Color = new Color(118, 176, 67);
             headerTable.Style = "Table";
             headerTable.Format.LeftIndent = 0;
             headerTable.Borders.Visible = false;
@@ -830,20 +829,20 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
             headerTable.Rows.LeftIndent = "-2.7cm";
 
             headerTable.AddColumn("18.8cm").Format.Alignment = ParagraphAlignment.Right;
-            headerTable.Columns[0].Shading.Color = new Color(Convert.ToByte(118), Convert.ToByte(176), Convert.ToByte(67));
+            headerTable.Columns[0].Shading.Color = new Color(118, 176, 67);
             headerTable.AddColumn("2.2cm").Format.Alignment = ParagraphAlignment.Right;
-            headerTable.Columns[1].Shading.Color = new Color(Convert.ToByte(118), Convert.ToByte(176), Convert.ToByte(67));
+            headerTable.Columns[1].Shading.Color = new Color(118, 176, 67);
 
 
             Row row1 = headerTable.AddRow();
-            row1.Shading.Color = new Color(Convert.ToByte(118), Convert.ToByte(176), Convert.ToByte(67));
+            row1.Shading.Color = new Color(118, 176, 67);
             row1.Height = "0.9cm";
             row1.VerticalAlignment = VerticalAlignment.Center;
 
             var paragraph3 = row1.Cells[0].AddParagraph();
 
-            row1.Cells[0].Shading.Color = new Color(Convert.ToByte(118), Convert.ToByte(176), Convert.ToByte(67));
-            row1.Cells[1].Shading.Color = new Color(Convert.ToByte(118), Convert.ToByte(176), Convert.ToByte(67));
+            row1.Cells[0].Shading.Color = new Color(118, 176, 67);
+            row1.Cells[1].Shading.Color = new Color(118, 176, 67);
 
             paragraph3.Format.Alignment = ParagraphAlignment.Right;
             paragraph3.Style = "HeaderText";

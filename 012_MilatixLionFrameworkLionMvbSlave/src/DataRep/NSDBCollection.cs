@@ -1551,7 +1551,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
             // For device IDs 900 and 901, the diagnosis lengths come from the summed data areas
             // and the last argument is true. All other devices use the DED and DAD lengths from
             // the timing data.
-            if (ioDevice.Id.Equals(Convert.ToString(900)) || ioDevice.Id.Equals(Convert.ToString(901)))
+            if (ioDevice.Id.Equals("900") || ioDevice.Id.Equals("901"))
                 lengthDescr = new EALengthDescr((ushort)(nInByte / 8), (ushort)(nInBit / 8), nInDiag, (ushort)(nOutByte / 8), (ushort)(nOutBit / 8), nOutDiag, true);
             else
                 lengthDescr = new EALengthDescr((ushort)(nInByte / 8), (ushort)(nInBit / 8), (ushort)ioDevice.Io.IoTiming.DEDLength, (ushort)(nOutByte / 8), (ushort)(nOutBit / 8), (ushort)ioDevice.Io.IoTiming.DADLength, false);

@@ -96,8 +96,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
     /// </summary>
     public long Seek(long offset, SeekOrigin origin)
     {
-      long pos = bw.BaseStream.Seek(offset, origin);
-      return pos;
+      return bw.BaseStream.Seek(offset, origin);
     }
     #endregion
     #region WriteBytes
@@ -109,7 +108,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
 
     public void WriteUI8(byte b)
     {
-      Write(new byte[] { (byte)b });
+      Write(new byte[] { b });
     }
 
     public void WriteUI16(UInt16 val)
@@ -177,7 +176,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
       MemoryStream ms = (MemoryStream)bw.BaseStream;
       pos_curr = ms.Position;
       ms.Seek(offset, SeekOrigin.Begin);
-      for (UInt32 i = 0; (UInt32)i < length; i++)
+      for (UInt32 i = 0; i < length; i++)
       {
         int c = ms.ReadByte();
         crc ^= (uint)c << 24;

@@ -96,7 +96,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Results
                     Result_Port_PortItem resX = (Result_Port_PortItem)res;
                     // Positions are printed as bit position:bit length, for example 8:16.
                     resText = resText + "Port" + resX.Port_Ref.Address.ToString() + ": " + resX.Port_Ref.Type.ToString() + " " + resX.Port_BitPosition.ToString() + ":" + resX.Port_BitLength.ToString();
-                    resText = resText + " Item: " + resX.Item_Ref.Nature().ToString() + "/" + resX.Item_Ref.ItemType.ToString() + " " + resX.Item_BitPosition.ToString() + ":" + resX.Item_BitLength.ToString();
+                    resText = resText + " Item: " + resX.Item_Ref.Nature() + "/" + resX.Item_Ref.ItemType.ToString() + " " + resX.Item_BitPosition.ToString() + ":" + resX.Item_BitLength.ToString();
                 }
                 else if (rType == typeof(Result_Port_ItemItem))
                 {

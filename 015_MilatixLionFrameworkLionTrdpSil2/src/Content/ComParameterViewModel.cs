@@ -331,8 +331,8 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
             // Any change in the binding error count has to re-query Add and Update, or the buttons
             // would keep a stale enabled state.
             base.OnErrorCounterUpdate(value);
-            ((RelayCommand<object>)(RelayCommand)this.AddCommand).RaiseCanExecuteChanged(null);
-            ((RelayCommand<object>)(RelayCommand)this.UpdateCommand).RaiseCanExecuteChanged(null);
+            ((RelayCommand)this.AddCommand).RaiseCanExecuteChanged(null);
+            ((RelayCommand)this.UpdateCommand).RaiseCanExecuteChanged(null);
         }
 
         /// <summary>

@@ -1294,7 +1294,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                     if ((SourceContainer != null || DestinationContainer != null) && SDT != null)
                     {
                         // NRX_safe is a byte (0 to 255), so only values from 129 to 255 fail.
-                        if ((SDT.NrxSafe > Convert.ToByte(128)) && IsSdtSelected)
+                        if ((SDT.NrxSafe > 128) && IsSdtSelected)
                         {
                             errorMessage = "SDT's NRX_safe have to be between 0 and 128.";
                             IsNrxSafeValid = false;

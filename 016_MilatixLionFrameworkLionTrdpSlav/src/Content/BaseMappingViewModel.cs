@@ -51,7 +51,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 			#region check if it's possible to add to overgiven mapping
 
 			//list all overlapping io-data
-			List<LBus2DeviceDataItem> luds = ldv.Where(x => x.IsInBitRange((UInt16)ioOffset)).ToList();
+			List<LBus2DeviceDataItem> luds = ldv.Where(x => x.IsInBitRange(ioOffset)).ToList();
 
 			//test if the whole range of the type-bitlength is inside the port
 			for (UInt16 i = ioOffset; i < ioOffset + elementContainer.Type.RelevantBitLength; i++)

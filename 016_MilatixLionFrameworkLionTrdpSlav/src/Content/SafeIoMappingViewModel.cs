@@ -910,7 +910,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
         #endregion
         private void RecreateElementList()
         {
-            UInt32 arrayindex = UInt32.Parse("1");
+            UInt32 arrayindex = 1;
             if (DataSetContainer != null && _deviceContainer != null)
             {
                 // The tree needs both the dataset and the device. If either is missing, the tree

@@ -540,13 +540,11 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 				// SDT can be offered only for a PD telegram on a SlaveA device whose data set is
 				// not the diagnostic data set. With no diagnostic data set, any data set
 				// qualifies.
-				var enabled =
+				return
 					CanEnableSdt &&
 					DeviceContainer.TargetDevice.Type == Data.Trdp.TargetDevice.SlaveA &&
 					(DeviceContainer.DiagnosticDataset == null ||
 					(DeviceContainer.DiagnosticDataset != null && TelegramContainer.DataSetId != DeviceContainer.DiagnosticDataset.Id));
-
-				return enabled;
 			}
 		}
 
@@ -1624,7 +1622,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 					// NRX_safe is a byte, so values 129 to 255 are the ones rejected.
 					if ((this.SourceContainer != null || this.DestinationContainer != null) &&
 					    this.SDT != null &&
-					    (this.SDT.NrxSafe > Convert.ToByte(128)) &&
+					    (this.SDT.NrxSafe > 128) &&
 					    this.IsSdtSelected)
 					{
 						error = "SDT's NRX_safe have to be between 0 and 128.";

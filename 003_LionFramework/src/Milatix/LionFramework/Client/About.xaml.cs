@@ -100,9 +100,8 @@ namespace Milatix.LionFramework.Client
         /// </summary>
         private void Hyperlink_RequestNavigateMail(object sender, RequestNavigateEventArgs e)
         {
-            var destinationurl = CompanyMailTo;
             // The shell passes the mailto: URI to the registered mail handler.
-            Process.Start(new ProcessStartInfo(destinationurl));
+            Process.Start(new ProcessStartInfo(CompanyMailTo));
         }
     }
 }

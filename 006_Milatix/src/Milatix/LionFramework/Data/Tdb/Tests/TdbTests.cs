@@ -768,7 +768,7 @@ namespace Milatix.LionFramework.Data.Tdb.Tests
             string t = "CP";
             // Each ComParameter entry is 8 bytes: Id 4, QualityOfService 1, TimeToLive 1, Retries
             // 2. Two entries give Length 16 and 20 bytes with the header.
-            int l = (int)(16);
+            int l = 16;
 
             Encoding.ASCII.GetBytes(t).CopyTo(compare, 0);
             BitConverter.GetBytes((UInt16)l).CopyTo(compare, 2);
