@@ -1351,7 +1351,7 @@ namespace C1.WPF.PdfViewer
                     double dx = width / 1000;
                     dxTotal /= 1000;
                     textblock.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                    double actualWidth = textblock.DesiredSize.Width / 1000;
+                    double actualWidth = textblock.DesiredSize.Width / TextState.FontFactor;
                     actualWidth = actualWidth == 0 ? dx : actualWidth;
                     var m = ((MatrixTransform)textblock.RenderTransform).Matrix;
                     if (double.IsNaN(dxTotal))
@@ -1386,7 +1386,7 @@ namespace C1.WPF.PdfViewer
                 if (_tState.IsVerticalEncoding())
                 {
                     _textBlock.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                    _tState.Offset +=_textBlock.DesiredSize.Height / 1000;
+                    _tState.Offset +=_textBlock.DesiredSize.Height / TextState.FontFactor;
                 }
                 else
                 {
@@ -1399,7 +1399,7 @@ namespace C1.WPF.PdfViewer
                     if (width == -1)
                     {
                         _textBlock.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                        _tState.Offset += _textBlock.DesiredSize.Width / 1000;
+                        _tState.Offset += _textBlock.DesiredSize.Width / TextState.FontFactor;
                     }
                 }
                 _textBlock = null;
@@ -1469,7 +1469,7 @@ namespace C1.WPF.PdfViewer
                 else if (_tState.Tc > 0.01)
                 {
                     //P208 ,figure32 ,Character spacing 
-                    double actualwidth = _textBlock.DesiredSize.Width / 1000;
+                    double actualwidth = _textBlock.DesiredSize.Width / TextState.FontFactor;
                     _textBlock.Inlines.Clear();
 
                     double percentile = 100 * _tState.Tc / actualwidth;
