@@ -1,9 +1,8 @@
 namespace Milatix.LionFramework.LionIoStationConfigurator
 {
     /// <summary>
-    /// Limits of an IO station that IodbConstraintValidator and the device wizard check against.
-    /// The sources name no values; these were chosen once here and are the only place to change
-    /// them.
+    /// Limits of an IO station that IodbConstraintValidator and the device wizard check against;
+    /// this is the only place to change them.
     /// </summary>
     public static class ValidationRules
     {

@@ -1,5 +1,6 @@
-// 016 edits the same TRDP entities as 015 and uses 015's containers where they fit unchanged
-// (DESIGN.md: TRDP twins). These aliases make them visible under their plain names in every file.
+// The TRDP slave configurator edits the same TRDP entities as the TRDP SIL2 slave configurator and
+// uses its containers where they fit unchanged. These aliases make them visible under their plain
+// names in every file.
 global using TdbDataType = Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container.TdbDataType;
 global using TdbDataTypeCollection = Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container.TdbDataTypeCollection;
 global using ComParameterContainer = Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container.ComParameterContainer;

@@ -1,7 +1,7 @@
 // Stand-in for the Outlook interop assembly (Microsoft.Office.Interop.Outlook, part of a COM host
 // program that is not served as a package). It holds only the members the IO station configurator
 // calls to prepare a quotation e-mail, so that code compiles; it has no behaviour of its own. Its
-// interfaces have no COM identity: to reach Outlook on Windows, 010 is built against the real one.
+// interfaces have no COM identity: to reach Outlook on Windows, the IO station configurator is built against the real one.
 namespace Microsoft.Office.Interop.Outlook
 {
     public enum OlItemType

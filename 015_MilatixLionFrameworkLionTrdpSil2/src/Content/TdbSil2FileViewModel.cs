@@ -460,7 +460,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
         }
 
         /// <summary>
-        /// Applies all edits to the device and writes it as TDB through the 008 converter.
+        /// Applies all edits to the device and writes it as TDB through the TRDP to TDB converter.
         /// </summary>
         public static void ExportTdb(DeviceContainer device, string path)
         {

@@ -6,7 +6,7 @@ using System.Linq;
 namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
 {
     /// <summary>
-    /// Contains the dataset with subelements. 016 copy of 015's DataSetContainer: its Elements hold 016's ElementContainer.
+    /// Contains the dataset with subelements. A copy of the TRDP SIL2 configurator's DataSetContainer whose Elements hold this module's ElementContainer.
     /// </summary>
     public class DataSetContainer : EntityContainerBase<DataSet>
     {

@@ -9,7 +9,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
     /// <summary>
     /// One I/O module on the L-Bus: slot, device id and 16-byte parameter string come from the
     /// file; name, image, I/O items and filter constants are filled from the LDD catalogue
-    /// (Helper.IoModuleHelper) and are not stored. The file (and 008's TDB converter) holds the
+    /// (Helper.IoModuleHelper) and are not stored. The file (and the TRDP to TDB converter) holds the
     /// parameter packed, "0x0301…"; Parameter holds it as EAModuleHelper writes it, " 0x03 0x01 …".
     /// </summary>
     public class LBus2DeviceContainer : EntityContainerBase<LBus2Device>

@@ -8,7 +8,7 @@ using System.Linq;
 namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
 {
     /// <summary>
-    /// A class for additions to model the Telegram entity. 016 copy of 015's TelegramContainer: it uses 016's Directions.
+    /// A class for additions to model the Telegram entity. A copy of the TRDP SIL2 configurator's TelegramContainer that uses this module's Directions.
     /// </summary>
     public class TelegramContainer : EntityContainerBase<Telegram>
     {

@@ -6,7 +6,7 @@ using Milatix.LionFramework.LionTrdpSlaveConfigurator.Container;
 namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 {
     /// <summary>
-    /// Writes a device as binary TDB file: all edits are applied to the device, the 008 converter
+    /// Writes a device as binary TDB file: all edits are applied to the device, the TRDP to TDB converter
     /// builds the TDB content and the TDB data provider writes it.
     /// </summary>
     public static class TdbExportHandler
