@@ -1058,7 +1058,7 @@ namespace C1.WPF.PdfViewer
 
                 }
                 path.StrokeDashOffset = _gState.StrokeDashOffset;
-                // Avoid dashed lines showing no dashes because they are too thin, 1/ScaleTrasform
+                // Avoid dashed lines showing no dashes because they are too thin, 1/ScaleTransform
                 Matrix m = ((MatrixTransform)path.RenderTransform).Matrix;
                 var matScaleX = Math.Sqrt(m.M11 * m.M11 + m.M12 * m.M12);
                 path.StrokeThickness = Math.Max(1 / matScaleX, _gState.StrokeThickness);
