@@ -49,7 +49,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
             double weight = 0;
             double systemPowerConsumption = 0;
             // Current budget of the most recent supply placed inside a line. Devices after the
-            // first supply draw from this, not from the start supply's budget. It is not reset per
+            // first supply draw from this, not from the start supply's budget. It is reset per
             // line.
             double systemCurrentMax = 0;
             CounterPS_InSystem = 0;
@@ -58,6 +58,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
             foreach (var line in iodb.Lines)
             {
                 current = 0;
+                systemCurrentMax = 0;
                 length = 0;
                 power = 0;
                 double maxLineHeight = 0;
@@ -106,6 +107,19 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                             // For example, with the start supply, then A, then supply S2, then B,
                             // A goes to group 0 and B goes to group 1.
                             powerConsumptions[powerGroupIndex].DevicesOnPowerSupply.Add(device);
+                            // Checked in slot order, so an empty slot only affects the devices to
+                            // its right. Group 0 draws from the start supply's remaining current,
+                            // after the coupler has already been subtracted; a later group draws
+                            // from systemCurrentMax, which holds its own supply's budget until the
+                            // next supply.
+                            if (powerGroupIndex == 0)
+                            {
+                                ValidateDevice(device, ref invalidateFollowing, ref devicePower, ref current, ref deviceCount, ref lineDeviceCount, ref length, ref maxLineHeight, ref maxLineDepth, ref weightInKgLine, ref powerConsumptions);
+                            }
+                            else
+                            {
+                                ValidateDevice(device, ref invalidateFollowing, ref devicePower, ref systemCurrentMax, ref deviceCount, ref lineDeviceCount, ref length, ref maxLineHeight, ref maxLineDepth, ref weightInKgLine, ref powerConsumptions);
+                            }
                         }
                         else
                         {
@@ -121,26 +135,13 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                         }
                     }
 
-                    // Devices are validated per supply group, after all groups exist, so each
-                    // group's current check uses only its own supply's budget.
+                    // Each group's power is added up after all groups exist.
                     for (var i = 0; i < powerConsumptions.Count; i++)
                     {
                         devicePower = 0;
                         foreach (var deviceContainer in powerConsumptions[i].DevicesOnPowerSupply)
                         {
-                            if (i == 0)
-                            {
-                                // Group 0 draws from the start supply's remaining current, after
-                                // the coupler has already been subtracted.
-                                ValidateDevice(deviceContainer, ref invalidateFollowing, ref devicePower, ref current, ref deviceCount, ref lineDeviceCount, ref length, ref maxLineHeight, ref maxLineDepth, ref weightInKgLine, ref powerConsumptions);
-                            }
-                            else
-                            {
-                                // All later groups share systemCurrentMax. That value is
-                                // overwritten by each new supply, so it holds the last mid-line
-                                // supply's rating minus what the devices have drawn.
-                                ValidateDevice(deviceContainer, ref invalidateFollowing, ref devicePower, ref systemCurrentMax, ref deviceCount, ref lineDeviceCount, ref length, ref maxLineHeight, ref maxLineDepth, ref weightInKgLine, ref powerConsumptions);
-                            }
+                            devicePower += UnitConverter.GetPowerInWatt(deviceContainer.Device.General.PowerConsumption.MaxPower, PowerUnit.Watt);
                         }
 
                         power += devicePower;
@@ -188,7 +189,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                     if (line.EndCoupler != null)
                     {
                         power += devicePower;
-                        if (line.StartPowerSupply != null)
+                        if (CounterPS > 0)
                         {
                             // The end coupler's power is added to the last supply group of this
                             // line.

@@ -243,12 +243,11 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
         /// <param name="obj"></param>
         public void OnCalculatingOrderQuantity(object obj)
         {
-            // OrderQuantity is left unchanged when NumberStations is 1 or less, so going back to 1
-            // does not undo an earlier multiplication; with Quantity 3 and 4 stations it becomes
-            // 12.
+            // OrderQuantity is left unchanged when NumberStations is 0 or less; with Quantity 3
+            // and 4 stations it becomes 12, and going back to 1 station gives 3 again.
             foreach (var newContainer in EmailIodbInfo)
             {
-                if (NumberStations > 1)
+                if (NumberStations > 0)
                 {
                     newContainer.OrderQuantity = newContainer.Quantity * NumberStations;
                 }
@@ -259,10 +258,8 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
         {
             int id = 1;
 
-            // One line per distinct device Id, but the count is taken by OrderNumber, so devices
-            // with different Ids and the same order number each get a line showing the combined
-            // count.
-            foreach (var device in Iodb.DeviceList.DistinctBy(d => d.Device.Id))
+            // One line per order number, with the count of devices that carry it.
+            foreach (var device in Iodb.DeviceList.DistinctBy(d => d.Device.OrderNumber))
             {
                 int quantity = Iodb.DeviceList.Where(d => d.Device.OrderNumber == device.Device.OrderNumber).Count();
                 

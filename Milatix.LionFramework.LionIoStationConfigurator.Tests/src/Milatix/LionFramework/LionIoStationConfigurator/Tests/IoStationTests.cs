@@ -105,6 +105,42 @@ namespace Milatix.LionFramework.LionIoStationConfigurator.Tests
 
             Assert.IsTrue(iodb.Lines[0].Devices.All(d => d.Errors.Single() == ValidationErrors.ErrorCodes.DeviceMissing));
             Assert.IsFalse(iodb.Lines[0].StartPowerSupply.Errors.Any());
+
+            // So is the next line, whose end coupler is checked all the same.
+            iodb.Lines[1].StartPowerSupply = new DeviceContainer<Device>(Catalogue("LIO-PS-24-2"));
+            iodb.Lines[1].EndCoupler = new DeviceContainer<Device>(Catalogue("LIO-LC-300"));
+            Validate(iodb, out weight, out power);
+            Assert.AreEqual(ValidationErrors.ErrorCodes.DeviceMissing, iodb.Lines[1].EndCoupler.Errors.Single());
+
+            // An empty slot (a device gone from the catalogue) misses only the devices to its right.
+            iodb = Station("LIO-PS-24-2", "LIO-BC-MVB-102", "LIO-DI16-24", "LIO-DO16-24", "LIO-DI8-110");
+            iodb.Lines[0].Devices[1].Device = null;
+            Validate(iodb, out weight, out power);
+            Assert.IsFalse(iodb.Lines[0].Devices[0].Errors.Any());
+            Assert.AreEqual(ValidationErrors.ErrorCodes.DeviceMissing, iodb.Lines[0].Devices[2].Errors.Single());
+        }
+
+        [TestMethod]
+        public void EachSupplyFeedsTheDevicesUpToTheNextSupplyOfItsLine()
+        {
+            // A 5 A and then a 2 A supply inside the line, each feeding nine 0.12 A modules.
+            var devices = new[] { "LIO-PS-24-5" }.Concat(Enumerable.Repeat("LIO-AO4-I", 9)).Concat(new[] { "LIO-PS-24-2" }).Concat(Enumerable.Repeat("LIO-AO4-I", 9));
+            IodbContainer iodb = Station("LIO-PS-24-2", "LIO-BC-MVB-102", devices.ToArray());
+            double weight, power;
+            Validate(iodb, out weight, out power);
+            Assert.IsFalse(iodb.DeviceList.Any(d => d.Errors.Contains(ValidationErrors.ErrorCodes.InsufficientCurrent)));
+
+            // The second line has no supply inside, so its end coupler draws on its own start
+            // supply: 2 A less its line coupler and modules leaves 0.06 A, short of the 0.08 A.
+            iodb = Station("LIO-PS-24-2", "LIO-BC-MVB-102", "LIO-PS-24-5", "LIO-DI16-24");
+            iodb.Lines[0].EndCoupler = new DeviceContainer<Device>(Catalogue("LIO-LC-300"));
+            iodb.Lines[1].StartPowerSupply = new DeviceContainer<Device>(Catalogue("LIO-PS-24-2"));
+            iodb.Lines[1].StartCoupler = new DeviceContainer<Device>(Catalogue("LIO-LC-300"));
+            Enumerable.Repeat("LIO-AO4-I", 15).Concat(new[] { "LIO-DI16-24" }).ToList().ForEach(d => iodb.Lines[1].Devices.Add(new DeviceContainer<Device>(Catalogue(d))));
+            iodb.Lines[1].EndCoupler = new DeviceContainer<Device>(Catalogue("LIO-LC-300"));
+            Validate(iodb, out weight, out power);
+            Assert.IsFalse(iodb.Lines[1].Devices.Any(d => d.Errors.Any()));
+            Assert.AreEqual(ValidationErrors.ErrorCodes.InsufficientCurrent, iodb.Lines[1].EndCoupler.Errors.Single());
         }
 
         [TestMethod]
@@ -196,6 +232,20 @@ namespace Milatix.LionFramework.LionIoStationConfigurator.Tests
             StringAssert.Contains(body, "<li><u>Pos. 40</u> / Part no. - 100201 / <strong>4</strong> units</li>");
             StringAssert.Contains(body, "<strong>A. Buyer</strong>");
             Assert.AreEqual("Quotation request Tram 7", EmailBuilder.SetEmailSubject(quotation, "Quotation request"));
+        }
+
+        [TestMethod]
+        public void QuotationCountsEachPartOnceAndFollowsTheStationCount()
+        {
+            IodbContainer iodb = Station("LIO-PS-24-2", "LIO-BC-MVB-102", "LIO-DI16-24", "LIO-DI16-24");
+            // The same part under another catalogue id.
+            iodb.Lines[0].Devices[1].Device.Id = "9913";
+            var quotation = new QuotationRequestViewModel { Iodb = iodb, NumberStations = 4 };
+            quotation.CalculatingOrderQuantityCommand.Execute(null);
+            quotation.NumberStations = 1;
+            quotation.CalculatingOrderQuantityCommand.Execute(null);
+
+            Assert.AreEqual(2, quotation.EmailIodbInfo.Single(e => e.PartNumber == "LIO-DI16-24").OrderQuantity);
         }
 
         [TestMethod]
