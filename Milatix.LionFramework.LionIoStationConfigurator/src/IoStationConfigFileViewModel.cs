@@ -1018,11 +1018,16 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                     }
                 }
 
-                // SaveBeforeClose true saves under SaveAsFilename before closing. False closes
-                // without saving, and the changes are discarded.
+                // SaveBeforeClose true saves under SaveAsFilename before closing; a save that
+                // failed leaves the station dirty, and it stays open. False closes without saving,
+                // and the changes are discarded.
                 if (eventInfo.SaveBeforeClose != null && (bool)eventInfo.SaveBeforeClose)
                 {
                     SaveFile(eventInfo.SaveAsFilename);
+                    if (Iodb.IsDirty)
+                    {
+                        return;
+                    }
                 }
 
                 CloseFile();

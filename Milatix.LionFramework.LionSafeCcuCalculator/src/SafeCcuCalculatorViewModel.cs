@@ -869,7 +869,8 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 				if (eventInfo.Guid == Guid)
 				{
 					// A null SaveBeforeClose means the user has not been asked yet. True saves and
-					// then closes; false closes without saving.
+					// then closes, unless the save failed and left the file dirty; false closes
+					// without saving.
 					if (Iodb.IsDirty && eventInfo.SaveBeforeClose == null)
 					{
 						SaveRequest saveRequest = EventAggregator.GetEvent<SaveRequest>();
@@ -888,6 +889,10 @@ namespace Milatix.LionFramework.LionSafeCcuCalculator
 						if (eventInfo.SaveBeforeClose == true)
 						{
 							SaveFile(eventInfo.SaveAsFilename);
+							if (Iodb.IsDirty)
+							{
+								return;
+							}
 						}
 						CloseFile();
 					}

@@ -55,6 +55,10 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
             container.AddDataSet(new DataSetContainer(new DataSet { Id = 1004, Name = "Added" }));
             string path = Path.Combine(_tempDir, "saved.xml");
 
+            // A save that can't write the file leaves the device dirty.
+            container.SaveDevice(Path.Combine(_tempDir, "missing", "saved.xml"));
+            Assert.IsTrue(container.IsDirty);
+
             container.SaveDevice(path);
             Device readBack = new DeviceDataProvider().Read(path);
 

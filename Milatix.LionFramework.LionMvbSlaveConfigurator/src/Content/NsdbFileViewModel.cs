@@ -469,8 +469,8 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
             System.Diagnostics.Trace.WriteLine(Filename + " CloseSelected IsSelected " + IsSelected.ToString());
 
             // SaveBeforeClose null means the user has not been asked yet, so a SaveRequest is
-            // published and nothing closes. True saves and then closes, and false closes without
-            // saving.
+            // published and nothing closes. True saves and then closes, unless the save failed and
+            // left the file dirty, and false closes without saving.
             if (eventInfo.Guid == Guid) {
                 if (IsDirty) {
                     if (!eventInfo.SaveBeforeClose.HasValue) {
@@ -487,6 +487,9 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
 
                 if (eventInfo.SaveBeforeClose == true) {
                     SaveFile(eventInfo.SaveAsFilename);
+                    if (IsDirty) {
+                        return;
+                    }
                 }
                 CloseFile();
             }

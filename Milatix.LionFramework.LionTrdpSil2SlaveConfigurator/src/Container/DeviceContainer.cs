@@ -384,8 +384,8 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container
 
             try
             {
-                // If no provider resolves, nothing is written. Write failures are only logged, and
-                // SaveDevice returns normally either way.
+                // If no provider resolves, nothing is written. Write failures are logged, and the
+                // device stays dirty.
                 var ddp = ServiceLocator.Instance.Resolve<DeviceDataProvider>();
                 if (ddp != null)
                     ddp.Write(this.Entity, filename);
@@ -394,6 +394,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Container
             {
                 Console.WriteLine("Exception: " + ex.Message);
                 Trace.WriteLine("DeviceContainer.SaveDevice failed");
+                this.SetDirtyFlag();
             }
         }
 

@@ -264,6 +264,11 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
 
             DeviceContainer.ApplyDiagnosticDatasets();
             DeviceContainer.SaveDevice(filename);
+            if (IsDirty)
+            {
+                MessageBox.Show("Can't save TRDP file " + filename, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             _filename = filename;
             log.InfoFormat("TRDP file {0} saved", filename);
 
@@ -342,7 +347,12 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
             }
 
             if (eventInfo.SaveBeforeClose == true)
+            {
                 SaveFile(string.IsNullOrEmpty(eventInfo.SaveAsFilename) ? _filename : eventInfo.SaveAsFilename);
+                // A save that failed leaves the device dirty, and the file stays open.
+                if (IsDirty)
+                    return;
+            }
             CloseFile();
         }
 

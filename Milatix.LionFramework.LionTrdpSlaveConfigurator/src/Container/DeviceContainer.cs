@@ -313,8 +313,8 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
 
         /// <summary>
         /// Writes the device to filename and stamps the TDB version with the local time of the
-        /// save. A null or empty filename does nothing. Write errors are logged and swallowed, so
-        /// callers get no sign of failure.
+        /// save. A null or empty filename does nothing. Write errors are logged, and the device
+        /// stays dirty.
         /// </summary>
         public void SaveDevice(string filename)
         {
@@ -353,6 +353,7 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
             {
                 Console.WriteLine("Exception: " + e.Message);
                 Trace.WriteLine("DeviceContainer.SaveDevice failed");
+                SetDirtyFlag();
             }
         }
 

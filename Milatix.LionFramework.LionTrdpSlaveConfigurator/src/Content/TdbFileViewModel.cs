@@ -225,6 +225,11 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                 MessageBox.Show(limitMessage, "Configuration limits", MessageBoxButton.OK, MessageBoxImage.Warning);
 
             DeviceContainer.SaveDevice(filename);
+            if (IsDirty)
+            {
+                MessageBox.Show("Can't save TRDP file " + filename, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             _filename = filename;
             log.Info("TRDP file " + filename + " saved");
             OnPropertyChanged("Filename");
@@ -299,7 +304,12 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
                 return;
             }
             if (eventInfo.SaveBeforeClose == true)
+            {
                 SaveFile(string.IsNullOrEmpty(eventInfo.SaveAsFilename) ? _filename : eventInfo.SaveAsFilename);
+                // A save that failed leaves the device dirty, and the file stays open.
+                if (IsDirty)
+                    return;
+            }
             CloseFile();
         }
 
