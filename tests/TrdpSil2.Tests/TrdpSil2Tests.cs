@@ -223,6 +223,22 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
         }
 
         [TestMethod]
+        public void GreateTYBFileStructure_TwoSpareArrays_EachHasItsOwnSubType()
+        {
+            var container = new DeviceContainer(ReadSample());
+            container.AddDataSet(new DataSetContainer(new DataSet { Id = 1004, Name = "Spares", Elements = new[] {
+                new Element { Name = "spare", Type = "UINT8", ArraySize = 2 }, new Element { Name = "spare", Type = "UINT16", ArraySize = 4, Offset = 16 } } }));
+            string path = Path.Combine(_tempDir, "TRDPDataIdType.TYB");
+
+            TrdpDataIdTypeTextGenerator.GreateTYBFileStructure(path, container);
+            string text = string.Join("\n", File.ReadAllLines(path).Select(l => Regex.Replace(l.Trim(), " +", " ")));
+
+            StringAssert.Contains(text, "DataId1004_SubType00 : ARRAY [ 0..1 ] of USINT;");
+            StringAssert.Contains(text, "DataId1004_SubType01 : ARRAY [ 0..3 ] of UINT;");
+            StringAssert.Contains(text, "STRUCT\nspare00 : DataId1004_SubType00;\nspare01 : DataId1004_SubType01;\nEND_STRUCT;");
+        }
+
+        [TestMethod]
         public void GreateNodePropsFileStructure_WritesGuidAndTimestamps()
         {
             Guid guid = Guid.NewGuid();

@@ -270,9 +270,11 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                     string ElementType = string.IsNullOrEmpty(MWTTypeName) ? string.Format("DataId{0}_Type", item.Type.Name) : MWTTypeName;
                     if (SubTypeCollList.Any())
                     {
-                        // An array element is matched by its name, so two elements with the same
-                        // name in one dataset both take the first sub type found.
-                        KeyValuePair<string, Dictionary<string, string>> subSelect = SubTypeCollList.FirstOrDefault(x => x.Value.Keys.Contains(item.Name));
+                        // An array element is matched by its place among the dataset's array
+                        // elements, so two elements with the same name each take their own sub
+                        // type.
+                        string subKey = string.Format("{0}_{1}_", dataSet.Id, dataSet.Elements.Where(x => x.ArraySize > 1).ToList().IndexOf(item).ToString().PadLeft(2, '0'));
+                        KeyValuePair<string, Dictionary<string, string>> subSelect = SubTypeCollList.FirstOrDefault(x => x.Key.StartsWith(subKey));
                         if (subSelect.Key != null)
                             line = line + string.Format(": {0};", subSelect.Value.Values.First());
                         else
@@ -301,9 +303,9 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
             var tempStr = element.Key.Remove(0, element.Key.LastIndexOf('_') + 1);
             var key = element.Value.Values.FirstOrDefault();
 
-            // Single throws if the name occurs zero times or more than once in the dataset. It
-            // never returns null.
-            ElementContainer tempElem = dataSet.Elements.Single(x => x.Name.Equals(element.Value.Keys.FirstOrDefault()));
+            // The middle segment of the key counts the dataset's array elements, so "7_01_16" is
+            // its second one, whatever its name.
+            ElementContainer tempElem = dataSet.Elements.Where(x => x.ArraySize > 1).ElementAt(Convert.ToInt32(element.Key.Split('_')[1]));
 
             if (tempElem != null)
             {
