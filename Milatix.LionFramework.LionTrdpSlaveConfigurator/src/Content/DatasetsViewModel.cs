@@ -259,6 +259,27 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
             string msg = string.Empty;
 			if (HasSelectedItem)
 			{
+                bool referencedByOtherDataset = false;
+                // Deletion is refused while any other dataset nests the selected one, whether or
+                // not a telegram uses it.
+                foreach (var otherDataset in DeviceContainer.DataSets.Where(d => d.Id != SelectedDataSet.Id))
+                {
+                    if (DatasetsHelper.IsChildOf(DeviceContainer.DataSets.ToList(), otherDataset.Id, SelectedDataSet.Id))
+                    {
+                        referencedByOtherDataset = true;
+                        break;
+                    }
+                }
+
+                // Annonunce all Usages and release resources
+                if(referencedByOtherDataset)
+                {
+                    MessageBox.Show(string.Format("The DataSet with Id {0} ", SelectedDataSet.Id) + "is referenced in a other Dataset.",
+                    "Deletion of DataSet", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    
+                    return;
+                }
+
 				foreach (var busInterface in DeviceContainer.BusInterfaces)
 				{
                     // A telegram counts as using the dataset if it refers to it directly or to a
@@ -293,26 +314,6 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 							hasMappings = true;
 						}
 
-                        bool referencedByOtherDataset = false;
-					    // Deletion is refused while any other dataset nests the selected one,
-					    // regardless of which telegram is being checked.
-					    foreach (var otherDataset in DeviceContainer.DataSets.Where(d => d.Id != SelectedDataSet.Id))
-                        {
-                            if (DatasetsHelper.IsChildOf(DeviceContainer.DataSets.ToList(), otherDataset.Id, SelectedDataSet.Id))
-                            {
-                                referencedByOtherDataset = true;
-                                break;
-                            }
-                        }
-
-                        // Annonunce all Usages and release resources
-                        if(referencedByOtherDataset)
-                        {
-                            MessageBox.Show(string.Format("The DataSet with Id {0} ", SelectedDataSet.Id) + "is referenced in a other Dataset.",
-                            "Deletion of DataSet", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                            
-                            return;
-                        }
 						if (tc != null && hasMappings)
 						{
 							msg = string.Format(
