@@ -55,7 +55,7 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
     }
 
     /// <summary>
-    /// Ten 16-bit fields, one per value of StaticByteLength.
+    /// Ten fields, which the file packs into five 16-bit words, the 10 bytes of StaticByteLength.
     /// </summary>
     public class PVNameDescrRec
     {

@@ -17,8 +17,8 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
 
     public bool SDTValid
     {
-      // Setting SDTValid, whatever the value, clears SMI and so makes it invalid.
-      set { SMI = 0;}
+      // Setting SDTValid false clears SMI and so makes it invalid; true keeps SMI.
+      set { if (!value) SMI = 0; }
       get { return SMI != 0; }
     }
 
