@@ -1778,8 +1778,8 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 		            //data area type 
 		            switch (datastructure.Type)
 		            {
-		                // Safe and Output areas use both parts. Input and Status areas use only
-		                // the Byte part, so a non-Byte Input or Status area adds nothing.
+		                // Safe, Output and Input areas use both parts. Status areas use only the
+		                // Byte part, so a non-Byte Status area adds nothing.
 		                case DataAreaTypes.Safe:
 		                    Input2Byte += Virtual;
 		                    Input1Byte += Byte;
@@ -1789,7 +1789,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
 		                    Output2Byte += Byte;
 		                    break;
 		                case DataAreaTypes.Input:
-		                    Input1Bit += Byte;
+		                    Input1Bit += (ushort)(Byte + Virtual);
 		                    break;
 		                case DataAreaTypes.Status:
 		                    Output1Bit += Byte;

@@ -128,17 +128,19 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                             index = line.Devices.IndexOf(device);
 
                             // A supply inside the line gets its own budget in systemCurrentMax and
-                            // adds a new container. devicePower picks up its power here but is
-                            // reset before the group loop.
+                            // adds a new container. devicePower starts from zero here, so that
+                            // container's consumption starts with the supply's own power.
+                            devicePower = 0;
                             ValidatePowerSupply(device, ref invalidateFollowing, ref devicePower, ref systemCurrentMax, ref deviceCount, ref lineDeviceCount, ref length, ref maxLineHeight, ref maxLineDepth, ref weightInKgLine, ref powerConsumptions);
                             powerConsumptions[CounterPS - 1].PowerSupplyIndex = index;
                         }
                     }
 
-                    // Each group's power is added up after all groups exist.
+                    // Each group's power is added up after all groups exist. A group inside the
+                    // line starts with its supply's own power.
                     for (var i = 0; i < powerConsumptions.Count; i++)
                     {
-                        devicePower = 0;
+                        devicePower = i == 0 ? 0 : powerConsumptions[i].PowerConsumption;
                         foreach (var deviceContainer in powerConsumptions[i].DevicesOnPowerSupply)
                         {
                             devicePower += UnitConverter.GetPowerInWatt(deviceContainer.Device.General.PowerConsumption.MaxPower, PowerUnit.Watt);
@@ -148,7 +150,7 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                         if (i == 0)
                         {
                             // Group 0's total includes the start supply and coupler power held in
-                            // power. Later groups report only their own devices.
+                            // power. Later groups report their own supply and devices.
                             powerConsumptions[i].PowerConsumption = power;
                         }
                         else
@@ -202,8 +204,8 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                 }
 
                 weight += weightInKgLine;
-                // power already holds the supply, the coupler, group devices and the end coupler.
-                // Mid-line supply power is not included.
+                // power already holds the supplies, the coupler, group devices and the end
+                // coupler.
                 systemPowerConsumption += power;
 
                 // Rounding happens only for display. The weight total above was already summed

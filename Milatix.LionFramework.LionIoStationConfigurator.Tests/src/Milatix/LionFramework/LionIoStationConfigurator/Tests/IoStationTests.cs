@@ -74,16 +74,17 @@ namespace Milatix.LionFramework.LionIoStationConfigurator.Tests
             Assert.AreEqual(0.14 + 0.28 + 0.12 + 0.23 + 0.13, weight, 1e-9);
             Assert.AreEqual(0.9, lineInfos[0].Weight);
 
-            // Two supply groups: the start supply feeds the coupler and DI16, the inner supply DO16.
+            // Two supply groups: the start supply feeds the coupler and DI16, the inner supply DO16;
+            // each group counts its own supply.
             var groups = lineInfos[0].PowerConsumptionProLine;
             Assert.AreEqual(2, groups.Count);
             Assert.AreEqual(1.2 + 4.3 + 1.4, groups[0].PowerConsumption, 1e-9);
             Assert.AreEqual("LIO-DI16-24", groups[0].DevicesOnPowerSupply.Single().Device.OrderNumber);
             Assert.AreEqual(1, groups[1].PowerSupplyIndex);
             Assert.AreEqual(2, groups[1].PowerSupplyNumberInLine);
-            Assert.AreEqual(1.8, groups[1].PowerConsumption, 1e-9);
+            Assert.AreEqual(2.5 + 1.8, groups[1].PowerConsumption, 1e-9);
             Assert.IsTrue(groups.All(g => g.IsPowerConsumptionValid));
-            Assert.AreEqual(1.2 + 4.3 + 1.4 + 1.8, power, 1e-9);
+            Assert.AreEqual(1.2 + 4.3 + 1.4 + 2.5 + 1.8, power, 1e-9);
         }
 
         [TestMethod]
