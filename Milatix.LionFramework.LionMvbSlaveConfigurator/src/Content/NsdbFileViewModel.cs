@@ -586,8 +586,8 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                 UpdateHeader();
 
                 // If the collection is still dirty after saving and there is no SDTv2ConfigDirty
-                // load warning, a save-as request is published and true is returned. Without the
-                // dirty state, true is returned.
+                // load warning, a save-as request is published. Only without the dirty state, the
+                // file was written and true is returned.
                 if (IsDirty) {
                     if (!rs.Results.ToList().Where(r =>
                         r is Result_NSDB_Load && r.Condition == ResultCondition.Warning && ((Result_NSDB_Load)r).Reason == ResultReason_NSDB_Load.SDTv2ConfigDirty).ToList().Any()) {
@@ -595,7 +595,6 @@ namespace Milatix.LionFramework.LionMvbSlaveConfigurator.Content {
                             SaveAsFilter = ModuleDefinitions.FileFilter,
                             SuggestedName = Filename
                         });
-                        ret = true;
                     }
                 } else {
                     ret = true;
