@@ -179,9 +179,14 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
             }
             set
             {
+                // The handler moves from the old target device to the new one, as for LBus2Config.
                 if (value != _tDevice)
                 {
+                    if (_tDevice != null)
+                        _tDevice.IsDirtyChanged -= OnIsDirtyChanged;
                     _tDevice = value;
+                    if (_tDevice != null)
+                        _tDevice.IsDirtyChanged += OnIsDirtyChanged;
                     OnPropertyChanged("TargetDevice");
                 }
             }
@@ -338,10 +343,11 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
             LBus2Config.TdbVersion.Hour = (byte)dateTime.Hour;
             LBus2Config.TdbVersion.Minute = (byte)dateTime.Minute;
 
-            // Own fields first, then every nested container, so the entity passed to Write holds
-            // all edits.
-            ApplyChanges();
+            // Every nested container first, then the own fields, so the entity passed to Write
+            // holds all edits, and a child that the apply changes (a diagnostic data set's port
+            // type) leaves no dirty device behind.
             ApplyChangesForChildren();
+            ApplyChanges();
 
             try
             {
@@ -628,13 +634,11 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Container
 
         public void UpdateTargetDevice()
         {
-            // Only version 0.0 counts as unset and is filled from the app properties. Only in that
-            // case is the target device hooked to this device's dirty flag.
+            // Only version 0.0 counts as unset and is filled from the app properties.
             if (TargetDevice.MajorVersion.Equals((byte)0))
             {
                 if (TargetDevice.MinorVersion.Equals((byte)0))
                 {
-                    TargetDevice.IsDirtyChanged += OnIsDirtyChanged;
                     SetTargetDeviceVersion(TargetDevice.Type);
                     SetDirtyFlag();
                 }
