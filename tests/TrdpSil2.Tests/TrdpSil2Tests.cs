@@ -171,6 +171,20 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
         }
 
         [TestMethod]
+        public void DatasetsUpdate_NestedDataSet_KeepsItsId()
+        {
+            var container = new DeviceContainer(ReadSample());
+            // 1003 nests 1002.
+            var datasets = new DatasetsViewModel { DeviceContainer = container, SelectedDataSet = container.DataSets.Single(ds => ds.Id == 1002), Id = 1005 };
+            // The id box validates as the screen's binding does.
+            Assert.AreEqual(string.Empty, ((System.ComponentModel.IDataErrorInfo)datasets)["Id"]);
+
+            datasets.UpdateCommand.Execute(null);
+
+            Assert.IsTrue(container.DataSets.Any(ds => ds.Id == 1002));
+        }
+
+        [TestMethod]
         public void TelegramReset_AsClearDoes_KeepsOneDestination()
         {
             TelegramContainer telegram = new DeviceContainer(ReadSample()).BusInterfaces[0].Telegrams[0];

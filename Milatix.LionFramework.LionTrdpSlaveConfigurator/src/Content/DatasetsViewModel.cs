@@ -194,6 +194,15 @@ namespace Milatix.LionFramework.LionTrdpSlaveConfigurator.Content
 						return;
 					}
 
+					// A data set that another one nests keeps its id, as it can't be deleted either:
+					// the nesting element would still name the old id.
+					if (updateDS.Id != SelectedDataSet.Id && DeviceContainer.DataSets.Where(d => d.Id != SelectedDataSet.Id).Any(d => DatasetsHelper.IsChildOf(DeviceContainer.DataSets.ToList(), d.Id, SelectedDataSet.Id)))
+					{
+						msg = string.Format("The DataSet with Id {0} is referenced in a other Dataset.", SelectedDataSet.Id);
+						Inform(ResultCondition.Error, msg, true);
+						return;
+					}
+
 					// The telegrams of every bus interface are renumbered, as delete walks all of them.
 					ICollection<TelegramContainer> telegramContainers = DeviceContainer.BusInterfaces.SelectMany(b => b.Telegrams).Where(t => t.DataSetId == SelectedDataSet.Id).ToList();
 					if (telegramContainers != null && telegramContainers.Count > 0)
