@@ -253,6 +253,17 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Tests
         }
 
         [TestMethod]
+        public void GreateTYBFileStructure_FolderMissing_SaysNothingCreated()
+        {
+            string created = null;
+            TrdpDataIdTypeTextGenerator.FileCreatedMessage = filename => created = filename;
+
+            TrdpDataIdTypeTextGenerator.GreateTYBFileStructure(Path.Combine(_tempDir, "missing", "TRDPDataIdType.TYB"), new DeviceContainer(ReadSample()));
+
+            Assert.IsNull(created);
+        }
+
+        [TestMethod]
         public void GreateNodePropsFileStructure_WritesGuidAndTimestamps()
         {
             Guid guid = Guid.NewGuid();

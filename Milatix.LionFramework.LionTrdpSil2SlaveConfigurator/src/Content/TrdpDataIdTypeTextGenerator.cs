@@ -112,6 +112,7 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
                     // Close is only reached on success. If an exception is thrown, the writer is
                     // left open.
                     sw.Close();
+                    FileCreatedMessage(filename);
                 }
 
                 Trace.WriteLine("TRDPDataIdType.TYB created");
@@ -128,9 +129,6 @@ namespace Milatix.LionFramework.LionTrdpSil2SlaveConfigurator.Content
             finally
             {
                 Trace.WriteLine("File TYB: Executing finally block.");
-                // The finally block runs on every path, so this "created" message also appears
-                // after a failure, and also when there are no datasets and nothing was written.
-                FileCreatedMessage(filename);
             }
         }
 
