@@ -196,9 +196,9 @@ namespace Milatix.LionFramework.LionIoStationConfigurator
                             // The end coupler's power is added to the last supply group of this
                             // line.
                             powerConsumptions[CounterPS-1].PowerConsumption += devicePower;
-                            // The last group's validity is replaced by the end coupler's error
-                            // state. This discards the device-based result set just before.
-                            powerConsumptions[CounterPS-1].IsPowerConsumptionValid = IsLineCouplerValid(line.EndCoupler);
+                            // The last group stays valid only while the end coupler, too, has
+                            // none of the listed errors.
+                            powerConsumptions[CounterPS-1].IsPowerConsumptionValid = IsPowerConsumptionValid(powerConsumptions[CounterPS-1]) && IsLineCouplerValid(line.EndCoupler);
                         }
                     }
                 }

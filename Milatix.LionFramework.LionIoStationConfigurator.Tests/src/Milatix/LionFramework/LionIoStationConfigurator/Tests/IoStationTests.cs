@@ -119,6 +119,18 @@ namespace Milatix.LionFramework.LionIoStationConfigurator.Tests
             Validate(iodb, out weight, out power);
             Assert.IsFalse(iodb.Lines[0].Devices[0].Errors.Any());
             Assert.AreEqual(ValidationErrors.ErrorCodes.DeviceMissing, iodb.Lines[0].Devices[2].Errors.Single());
+
+            // The station's 33rd I/O device fails its line's last group, though the end coupler is fine.
+            iodb = Station("LIO-PS-24-2", "LIO-BC-MVB-102", Enumerable.Repeat("LIO-DI16-24", 16).ToArray());
+            iodb.Lines[0].EndCoupler = new DeviceContainer<Device>(Catalogue("LIO-LC-300"));
+            iodb.Lines[1].StartPowerSupply = new DeviceContainer<Device>(Catalogue("LIO-PS-24-2"));
+            iodb.Lines[1].StartCoupler = new DeviceContainer<Device>(Catalogue("LIO-LC-300"));
+            Enumerable.Repeat("LIO-DI16-24", 17).ToList().ForEach(d => iodb.Lines[1].Devices.Add(new DeviceContainer<Device>(Catalogue(d))));
+            iodb.Lines[1].EndCoupler = new DeviceContainer<Device>(Catalogue("LIO-LC-300"));
+            lineInfos = Validate(iodb, out weight, out power);
+            Assert.AreEqual(ValidationErrors.ErrorCodes.InvalidTotalDeviceCount, iodb.Lines[1].Devices[16].Errors.Single());
+            Assert.IsFalse(iodb.Lines[1].EndCoupler.Errors.Any());
+            Assert.IsFalse(lineInfos[1].PowerConsumptionProLine.Single().IsPowerConsumptionValid);
         }
 
         [TestMethod]
