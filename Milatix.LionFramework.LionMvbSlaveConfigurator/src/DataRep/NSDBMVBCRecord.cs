@@ -3,7 +3,8 @@ using System;
 namespace Milatix.LionFramework.LionMvbSlaveConfigurator.DataRep
 {
   /// <summary>
-  /// Bus controller record of 44 bytes: 22 bytes of named fields plus 22 reserved bytes.
+  /// Bus controller record of 44 bytes: the 4-byte record type and length, 18 bytes of named
+  /// fields and 22 reserved bytes.
   /// </summary>
   public class NSDBMVBCRecord
   {
